@@ -1,0 +1,187 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+
+
+/// <summary>
+/// Mission picker list for the mission drop-down. Row index N is mission N.
+/// </summary>
+public class RankingMissionScroll_0 : MonoBehaviour {
+	const int MAX_DISPLAY_SCROLL_NUM = 14;
+
+	public GameObject prefab_scroll_list;
+	public RectTransform scrolling_layer;
+
+	List<GameObject> unit_list;
+	Vector3 begin_drag_position;
+	int start_main_idx;
+	int total_item_num;
+	bool is_init_complete;
+	int scroll_item_distance;
+	/// <summary>
+	/// Index of the highlighted mission. It starts at 0, so the first mission is highlighted until
+	/// another is tapped.
+	/// </summary>
+	int selected_button;
+	
+	string prefab_name = "scroll_content_";
+
+	void Start()
+	{
+        // The mission list is fixed at 50 entries.
+        total_item_num = 50;
+		scroll_item_distance = (int)prefab_scroll_list.GetComponent<RectTransform>().sizeDelta.y;
+		unit_list = new List<GameObject>();
+		begin_drag_position = scrolling_layer.GetComponent<RectTransform>().localPosition;
+		// Rows are built after a short delay. UpdateScrollView returns early until
+		// is_init_complete is set.
+		StartCoroutine(InitScrollList());
+	}
+
+	IEnumerator InitScrollList()
+	{
+		yield return new WaitForSeconds(0.01f);
+		
+		for (int i=0; i< MAX_DISPLAY_SCROLL_NUM; i++) {
+			// Never creates more rows than there are items.
+			if (i >= total_item_num) break;
+			GameObject instance_scroll_list = (GameObject)GameObject.Instantiate(prefab_scroll_list);
+			instance_scroll_list.GetComponent<Button>().onClick.AddListener(OnTouchItem);			// selected item
+			
+			unit_list.Add (instance_scroll_list);
+		}
+		
+		ResetScrollList();
+	}
+
+	void OnTouchItem ()
+	{
+		g.gl.PlaySound_select();
+
+		// The tapped row's name holds the mission index.
+		selected_button = int.Parse(EventSystem.current.currentSelectedGameObject.name.Replace(prefab_name, string.Empty));
+
+		UpdateScrollView();
+		RankingVC.selected_page = RankingVC.Selected_Page.Head;
+		// A new mission clears the stored rank and resets the aircraft filter to all (-1).
+		RankingVC.my_rank = 0;
+        RankingVC.selected_mission = selected_button;
+        RankingVC.selected_airplane = -1;
+
+		// Toggles drop-down 0 through components on this same GameObject, then asks for fresh
+		// ranking data.
+		SendMessage("OnTouchMenu", 0, SendMessageOptions.DontRequireReceiver);
+        SendMessage("UpdateRankingInfo", SendMessageOptions.DontRequireReceiver);
+	}
+
+	void ResetScrollList ()
+	{
+		// Content height is items times row height plus 20.
+		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, (float)(total_item_num * scroll_item_distance + 20));
+		scrolling_layer.localPosition = new Vector3(begin_drag_position.x, begin_drag_position.y, 0);
+		
+		Vector3 zero_vector = scrolling_layer.position;
+		int count = 0;
+		foreach (GameObject instance_scroll_list in unit_list) {
+			instance_scroll_list.transform.name = string.Format("{0}{1}", prefab_name, count);
+			instance_scroll_list.transform.SetParent(scrolling_layer.transform);
+			
+			RectTransform cur_rect_transform = instance_scroll_list.GetComponent<RectTransform>();
+			cur_rect_transform.localScale = Vector3.one;
+			cur_rect_transform.position = zero_vector;
+			cur_rect_transform.localPosition = new Vector3(cur_rect_transform.localPosition.x, cur_rect_transform.localPosition.y - count * scroll_item_distance, 0);
+			
+			count++;
+		}
+		
+		is_init_complete = true;
+		UpdateScrollView();
+	}
+
+	void UpdateScrollView ()
+	{
+		if(!is_init_complete) {
+			return;
+		}
+
+		foreach (GameObject instance_scroll_list in unit_list) {
+			int instance_index = int.Parse(instance_scroll_list.transform.name.Replace(prefab_name, string.Empty));
+			if(instance_index < total_item_num) {
+				instance_scroll_list.SetActive(true);
+				Text index_text = instance_scroll_list.transform.FindChild("TextIndex").GetComponent<Text>();
+                Text mission_text = instance_scroll_list.transform.FindChild("TextName").GetComponent<Text>();
+
+                RectTransform rt_title_text = index_text.GetComponent<RectTransform>();
+                RectTransform rt_mission_text = mission_text.GetComponent<RectTransform>();
+
+                index_text.text = "Mission " + (instance_index + 1) + " :";
+                mission_text.text = g.gl.MissionInfo[instance_index].name;
+
+                rt_title_text.sizeDelta = new Vector2(index_text.preferredWidth, rt_title_text.sizeDelta.y);
+                rt_title_text.localPosition = new Vector3(rt_title_text.sizeDelta.x + 10, rt_title_text.localPosition.y, rt_title_text.localPosition.z);
+                rt_mission_text.localPosition = new Vector3(rt_title_text.sizeDelta.x + 20, rt_mission_text.localPosition.y, rt_mission_text.localPosition.z);
+				// The selected mission is drawn in yellow and all others in white.
+				if (instance_index == selected_button) {
+					index_text.color = g.gl.Yellow;
+					mission_text.color = g.gl.Yellow;
+				} else {
+					index_text.color = Color.white;
+					mission_text.color = Color.white;
+				}
+			}
+			else {
+				instance_scroll_list.SetActive(false);
+			}
+		}
+	}
+	
+	void UpdateScrollList (int first_idx, int last_idx)
+	{
+		int direction;
+		if (first_idx < last_idx) direction = 1;
+		else if (first_idx > last_idx) direction = -1;
+		else return;
+		
+		Vector3 position_vector = unit_list[last_idx].GetComponent<RectTransform>().localPosition;
+		unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(position_vector.x, position_vector.y - direction * scroll_item_distance, 0);
+		
+		string first_name = unit_list[first_idx].transform.name;
+		int first_idx_ = int.Parse(first_name.Replace(prefab_name, string.Empty));
+		int new_idx = first_idx_ + direction * MAX_DISPLAY_SCROLL_NUM;
+
+		unit_list[first_idx].transform.name = string.Format("{0}{1}", prefab_name, new_idx);
+		
+		GameObject move_unit = unit_list[first_idx];
+		unit_list.RemoveAt(first_idx);
+		if (first_idx < last_idx) unit_list.Add(move_unit);
+		else unit_list.Insert(0, move_unit);
+		
+		UpdateScrollView();
+	}
+
+	public void scrollViewDidScroll ()
+	{		
+		Vector3 unit_vector = scrolling_layer.localPosition;
+		// Row offset, computed the same way as in RankingMissionScroll.scrollViewDidScroll.
+		float offset = (begin_drag_position.y + unit_vector.y) / scroll_item_distance;
+		if(start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num && offset > start_main_idx + 1) {
+			int loop = (int)offset - start_main_idx;
+			for(int i = 0; i < loop; i++) {
+                UpdateScrollList(0, MAX_DISPLAY_SCROLL_NUM - 1);
+				start_main_idx = int.Parse(unit_list[0].transform.name.Replace(prefab_name, string.Empty));
+				// Recycling stops once the window reaches the end of the data.
+				if(start_main_idx + MAX_DISPLAY_SCROLL_NUM >= total_item_num) break;
+			}
+		} else if(start_main_idx > 0 && offset < start_main_idx) {
+			int loop = start_main_idx - (int)offset;
+			for(int i = 0; i < loop; i++) {
+                UpdateScrollList(MAX_DISPLAY_SCROLL_NUM - 1, 0);
+				start_main_idx = int.Parse(unit_list[0].transform.name.Replace(prefab_name, string.Empty));
+				if(start_main_idx <= 0) break;
+			}
+		}
+	}
+}
