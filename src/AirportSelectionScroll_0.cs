@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
-using Facebook.MiniJSON;
 using UnityEngine.EventSystems;
 
 /// <summary>

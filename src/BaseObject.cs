@@ -74,3 +74,12 @@ public class BaseObject : MonoBehaviour {
 		this.closeMessageBox ();
 	}
 }
+
+public static class MessageBox {
+	public static class MessageBoxBtnType {
+		/// <summary>
+		/// The showMessageBox group that opens the yes/no confirm box.
+		/// </summary>
+		public const int yesno = 3;
+	}
+}

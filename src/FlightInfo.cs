@@ -170,7 +170,7 @@ public class FlightInfo : BaseObject {
         // The HUD mode (current_ui 1) is not used with the back camera, so that case flips too.
         if (camera_mgr.Mode == CameraManager.mode.Front && !g.gl.FreeFlight && g.gl.SelectedMission <= 5) {
             camera_mgr.ChangeCameraMode();
-        } else if (camera_mgr.Mode == CameraManager.mode.Back && current_ui == 1) {
+        } else if (camera_mgr.Mode == CameraManager.mode.Follow && current_ui == 1) {
             camera_mgr.ChangeCameraMode();
         }
         // initView reads landing_gear_down and runs changeUItype, which colours track_line.
@@ -792,13 +792,13 @@ public class FlightInfo : BaseObject {
         g.gl.PlaySound_button();
         camera_mgr.ChangeCameraMode();
         updateView();
-        int to_write_camera_mode = camera_mgr.Mode == CameraManager.mode.Back ? (int)CameraManager.mode.Back : (int)CameraManager.mode.Front;
+        int to_write_camera_mode = camera_mgr.Mode == CameraManager.mode.Follow ? (int)CameraManager.mode.Follow : (int)CameraManager.mode.Front;
         PlayerPrefs.SetInt("FLIGHT_CAMERA_MODE", to_write_camera_mode);
     }
 
     public void OnCameraReset() {
         g.gl.PlaySound_button();
-        if (camera_mgr.Mode == CameraManager.mode.Back)
+        if (camera_mgr.Mode == CameraManager.mode.Follow)
             camera_mgr.Fixed = true;
     }
 
@@ -890,15 +890,15 @@ public class FlightInfo : BaseObject {
         changeUItype();
         // The mode is read before any switch. Entering HUD saves the current camera for GUI and
         // forces the front camera; returning to GUI restores the saved camera.
-        int to_write_camera_mode = camera_mgr.Mode == CameraManager.mode.Back ? (int)CameraManager.mode.Back : (int)CameraManager.mode.Front;
+        int to_write_camera_mode = camera_mgr.Mode == CameraManager.mode.Follow ? (int)CameraManager.mode.Follow : (int)CameraManager.mode.Front;
         if (current_ui == (int)Global.FLIGHT_UI.GUI) {
-            int read_camera_mode = PlayerPrefs.GetInt("GUI_CAMERA_MODE", (int)CameraManager.mode.Back);
+            int read_camera_mode = PlayerPrefs.GetInt("GUI_CAMERA_MODE", (int)CameraManager.mode.Follow);
             if (read_camera_mode != to_write_camera_mode) {
                 OnCameraChange();
             }
         } else if (current_ui == (int)Global.FLIGHT_UI.HUD) {
             PlayerPrefs.SetInt("GUI_CAMERA_MODE", to_write_camera_mode);
-            if (camera_mgr.Mode == CameraManager.mode.Back) {
+            if (camera_mgr.Mode == CameraManager.mode.Follow) {
                 OnCameraChange();
             }
         }

@@ -16,6 +16,65 @@ public enum BezierControlPointMode {
 	Mirrored
 }
 
+/// <summary>
+/// Rows of Data/airport (MaxAirportNum = 17); Bern 2, Lukla 8 and Saba 12 are GameConstants.AirportIndex,
+/// and 15, 16 are the Himalaya and GrandCanyon scenes.
+/// </summary>
+public enum Airport {
+	INCHEON = 0,
+	PYEONGTAEK = 1,
+	BANDARAYA = 3,
+	CHANO = 4,
+	FAILLEFER = 5,
+	JAGWADONG = 6,
+	SINDEKALIJE = 7,
+	EMPTY_SPACE = 9,
+	CARDIFF = 10,
+	HAMPTON = 11,
+	SYDNEY = 13,
+	HONGKONG = 14
+}
+
+/// <summary>
+/// Values of Global.CurrentSceneIdx: the mission's first scene is 0.
+/// </summary>
+public static class SceneIndex {
+	public const int MissionStage = 0;
+}
+
+/// <summary>
+/// Resource folders and the unit conversions of GameConstants.Unit under FlightManager's names.
+/// </summary>
+public static class GlobalConstants {
+	public const string PREFAB_PARTICLE = "Particle/";
+	public const string PREFAB_SUBVIEW = "SubView/";
+	public const float KNOTPERMETERS = GameConstants.Unit.Ms2Knot;
+	public const float METERPERFEET = GameConstants.Unit.Meter2Feet;
+}
+
+/// <summary>
+/// Mission indices with a scripted guide in MissionManger, as in GameConstants.Mission.
+/// </summary>
+public static class MissionManager {
+	public static class Weather {
+		public const int TUTORIAL_WARMING_UP = GameConstants.Mission.TutorialFlight1;
+		public const int TUTORIAL_FLIGHT = GameConstants.Mission.TutorialFlight2;
+		public const int TUTORIAL_LANDING = GameConstants.Mission.TutorialFlight3;
+		public const int TUTORIAL_CONTROL_PANEL = GameConstants.Mission.Takeoff1;
+		public const int TUTORIAL_TAKEOFF = GameConstants.Mission.Takeoff2;
+		public const int TUTORIAL_LANDING_ASSISTANT = GameConstants.Mission.BasicLanding1;
+		public const int RUNWAY_OBSTACLE = GameConstants.Mission.ObstacleOnRunway;
+		/// <summary>
+		/// The fuel-dumping mission (FlightManager: NOT_FUEL_DUMPING).
+		/// </summary>
+		public const int FUEL_CHANGE = GameConstants.Mission.EmergencyPatient;
+		/// <summary>
+		/// The one mission with its own height limit (FlightManager: 548.64 m, EXPLOSION above), which its guide states.
+		/// </summary>
+		public const int TYPHOON = GameConstants.Mission.BombInPlane;
+	}
+}
+
 public static class GameConstants {
 	// string
 	public const string Himalaya = "Himalaya";

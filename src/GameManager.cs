@@ -8,7 +8,6 @@ using Android_API;
 using FlightSimulator;
 
 using TGlib;
-using B83.ExpressionParser;
 
 public class GameManager : MonoBehaviour
 {

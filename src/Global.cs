@@ -43,8 +43,8 @@ public class Global : MonoBehaviour
     public const int MaxAirportNum = 17;
     public const int DefaultScore = 100000;
 
-    public const string StaticIP = "http://203.0.113.10:8284/EasyFlight/";
-    public const string DynamicIP = "http://flight-server.example:8284/EasyFlight/";
+    public static string StaticIP => Environment.GetEnvironmentVariable("FLIGHTGAME_SERVER") ?? "http://203.0.113.10:8284/EasyFlight/";
+    public static string DynamicIP => Environment.GetEnvironmentVariable("FLIGHTGAME_SERVER") ?? "http://flight-server.example:8284/EasyFlight/";
 
     public AudioSource SpeakerMusic;
     public AudioSource SpeakerSound;
@@ -224,6 +224,32 @@ public class Global : MonoBehaviour
         FreeFlight_Setup,
         Mission_Success,
         Mission_Fail
+    }
+
+    public enum TRUTH
+    {
+        FALSE = 0,
+        TRUE
+    }
+
+    public enum LANGUAGE
+    {
+        KOREAN = 1
+    }
+
+    public enum FLIGHT_UI
+    {
+        GUI = 0,
+        HUD,
+        COUNT
+    }
+
+    /// <summary>
+    /// Groups of BaseObject.showMessageBox: CANCEL is the yes/no confirm box.
+    /// </summary>
+    public enum MESSAGE_BOX
+    {
+        CANCEL = 3
     }
 
     enum SoundType

@@ -2,12 +2,11 @@ using UnityEngine;
 using System.Collections;
 using Etc.Classes.Lang;
 using DG.Tweening;
-using SpicyPixel.InputMapper;
 using FlightSimulator;
 using FlightSimulator.Aeroplane;
 using Etc.Classes;
 using FlightSimulator.Aeroplane.DataStructures;
-using FlightSimulator.Aeroplane.RecordGameplay;
+using static FlightSimulator.Aeroplane.RecordGameplay;
 
 public class MissionManger : BaseObject
 {
@@ -515,7 +514,7 @@ public class MissionManger : BaseObject
     public void MoveObstacle()
     {
         if (runway_obstacle != null) {
-            runway_obstacle.Move();
+            runway_obstacle.Move(0);
         }
     }
 

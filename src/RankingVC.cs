@@ -73,6 +73,10 @@ public class RankingVC : NetworkObject
     /// page number.
     /// </summary>
     public static int selected_page;
+    public static class Selected_Page
+    {
+        public const int Head = -1;
+    }
     static public int selected_mission;
     static public int selected_airplane;
     static public int total_item_num;

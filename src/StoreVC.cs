@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using Etc.Enums.Income;
 using System.Text;
 using InAppPlugin.Android;
 using Etc.Classes.Lang;

@@ -56,7 +56,7 @@ public class WeatherManager : MonoBehaviour {
             float speed, direction;
             if (g.gl.FreeFlight)
             {
-                DefineGlobal.WEATHER_SETTING weather = g.gl.WeatherSetting;
+                Global.weather_setting weather = g.gl.WeatherSetting;
                 speed = weather.wind_velocity;
                 direction = weather.wind_direction;
                 // Gust 0–20 maps to 0–50 for both strength and delay. Example: gust 10 gives 25.
@@ -64,7 +64,7 @@ public class WeatherManager : MonoBehaviour {
             }
             else
             {
-                DefineGlobal.MISSION_INFO mission_info = g.gl.MissionInfo[g.gl.SelectedMission];
+                Global.mission_info mission_info = g.gl.MissionInfo[g.gl.SelectedMission];
                 speed = mission_info.wind_speed;
                 direction = mission_info.wind_direction;
                 wind_noise_strength = mission_info.wind_noise_strength;

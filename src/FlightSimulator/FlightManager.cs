@@ -79,7 +79,7 @@ namespace FlightSimulator
 				return false;
 			}
 			if(!g.gl.FreeFlight) {
-				if(g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.TutorialFlight
+				if(g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.Tutorial
 					|| g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.OnlyFlight) {
 					return false;
 				}
@@ -255,7 +255,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(!g.gl.FreeFlight && g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.TutorialFlight) {
+			if(!g.gl.FreeFlight && g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.Tutorial) {
 				return true;
 			}
 			return false;
@@ -652,7 +652,7 @@ namespace FlightSimulator
 						Caution.CheckLandingGear = false;
 					}
 				}
-				else if(waypoint_mgr.CurrentPathType() == WaypointManager.PathType.TakeOff && plane_controller.AbsoluteAltitude > 91.44f) {
+				else if(waypoint_mgr.CurrentPathType() == WaypointManager.PathType.Takeoff && plane_controller.AbsoluteAltitude > 91.44f) {
 					if(plane_controller.IsLandingGearDown() && plane_controller.VerticalSpeed > 0f) {
 						Caution.CheckLandingGear = true;
 					}
@@ -762,7 +762,7 @@ namespace FlightSimulator
 				CalcScore();
 				CheckMission();
 
-				if(g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.TutorialFlight
+				if(g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.Tutorial
 				  || g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.TakeOff
 				  || g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.OnlyFlight) {
 
@@ -1330,7 +1330,7 @@ namespace FlightSimulator
 				}
 			}
 			else if(IsRegularFlight()) {
-				if(waypoint_mgr.WaypointEnd && waypoint_mgr.CurrentPathType() == WaypointManager.PathType.TakeOff) {
+				if(waypoint_mgr.WaypointEnd && waypoint_mgr.CurrentPathType() == WaypointManager.PathType.Takeoff) {
 					mission_mgr.UpdateGuide();
 				}
 			}

@@ -390,7 +390,7 @@ namespace WELTAREL.Advertisement
 
         IEnumerator Request(string php_file, string body, REQUEST request_idx, int tag)
         {
-            string url = "http://moregames-server.example:8184/Moregames/" + php_file;
+            string url = (Environment.GetEnvironmentVariable("FLIGHTGAME_SERVER") ?? "http://moregames-server.example:8184/Moregames/") + php_file;
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/x-www-form-urlencoded; charset=utf-8");
             headers.Add("User-Agent", "Moregames");

@@ -1,0 +1,111 @@
+// The start's typed input (not Unity): each line presses a button, moves a slider, tilts, waits or lists the live views.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FlightPlayer
+{
+    public class Commands
+    {
+        readonly TextWriter output;
+        List<string> shown = new List<string>();
+
+        public Commands(TextWriter output) { this.output = output; }
+
+        /// <summary>Runs one typed line; false once the program should end.</summary>
+        public bool Run(string line)
+        {
+            var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            output.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": return false;
+                    case "wait": Step(Num(words[1])); return !Host.QuitRequested;
+                    case "views": ListViews(); return true;
+                    case "tilt": Host.Tilt(Num(words[1]), Num(words[2])); break;
+                    case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+                    case "touch": Touch(words[1], words.Skip(2).ToArray()); break;
+                    case "slide": Slide(words[1], Num(words[2])); break;
+                    default: output.WriteLine("unknown command: " + words[0]); return true;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidOperationException)
+            {
+                output.WriteLine("cannot: " + e.Message);
+            }
+            Step(Host.FrameTime);
+            return !Host.QuitRequested;
+        }
+
+        static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        /// <summary>Advances the stand-in time, printing the views that open and close.</summary>
+        public void Step(float seconds)
+        {
+            for (float t = 0; t < seconds - 1e-4f && !Host.QuitRequested; t += Host.FrameTime)
+            {
+                Host.Frame();
+                var now = Views().Select(v => v.name).ToList();
+                foreach (var gone in shown.Except(now)) output.WriteLine("view - " + gone);
+                foreach (var come in now.Except(shown)) output.WriteLine("view + " + come);
+                shown = now;
+            }
+        }
+
+        /// <summary>The live views: root objects that carry a script of the game.</summary>
+        public static IEnumerable<GameObject> Views() =>
+            Host.Objects.Where(go => go != null && go.transform.parent == null && go.activeInHierarchy && Scripts(go).Any());
+
+        static IEnumerable<MonoBehaviour> Scripts(GameObject go) =>
+            go.GetComponents<MonoBehaviour>().Where(m => m.GetType().Assembly == Game.Assembly);
+
+        void ListViews()
+        {
+            foreach (var view in Views())
+            {
+                output.WriteLine(view.name + " [" + string.Join(", ", Scripts(view).Select(m => m.GetType().Name)) + "]");
+                foreach (var text in view.GetComponentsInChildren<Text>())
+                    if (!string.IsNullOrEmpty(text.text)) output.WriteLine("  " + text.name + ": " + text.text.Replace("\n", " / "));
+            }
+        }
+
+        /// <summary>Calls a public handler on the newest live script that has it, as its button would.</summary>
+        void Touch(string handler, string[] args)
+        {
+            var scripts = Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse();
+            foreach (var script in scripts)
+            {
+                var method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name == handler && m.GetParameters().Length == args.Length);
+                if (method == null) continue;
+                var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+                try { method.Invoke(script, values); }
+                catch (TargetInvocationException e) { output.WriteLine("exception: " + e.InnerException); }
+                return;
+            }
+            output.WriteLine("no live view has " + handler);
+        }
+
+        static object Convert(string value, Type type) =>
+            type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+
+        /// <summary>Moves the slider that a live script holds in the named field.</summary>
+        void Slide(string field, float value)
+        {
+            foreach (var script in Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse())
+            {
+                var f = script.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                if (f?.GetValue(script) is Slider slider) { slider.value = value; return; }
+            }
+            output.WriteLine("no live slider " + field);
+        }
+    }
+}
