@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace FlightPlayer
@@ -34,6 +35,7 @@ namespace FlightPlayer
                     case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
                     case "touch": Touch(words[1], words.Skip(2).ToArray()); break;
                     case "slide": Slide(words[1], Num(words[2])); break;
+                    case "type": Field<InputField>(words[1]).text = string.Join(" ", words.Skip(2)); break;
                     default: output.WriteLine("unknown command: " + words[0]); return true;
                 }
             }
@@ -83,8 +85,16 @@ namespace FlightPlayer
             var scripts = Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse();
             foreach (var script in scripts)
             {
-                var method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                    .FirstOrDefault(m => m.Name == handler && m.GetParameters().Length == args.Length);
+                var methods = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == handler).ToList();
+                var method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Length);
+                if (method == null && args.Length == 1 && (method = methods.FirstOrDefault(m => m.GetParameters().Length == 0)) != null)
+                {
+                    // The handler reads which button was pressed from the selected object, as a press selects it.
+                    var pressed = Pick(script.transform.root, handler, args[0]);
+                    if (pressed == null) { output.WriteLine("no button " + args[0] + " for " + handler); return; }
+                    EventSystem.current.SetSelectedGameObject(pressed.gameObject);
+                    args = new string[0];
+                }
                 if (method == null) continue;
                 var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
                 try { method.Invoke(script, values); }
@@ -94,18 +104,32 @@ namespace FlightPlayer
             output.WriteLine("no live view has " + handler);
         }
 
+        /// <summary>The button named so, or for a number the one named prefix + number whose prefix the handler names.</summary>
+        static Transform Pick(Transform root, string handler, string name)
+        {
+            var all = root.GetComponentsInChildren<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
+            var exact = all.FirstOrDefault(t => t.name == name);
+            if (exact != null || !name.All(char.IsDigit)) return exact;
+            var numbered = all.Where(t => t.name.EndsWith(name) && t.name.Length > name.Length && !char.IsDigit(t.name[t.name.Length - name.Length - 1])).ToList();
+            string Key(Transform t) => t.name.Substring(0, t.name.Length - name.Length).Replace("_", "").Replace("button", "", StringComparison.OrdinalIgnoreCase).ToLowerInvariant();
+            return numbered.FirstOrDefault(t => Key(t).Length > 0 && handler.ToLowerInvariant().Contains(Key(t))) ?? numbered.FirstOrDefault();
+        }
+
         static object Convert(string value, Type type) =>
             type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 
         /// <summary>Moves the slider that a live script holds in the named field.</summary>
-        void Slide(string field, float value)
+        void Slide(string field, float value) => Field<Slider>(field).value = value;
+
+        /// <summary>The control of that type that the newest live script holds in the named field.</summary>
+        static T Field<T>(string field) where T : class
         {
             foreach (var script in Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse())
             {
                 var f = script.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f?.GetValue(script) is Slider slider) { slider.value = value; return; }
+                if (f?.GetValue(script) is T control) return control;
             }
-            output.WriteLine("no live slider " + field);
+            throw new ArgumentException("no live " + typeof(T).Name + " " + field);
         }
     }
 }

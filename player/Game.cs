@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 
 namespace FlightPlayer
 {
-    public static class Game
+    public static partial class Game
     {
         public static readonly Assembly Assembly = typeof(Global).Assembly;
 
@@ -24,7 +24,13 @@ namespace FlightPlayer
             Host.Scenes["Logo"] = Logo;
             Host.Scenes["Title"] = () => Scene(typeof(TitleVC));
             Host.Scenes["Center"] = () => Scene(typeof(CenterVC));
-            Prefabs();
+            foreach (var (path, extra) in PrefabTable)
+                Host.Prefabs[path] = template =>
+                {
+                    foreach (var t in extra) template.AddComponent(t);
+                    foreach (var (setupPath, setup) in PrefabSetup) if (setupPath == path) setup(template);
+                };
+            FlightScenes();
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("scene " + scene.name + (mode == LoadSceneMode.Additive ? " (added)" : ""));
             SceneManager.LoadScene("Logo");
         }
@@ -52,12 +58,48 @@ namespace FlightPlayer
 
         static void Scene(params Type[] views)
         {
-            foreach (var v in views) Host.Create(v.Name, v);
+            foreach (var v in views) Host.Create(v.Name, v, typeof(SetText));
             Host.Create("EventSystem", typeof(EventSystem));
         }
 
-        static void Prefabs()
+        /// <summary>The components a prefab carries beside the script its path names.</summary>
+        static readonly (string path, Type[] extra)[] PrefabTable =
         {
+            ("SubView/Center/CenterVC", new[] { typeof(SetText) }),
+            ("SubView/Mission/MissionVC", new[] { typeof(SetText) }),
+            ("SubView/Report/ReportVC", new[] { typeof(SetText) }),
+            ("SubView/Result/LicenceVC", new[] { typeof(SetText) }),
+            ("Subview/Misc/QuitVC", new[] { typeof(SetText) }),
+            ("SubView/Option/OptionVC", new[] { typeof(SetText) }),
+            ("SubView/WeatherSetting/WeatherSettingVC", new[] { typeof(SetText) }),
+            ("SubView/AirportSelection/AirportSelectionVC", new[] { typeof(SetText) }),
+            ("SubView/AirplaneSelection/AirplaneSelectionVC", new[] { typeof(SetText) }),
+            ("SubView/Ranking/RankingVC", new[] { typeof(SetText) }),
+            ("SubView/Store/StoreVC", new[] { typeof(SetText) }),
+            ("SubView/Result/MissionClearVC", new[] { typeof(SetText), typeof(ResultVC) }),
+            ("SubView/Result/MissionFailVC", new[] { typeof(SetText), typeof(ResultVC) }),
+            ("SubView/Result/FreeFlightClearVC", new[] { typeof(SetText), typeof(ResultVC) }),
+            ("SubView/MessageBox/AlarmBoxVC", new[] { typeof(MessageMgr), typeof(SetText) }),
+            ("SubView/MessageBox/ConfirmBoxVC", new[] { typeof(MessageMgr), typeof(SetText) }),
+        };
+
+        /// <summary>Set-up of a prefab beyond its components: values its scripts serialize.</summary>
+        static readonly (string path, Action<GameObject> setup)[] PrefabSetup =
+        {
+            ("SubView/Result/MissionClearVC", go => Result(go, true)),
+            ("SubView/Result/MissionFailVC", go => Result(go, false)),
+            ("SubView/Result/FreeFlightClearVC", go => Result(go, true)),
+        };
+
+        /// <summary>A result view: its replay label sits on the replay button, and it knows whether it is a success.</summary>
+        static void Result(GameObject go, bool success)
+        {
+            var result = go.GetComponent<ResultVC>();
+            var button = new GameObject("ButtonReplay");
+            button.transform.SetParent(go.transform, false);
+            result.textReplay = new GameObject("textReplay", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            result.textReplay.transform.SetParent(button.transform, false);
+            typeof(ResultVC).GetField("success", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(result, success);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace FlightSimulator.Aeroplane
         const float FlapLift = 0.35f;           // full flaps give 35% more lift at a speed
         const float PathAlignRate = 1.5f;       // 1/s: how fast the lift turns the flight path toward the nose
         const float SideDamping = 1f;           // 1/s: sideways airflow is taken out at this rate
-        const float Weathervane = 1.5f;         // rad/s² per radian between nose and airflow
+        const float Weathervane = 4f;           // rad/s² per radian between nose and airflow
         const float PitchRate = 0.6f, RollRate = 1.5f, YawRate = 0.3f;  // rad/s² at full input and effect scale 1
         const float TopSpeedRatio = 3f;         // full thrust meets the drag at this many times the stall speed
 
@@ -193,6 +193,7 @@ namespace FlightSimulator.Aeroplane
             float forward_air_speed = Mathf.Max(0f, Vector3.Dot(air, forward));
             // Control surfaces and the tail bite with airspeed, fully from the stall speed on.
             float control = Mathf.Clamp01(forward_air_speed / info.controlFailSpeed);
+            bool on_ground = IsGrounded(0) || IsGrounded(1) || IsGrounded(2);
 
             Rigid_Body.AddForce(forward * Throttle * info.max_engine_power * engine_power_scale);
 
@@ -202,15 +203,16 @@ namespace FlightSimulator.Aeroplane
                     * (1f + 0.6f * FlapInput + (IsLandingGearDown() ? 0.3f : 0f));
                 Rigid_Body.AddForce(-air_dir * drag * air_speed * air_speed);
 
-                // Lift is perpendicular to the airflow in the plane's up direction. It is what holds the
-                // path against gravity (more of it in a bank) and turns the path toward the nose, within
-                // what the wing gives at this speed.
+                // Lift is perpendicular to the airflow in the plane's up direction. It turns the path
+                // toward the nose and, off the ground, holds the path against gravity (more of it in a
+                // bank), within what the wing gives at this speed. On its wheels the plane rests on them
+                // until the nose is raised.
                 Vector3 lift_dir = Vector3.ProjectOnPlane(TR.up, air_dir).normalized;
                 Vector3 vertical = Vector3.ProjectOnPlane(Vector3.up, air_dir).normalized;
                 float bank_cos = Vector3.Dot(lift_dir, vertical);
                 bank_cos = bank_cos < 0f ? Mathf.Min(bank_cos, -0.3f) : Mathf.Max(bank_cos, 0.3f);
                 Vector3 path_turn = Vector3.ProjectOnPlane(forward, air_dir) * air_speed * PathAlignRate;
-                float lift = Vector3.Dot(path_turn, lift_dir) + -Physics.gravity.y * vertical.y / bank_cos;
+                float lift = Vector3.Dot(path_turn, lift_dir) + (on_ground ? 0f : -Physics.gravity.y * vertical.y / bank_cos);
                 float max_lift = info.lift * forward_air_speed * forward_air_speed * (1f + FlapLift * FlapInput) / info.mass;
                 Rigid_Body.AddForce(lift_dir * Mathf.Clamp(lift, -0.5f * max_lift, max_lift), ForceMode.Acceleration);
 
@@ -219,7 +221,6 @@ namespace FlightSimulator.Aeroplane
                 Rigid_Body.AddTorque(Vector3.Cross(forward, air_dir) * Weathervane * Mathf.Max(control, 0.2f), ForceMode.Acceleration);
             }
 
-            bool on_ground = IsGrounded(0) || IsGrounded(1) || IsGrounded(2);
             Vector3 torque = TR.right * PitchInput * info.pitchEffectScale * PitchRate
                 + TR.up * yaw_input * YawRate;
             if (!on_ground) {

@@ -34,7 +34,7 @@ namespace UnityEngine.SceneManagement
         static SceneManager() => Clear();
         internal static void Clear()
         {
-            loaded.Clear(); queue.Clear();
+            loaded.Clear(); queue.Clear(); sceneLoaded = null;
             active = new Scene { handle = nextHandle++, sceneName = "" };
             loaded.Add(active);
             building = default;

@@ -11,7 +11,6 @@ namespace UnityEngine
         float baseTime, stamp, spd = 1f;
         bool on;
         internal AnimationState(string name, float length) { this.name = name; this.length = length; }
-        internal AnimationState Copy() => (AnimationState)MemberwiseClone();
         public string name { get; }
         public float length { get; }
         public WrapMode wrapMode { get; set; }
@@ -43,43 +42,32 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        Animation owner;
-        // Instantiate copies fields shallowly; a copy gets its own states on first use.
-        Dictionary<string, AnimationState> States
-        {
-            get
-            {
-                if (owner != this) { var old = states; states = new Dictionary<string, AnimationState>(); foreach (var kv in old) states[kv.Key] = kv.Value.Copy(); owner = this; }
-                return states;
-            }
-        }
+        // A List, so Instantiate gives the copy its own states.
+        List<AnimationState> states = new List<AnimationState>();
         // The model art is missing, so any clip asked for exists, one second long.
         public AnimationState this[string name]
         {
-            get { if (!States.TryGetValue(name, out var s)) States[name] = s = new AnimationState(name, 1f); return s; }
+            get { var s = states.Find(x => x.name == name); if (s == null) states.Add(s = new AnimationState(name, 1f)); return s; }
         }
-        public bool isPlaying { get { foreach (var s in States.Values) if (s.enabled) return true; return false; } }
-        public bool Play() { foreach (var s in States.Values) return Play(s.name); return Play("Default"); }
+        public bool isPlaying => states.Exists(s => s.enabled);
+        public bool Play() => Play(states.Count > 0 ? states[0].name : "Default");
         public bool Play(string name)
         {
             var target = this[name];
-            foreach (var s in States.Values) if (s != target) s.enabled = false;
+            foreach (var s in states) if (s != target) s.enabled = false;
             target.enabled = true;
             return true;
         }
-        public void Stop() { foreach (var s in States.Values) { s.enabled = false; s.time = 0f; } }
+        public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0f; } }
     }
 
     public class Animator : Behaviour
     {
-        Dictionary<string, bool> flags = new Dictionary<string, bool>();
-        Animator owner;
-        Dictionary<string, bool> Flags { get { if (owner != this) { flags = new Dictionary<string, bool>(flags); owner = this; } return flags; } }
+        List<string> set = new List<string>();
         public float speed { get; set; } = 1f;
-        public void SetTrigger(string name) => Flags[name] = true;
-        public void ResetTrigger(string name) => Flags[name] = false;
-        public void SetBool(string name, bool value) => Flags[name] = value;
-        public bool GetBool(string name) => Flags.TryGetValue(name, out var v) && v;
+        public void SetTrigger(string name) => SetBool(name, true);
+        public void ResetTrigger(string name) => SetBool(name, false);
+        public void SetBool(string name, bool value) { set.Remove(name); if (value) set.Add(name); }
+        public bool GetBool(string name) => set.Contains(name);
     }
 }

@@ -4,13 +4,13 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material shared;
-        Renderer instancedBy;
+        int instancedFor; // instance id, so a clone of this renderer makes its own copy
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => shared; set { shared = value; instancedBy = null; } }
+        public Material sharedMaterial { get => shared; set { shared = value; instancedFor = 0; } }
         // As in Unity, reading material gives this renderer its own copy of the shared one.
         public Material material
         {
-            get { if (instancedBy != this) { shared = shared != null ? new Material(shared) : new Material(); instancedBy = this; } return shared; }
+            get { if (instancedFor != id) { shared = shared != null ? new Material(shared) : new Material(); instancedFor = id; } return shared; }
             set => sharedMaterial = value;
         }
     }

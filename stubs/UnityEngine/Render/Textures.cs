@@ -114,11 +114,11 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, object> props = new Dictionary<string, object> { ["_Color"] = Color.white };
-        Material owner;
+        int owner;
         // Instantiate copies fields shallowly; a copy gets its own property table on first use.
-        Dictionary<string, object> Props { get { if (owner != this) { props = new Dictionary<string, object>(props); owner = this; } return props; } }
+        Dictionary<string, object> Props { get { if (owner != id) { props = new Dictionary<string, object>(props); owner = id; } return props; } }
         public Shader shader { get; set; }
-        public Material() { owner = this; }
+        public Material() { owner = id; }
         public Material(Shader shader) : this() { this.shader = shader; }
         public Material(Material source) : this() { shader = source.shader; props = new Dictionary<string, object>(source.props); name = source.name; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }

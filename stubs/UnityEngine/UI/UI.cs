@@ -124,6 +124,12 @@ namespace UnityEngine.UI
         }
     }
 
+    public class InputField : Selectable
+    {
+        string m_Text = "";
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+    }
+
     // Dragging moves the content by the pointer delta on the enabled axes and reports the move.
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
