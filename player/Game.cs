@@ -24,11 +24,11 @@ namespace FlightPlayer
             Host.Scenes["Logo"] = Logo;
             Host.Scenes["Title"] = () => Scene(typeof(TitleVC));
             Host.Scenes["Center"] = () => Scene(typeof(CenterVC));
-            foreach (var (path, extra) in PrefabTable)
+            foreach (var (path, extra) in PrefabTable.Concat(OnlinePrefabs).Concat(DevicePrefabs).Concat(FlightPrefabs))
                 Host.Prefabs[path] = template =>
                 {
                     foreach (var t in extra) template.AddComponent(t);
-                    foreach (var (setupPath, setup) in PrefabSetup) if (setupPath == path) setup(template);
+                    foreach (var (setupPath, setup) in PrefabSetup.Concat(OnlineSetup).Concat(DeviceSetup).Concat(FlightSetup)) if (setupPath == path) setup(template);
                 };
             FlightScenes();
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("scene " + scene.name + (mode == LoadSceneMode.Additive ? " (added)" : ""));
