@@ -33,9 +33,11 @@ namespace FlightPlayer
                     case "views": ListViews(); return true;
                     case "tilt": Host.Tilt(Num(words[1]), Num(words[2])); break;
                     case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+                    case "drag": Drag(Num(words[1]), Num(words[2]), Num(words[3]), Num(words[4])); break;
                     case "touch": Touch(words[1], words.Skip(2).ToArray()); break;
                     case "slide": Slide(words[1], Num(words[2])); break;
                     case "type": Field<InputField>(words[1]).text = string.Join(" ", words.Skip(2)); break;
+                    case "press": Field<Button>(words[1]).OnPointerClick(null); break;
                     default: output.WriteLine("unknown command: " + words[0]); return true;
                 }
             }
@@ -79,13 +81,13 @@ namespace FlightPlayer
             }
         }
 
-        /// <summary>Calls a public handler on the newest live script that has it, as its button would.</summary>
+        /// <summary>Calls a handler on the newest live script that has it, as its button would (buttons wired in code may call private ones).</summary>
         void Touch(string handler, string[] args)
         {
             var scripts = Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse();
             foreach (var script in scripts)
             {
-                var methods = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == handler).ToList();
+                var methods = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(m => m.Name == handler).ToList();
                 var method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Length);
                 if (method == null && args.Length == 1 && (method = methods.FirstOrDefault(m => m.GetParameters().Length == 0)) != null)
                 {
@@ -117,6 +119,14 @@ namespace FlightPlayer
 
         static object Convert(string value, Type type) =>
             type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+
+        /// <summary>One finger down at (x, y) for a frame, then moved by (dx, dy).</summary>
+        void Drag(float x, float y, float dx, float dy)
+        {
+            Host.Touch(x, y);
+            Step(Host.FrameTime);
+            Host.Touch(x + dx, y + dy, TouchPhase.Moved, 0, dx, dy);
+        }
 
         /// <summary>Moves the slider that a live script holds in the named field.</summary>
         void Slide(string field, float value) => Field<Slider>(field).value = value;

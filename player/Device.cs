@@ -6,7 +6,22 @@ namespace FlightPlayer
 {
     public static partial class Game
     {
-        static readonly (string path, Type[] extra)[] DevicePrefabs = { };
-        static readonly (string path, Action<GameObject> setup)[] DeviceSetup = { };
+        static readonly (string path, Type[] extra)[] DevicePrefabs =
+        {
+            ("SubView/Store/StoreVC", new[] { typeof(SetText), typeof(StoreScroll) }), // replaces the menus table's entry (the later entry wins)
+            ("SubView/Misc/PhotoVC", new[] { typeof(PhotoAndroid) }),
+        };
+        static readonly (string path, Action<GameObject> setup)[] DeviceSetup =
+        {
+            ("SubView/Store/StoreVC", StoreList),
+        };
+
+        /// <summary>The store's page of planes: its children are the item frames item_0..item_2 in order (StoreScroll reads them by index and by name).</summary>
+        static void StoreList(GameObject go)
+        {
+            var page = go.transform.Find("prefab_scroll_list");
+            for (int i = 0; i < 3; i++) page.Find("item_" + i);
+            go.GetComponent<StoreScroll>().prefab_scroll_list = page.gameObject;
+        }
     }
 }

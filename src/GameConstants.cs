@@ -17,22 +17,22 @@ public enum BezierControlPointMode {
 }
 
 /// <summary>
-/// Rows of Data/airport (MaxAirportNum = 17); Bern 2, Lukla 8 and Saba 12 are GameConstants.AirportIndex,
-/// and 15, 16 are the Himalaya and GrandCanyon scenes.
+/// Rows of Data/airport. Only Incheon and Sydney have a row there; the others take values past
+/// Global.MaxAirportNum, so no row matches them and they keep zero offsets in TerrainPosition.
 /// </summary>
 public enum Airport {
-	INCHEON = 0,
-	PYEONGTAEK = 1,
-	BANDARAYA = 3,
-	CHANO = 4,
-	FAILLEFER = 5,
-	JAGWADONG = 6,
-	SINDEKALIJE = 7,
-	EMPTY_SPACE = 9,
-	CARDIFF = 10,
-	HAMPTON = 11,
-	SYDNEY = 13,
-	HONGKONG = 14
+	INCHEON = 4,
+	SYDNEY = 15,
+	PYEONGTAEK = Global.MaxAirportNum,
+	BANDARAYA,
+	CHANO,
+	FAILLEFER,
+	JAGWADONG,
+	SINDEKALIJE,
+	EMPTY_SPACE,
+	CARDIFF,
+	HAMPTON,
+	HONGKONG
 }
 
 /// <summary>

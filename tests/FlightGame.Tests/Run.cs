@@ -26,6 +26,7 @@ namespace FlightGame.Tests
                 Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
             }
             server.ReceiptsPaid = false;
+            AndroidDevice.Paid = false;
             Directory.CreateDirectory(DataPath);
             Game.Boot(DataPath);
             commands = new Commands(output);

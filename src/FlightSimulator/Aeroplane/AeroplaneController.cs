@@ -204,15 +204,16 @@ namespace FlightSimulator.Aeroplane
                 Rigid_Body.AddForce(-air_dir * drag * air_speed * air_speed);
 
                 // Lift is perpendicular to the airflow in the plane's up direction. It turns the path
-                // toward the nose and, off the ground, holds the path against gravity (more of it in a
-                // bank), within what the wing gives at this speed. On its wheels the plane rests on them
-                // until the nose is raised.
+                // toward the nose and holds the path against gravity (more of it in a bank), within what
+                // the wing gives at this speed. On its wheels the wing takes the weight only as the nose
+                // rises (fully at about 6 degrees), so a level plane rests on them.
                 Vector3 lift_dir = Vector3.ProjectOnPlane(TR.up, air_dir).normalized;
                 Vector3 vertical = Vector3.ProjectOnPlane(Vector3.up, air_dir).normalized;
                 float bank_cos = Vector3.Dot(lift_dir, vertical);
                 bank_cos = bank_cos < 0f ? Mathf.Min(bank_cos, -0.3f) : Mathf.Max(bank_cos, 0.3f);
                 Vector3 path_turn = Vector3.ProjectOnPlane(forward, air_dir) * air_speed * PathAlignRate;
-                float lift = Vector3.Dot(path_turn, lift_dir) + (on_ground ? 0f : -Physics.gravity.y * vertical.y / bank_cos);
+                float hold = -Physics.gravity.y * vertical.y / bank_cos * (on_ground ? Mathf.Clamp01(Vector3.Dot(forward, lift_dir) / 0.1f) : 1f);
+                float lift = Vector3.Dot(path_turn, lift_dir) + hold;
                 float max_lift = info.lift * forward_air_speed * forward_air_speed * (1f + FlapLift * FlapInput) / info.mass;
                 Rigid_Body.AddForce(lift_dir * Mathf.Clamp(lift, -0.5f * max_lift, max_lift), ForceMode.Acceleration);
 

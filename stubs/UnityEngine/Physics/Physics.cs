@@ -199,7 +199,7 @@ namespace UnityEngine
 
             Solve(contacts);
 
-            // sink into nothing: move each body out along the contact normals
+            // push each body out along its contact normals
             foreach (var group in GroupBy(contacts)) {
                 var corr = Vector3.zero;
                 group.Sort((x, y) => y.pen.CompareTo(x.pen));

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Android bridge (Unity is not on this machine): Java calls are logged through Debug.Log; no device.
+// Stand-in for Unity's Android bridge (Unity is not on this machine): UnityPlayer.currentActivity is a plain device answering the game's java* calls.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,8 +16,8 @@ namespace UnityEngine
 
         public virtual T GetStatic<T>(string fieldName)
         {
-            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className + "." + fieldName);
-            return default(T);
+            if (typeof(T) != typeof(AndroidJavaObject)) return default(T);
+            return (T)(object)(className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" ? new AndroidDevice() : new AndroidJavaObject(className + "." + fieldName));
         }
 
         public void Dispose() { }
@@ -25,6 +26,48 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    /// <summary>The device behind the activity: answers each java* call with the unity* message the real activity sends to the named object (UnitySendMessage).</summary>
+    public class AndroidDevice : AndroidJavaObject
+    {
+        /// <summary>Billing pays only when a test's own call sets this; otherwise every purchase fails.</summary>
+        public static bool Paid;
+        /// <summary>The setting naming the image file the gallery picks; unset: nothing is picked.</summary>
+        public const string GallerySetting = "FLIGHTGAME_GALLERY";
+        // Products in purchase-index order: the full version, then the planes in the order of the price list.
+        static readonly string[] Products = { "fullversion", "a320neo", "a330_800", "a340_200", "a380_800", "b737_7", "b747_8i", "b787_9", "cs100" };
+
+        public AndroidDevice() : base("com.unity3d.player.UnityPlayer.currentActivity") { }
+
+        public override void Call(string methodName, params object[] args)
+        {
+            base.Call(methodName, args);
+            switch (methodName)
+            {
+                case "javaGetDeviceID": Send("GameManager", "SetDeviceID", SystemInfo.deviceUniqueIdentifier); break;
+                case "javaGetFileDirectory": Send("GameManager", "SetFileDirectory", Application.persistentDataPath); break;
+                case "javaInAppInfo": Send("StoreVC", "unityInAppInfo", string.Join("` ", Products.Select((p, i) => i == 0 ? "$4.99" : "$0.99"))); break;
+                case "javaInAppPurchase":
+                    int item = Convert.ToInt32(args[0]);
+                    if (Paid && item >= 0 && item < Products.Length)
+                        Send("StoreVC", "unityInAppPurchase", "standin-signature` {\"productId\":\"com.sysatec.easyflight." + Products[item] + "\"}` standin-payload");
+                    else Send("StoreVC", "unityInAppPurchaseFail", null);
+                    break;
+                case "javaRestorePurchases": Send("StoreVC", "unityRestorePurchases", "0"); break;
+                case "javaOpenGallery":
+                    string file = Environment.GetEnvironmentVariable(GallerySetting);
+                    if (!string.IsNullOrEmpty(file)) Send("PhotoVC", "unitySetPhoto", file);
+                    break;
+            }
+        }
+
+        static void Send(string objectName, string methodName, string value)
+        {
+            var go = GameObject.Find(objectName);
+            if (go == null) Debug.Log("UnitySendMessage: no object " + objectName);
+            else go.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public static class AndroidJNI
