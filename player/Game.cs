@@ -24,16 +24,21 @@ namespace FlightPlayer
             Host.Scenes["Logo"] = Logo;
             Host.Scenes["Title"] = () => Scene(typeof(TitleVC));
             Host.Scenes["Center"] = () => Scene(typeof(CenterVC));
-            foreach (var (path, extra) in PrefabTable.Concat(OnlinePrefabs).Concat(DevicePrefabs).Concat(FlightPrefabs).Concat(PathPrefabs))
+            var extras = PrefabTable.Concat(OnlinePrefabs).Concat(DevicePrefabs).Concat(FlightPrefabs).Concat(PathPrefabs).Concat(InFlightPrefabs).Concat(SpecialPrefabs).ToList();
+            var setups = PrefabSetup.Concat(OnlineSetup).Concat(DeviceSetup).Concat(FlightSetup).Concat(PathSetup).Concat(InFlightSetup).Concat(SpecialSetup).ToList();
+            foreach (var path in extras.Select(e => e.path).Concat(setups.Select(e => e.path)).Distinct(StringComparer.OrdinalIgnoreCase))
                 Host.Prefabs[path] = template =>
                 {
-                    foreach (var t in extra) template.AddComponent(t);
-                    foreach (var (setupPath, setup) in PrefabSetup.Concat(OnlineSetup).Concat(DeviceSetup).Concat(FlightSetup).Concat(PathSetup)) if (setupPath == path) setup(template);
+                    foreach (var t in extras.Where(e => Same(e.path, path)).SelectMany(e => e.extra))
+                        if (template.GetComponent(t) == null) template.AddComponent(t);
+                    foreach (var (_, setup) in setups.Where(e => Same(e.path, path))) setup(template);
                 };
             FlightScenes();
             SceneManager.sceneLoaded += (scene, mode) => Debug.Log("scene " + scene.name + (mode == LoadSceneMode.Additive ? " (added)" : ""));
             SceneManager.LoadScene("Logo");
         }
+
+        static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>Statics of the game's scripts back to their values at load, so one process can boot many times.</summary>
         static void ResetStatics()
@@ -46,13 +51,14 @@ namespace FlightPlayer
             }
         }
 
-        /// <summary>The first scene: Global with its speakers and sound clips, GameManager and the company logo.</summary>
+        /// <summary>The first scene: Global with its speakers and sound clips, GameManager, the company logo and the house ads' manager.</summary>
         static void Logo()
         {
             var global = Host.Create("Global", typeof(Global)).GetComponent<Global>();
             global.SoundClips = new AudioClip[26];
             Host.Create("GameManager", typeof(GameManager));
             Host.Create("CompanyLogoView", typeof(CompanyLogoView));
+            Host.Create("ADmanager", typeof(WELTAREL.Advertisement.ADmanager));
             Host.Create("EventSystem", typeof(EventSystem));
         }
 
