@@ -36,6 +36,7 @@ namespace FlightPlayer
                     case "drag": Drag(Num(words[1]), Num(words[2]), Num(words[3]), Num(words[4])); break;
                     case "touch": Touch(words[1], words.Skip(2).ToArray()); break;
                     case "slide": Slide(words[1], Num(words[2])); break;
+                    case "move": Move(words[1], Num(words[2]), Num(words[3])); break;
                     case "type": Field<InputField>(words[1]).text = string.Join(" ", words.Skip(2)); break;
                     case "press": Field<Button>(words[1]).OnPointerClick(null); break;
                     default: output.WriteLine("unknown command: " + words[0]); return true;
@@ -84,9 +85,13 @@ namespace FlightPlayer
         /// <summary>Calls a handler on the newest live script that has it, as its button would (buttons wired in code may call private ones).</summary>
         void Touch(string handler, string[] args)
         {
+            // Script.Handler names the script whose handler it is, where several live scripts have one.
+            var type = handler.Contains('.') ? handler.Substring(0, handler.LastIndexOf('.')) : null;
+            handler = handler.Substring(handler.LastIndexOf('.') + 1);
             var scripts = Host.Objects.Where(go => go != null && go.activeInHierarchy).SelectMany(Scripts).Reverse();
             foreach (var script in scripts)
             {
+                if (type != null && script.GetType().Name != type) continue;
                 var methods = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(m => m.Name == handler).ToList();
                 var method = methods.FirstOrDefault(m => m.GetParameters().Length == args.Length);
                 if (method == null && args.Length == 1 && (method = methods.FirstOrDefault(m => m.GetParameters().Length == 0)) != null)
@@ -94,6 +99,7 @@ namespace FlightPlayer
                     // The handler reads which button was pressed from the selected object, as a press selects it.
                     var pressed = Pick(script.transform.root, handler, args[0]);
                     if (pressed == null) { output.WriteLine("no button " + args[0] + " for " + handler); return; }
+                    if (pressed.GetComponent<Button>() is Button b && !(b.IsActive() && b.IsInteractable())) { output.WriteLine("button " + args[0] + " is disabled"); return; }
                     EventSystem.current.SetSelectedGameObject(pressed.gameObject);
                     args = new string[0];
                 }
@@ -106,11 +112,12 @@ namespace FlightPlayer
             output.WriteLine("no live view has " + handler);
         }
 
-        /// <summary>The button named so, or for a number the one named prefix + number whose prefix the handler names.</summary>
+        /// <summary>The button named so (or ending in that path, e.g. page_0/item_3), or for a number the one named prefix + number whose prefix the handler names.</summary>
         static Transform Pick(Transform root, string handler, string name)
         {
             var all = root.GetComponentsInChildren<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
-            var exact = all.FirstOrDefault(t => t.name == name);
+            string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+            var exact = all.FirstOrDefault(t => t.name == name || (name.Contains('/') && Path(t).EndsWith("/" + name)));
             if (exact != null || !name.All(char.IsDigit)) return exact;
             var numbered = all.Where(t => t.name.EndsWith(name) && t.name.Length > name.Length && !char.IsDigit(t.name[t.name.Length - name.Length - 1])).ToList();
             string Key(Transform t) => t.name.Substring(0, t.name.Length - name.Length).Replace("_", "").Replace("button", "", StringComparison.OrdinalIgnoreCase).ToLowerInvariant();
@@ -126,6 +133,21 @@ namespace FlightPlayer
             Host.Touch(x, y);
             Step(Host.FrameTime);
             Host.Touch(x + dx, y + dy, TouchPhase.Moved, 0, dx, dy);
+        }
+
+        /// <summary>Drags the control a live script holds in the named field by (dx, dy) screen units from where its view's camera sees it.</summary>
+        void Move(string field, float dx, float dy)
+        {
+            var target = Field<Component>(field).gameObject;
+            var camera = target.transform.root.GetComponentInChildren<Camera>();
+            var at = camera != null ? (Vector2)camera.WorldToScreenPoint(target.transform.position) : (Vector2)target.transform.position;
+            var data = new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            (data.delta, data.position) = (new Vector2(dx, dy), at + new Vector2(dx, dy));
+            ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         /// <summary>Moves the slider that a live script holds in the named field.</summary>

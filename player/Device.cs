@@ -8,7 +8,7 @@ namespace FlightPlayer
     {
         static readonly (string path, Type[] extra)[] DevicePrefabs =
         {
-            ("SubView/Store/StoreVC", new[] { typeof(SetText), typeof(StoreScroll) }), // replaces the menus table's entry (the later entry wins)
+            ("SubView/Store/StoreVC", new[] { typeof(StoreScroll) }),
             ("SubView/Misc/PhotoVC", new[] { typeof(PhotoAndroid) }),
         };
         static readonly (string path, Action<GameObject> setup)[] DeviceSetup =

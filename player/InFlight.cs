@@ -7,6 +7,10 @@ namespace FlightPlayer
     public static partial class Game
     {
         static readonly (string path, Type[] extra)[] InFlightPrefabs = { };
-        static readonly (string path, Action<GameObject> setup)[] InFlightSetup = { };
+        static readonly (string path, Action<GameObject> setup)[] InFlightSetup =
+        {
+            // the guide's two speakers: captain, control tower
+            ("FlightSimulator/UI/ImageGuide", go => go.GetComponent<MissionGuide>().spriteIcons = new Sprite[2]),
+        };
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW (Unity is not on this machine): real HTTP through HttpClient, yieldable; each isDone check waits up to one frame (20 ms) of real time, so game-time timeouts track real latency.
+// Stand-in for UnityEngine.WWW (Unity is not on this machine): real HTTP through HttpClient, yieldable; done no sooner than the frame after it starts, as in Unity; each isDone check waits up to one frame (20 ms) of real time, so game-time timeouts track real latency.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -13,6 +13,7 @@ namespace UnityEngine
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false });
         readonly CancellationTokenSource cts = new CancellationTokenSource();
         readonly ManualResetEventSlim done = new ManualResetEventSlim();
+        readonly int frame = Time.frameCount;
         byte[] m_Bytes = new byte[0];
         string m_Error;
 
@@ -40,7 +41,7 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone { get { return done.IsSet || done.Wait(20); } }
+        public bool isDone { get { return Time.frameCount > frame && (done.IsSet || done.Wait(20)); } }
         public override bool keepWaiting { get { return !isDone; } }
         public string error { get { return isDone ? m_Error : null; } }
         public byte[] bytes { get { return isDone ? m_Bytes : new byte[0]; } }
