@@ -102,7 +102,7 @@ namespace FlightPlayer
             var gear = model.GetComponent<AeroplaneAnimator>();
             gear.LandingGearTr = new Transform[3];
             gear.LandingGearAni = new Animation[3];
-            var legs = new[] { new Vector3(0, 0, 0.35f * length), new Vector3(-0.1f * span, 0, -0.05f * length), new Vector3(0.1f * span, 0, -0.05f * length) };
+            var legs = new[] { new Vector3(0, 0, 0.35f * length), new Vector3(-0.1f * span, 0, -0.02f * length), new Vector3(0.1f * span, 0, -0.02f * length) };
             for (int i = 0; i < 3; i++)
             {
                 var leg = Part(model.transform, "LandingGear" + i, legs[i], typeof(Animation));

@@ -143,5 +143,22 @@ namespace FlightGame.Tests
             Down(() => Assert.Contains("Network Error!", run.Do("touch OnTouchRanking", "wait 1", "views")));
             Assert.Empty(Host.Exceptions);
         }
+
+        [Fact]
+        public void MoreGamesShowWithThreeHouseGamesAndPlayNowSendsTheStoreLink()
+        {
+            using var run = new Run();
+            Assert.Contains("text_more_games: More Games", run.Do("views"));
+            Assert.Contains("view + MoreGamesVC(Clone)", run.Do("touch OnMoreGame", "wait 1"));
+            var layer = run.View<MoreGames>().scrolling_layer;
+            var shown = Enumerable.Range(0, layer.childCount).Select(layer.GetChild).ToList();
+            Assert.Equal(new[] { "scroll_content_0", "scroll_content_1", "scroll_content_2" }, shown.Select(u => u.name).Distinct().OrderBy(n => n));
+            Assert.All(shown, u => Assert.NotNull(u.Find("ImageGame").GetComponent<Image>().sprite));
+            Assert.Contains("javaLinkPlayStore(market://details?id=com.example.house.paperglider)", run.Do("touch PlayNow", "touch Close"));
+            UnityEngine.Random.InitState(1);
+            for (int i = 0; i < 20 && run.View<ButtonBanner>() == null; i++) run.Do("touch OnTouchRanking", "wait 0.5", "touch OnTouchBack", "wait 0.5");
+            Assert.Matches(@"javaLinkPlayStore\(market://details\?id=com\.example\.house\.(paperglider|cloudcourier)\)", run.Do("touch ButtonBanner.PlayNow"));
+            Assert.Empty(Host.Exceptions);
+        }
     }
 }
