@@ -55,7 +55,7 @@ namespace FlightGame.Tests
             RecordGameplay.SP = recorder.AddComponent<RecordGameplay>();
             g.gl.SelectedMission = mission;
             g.gl.SelectedPlaneModel = plane;
-            FlightManager.Score = new FlightManager.score { Flight = Global.DefaultScore - Global.EncodeScore(score), Total = Global.EncodeScore(score) };
+            FlightManager.Score = new FlightManager.score { Flight = Global.EncodeScore(score), Total = Global.EncodeScore(score) };
             var clear = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SubView/Result/MissionClearVC"));
             clear.GetComponent<MissionClearVC>().UpdateScore();
             var seen = Requests(run, "wait 1");
@@ -80,6 +80,7 @@ namespace FlightGame.Tests
                 using var run = new Run(toCenter: false);
                 Assert.Contains("scene Center", run.Do("wait 8"));
                 Assert.Equal(Setting, Global.IP);
+                Assert.Empty(Host.Exceptions);
             });
             Assert.Equal(2, down.Count(l => l == "POST /EasyFlight/login/check_version.php HTTP/1.1"));
         }

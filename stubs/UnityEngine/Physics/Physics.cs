@@ -281,7 +281,8 @@ namespace UnityEngine
         static void Solve(List<Contact> contacts)
         {
             for (int it = 0; it < 8; it++) {
-                foreach (var k in contacts) {
+                for (int i = 0; i < contacts.Count; i++) {
+                    var k = contacts[it % 2 == 0 ? i : contacts.Count - 1 - i];   // both ways round, so no contact is favoured
                     var rb = k.rb;
                     float vn = Vector3.Dot(rb.PointVelocity(k.p), k.n);
                     float jn = Mathf.Max(k.jn - vn * EffectiveMass(rb, k.p, k.n), 0f);
