@@ -150,8 +150,18 @@ namespace FlightPlayer
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         }
 
-        /// <summary>Moves the slider that a live script holds in the named field.</summary>
-        void Slide(string field, float value) => Field<Slider>(field).value = value;
+        /// <summary>Moves the slider that a live script holds in the named field: a finger presses it (selecting it), sets the value, and lifts a frame later.</summary>
+        void Slide(string field, float value)
+        {
+            var slider = Field<Slider>(field);
+            var data = new PointerEventData(EventSystem.current);
+            slider.OnPointerDown(data);
+            slider.value = value;
+            Host.Touch(0, 0);
+            Step(Host.FrameTime);
+            Host.Touch(0, 0, TouchPhase.Ended);
+            slider.OnPointerUp(data);
+        }
 
         /// <summary>The control of that type that the newest live script holds in the named field.</summary>
         static T Field<T>(string field) where T : class
