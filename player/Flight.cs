@@ -36,12 +36,11 @@ namespace FlightPlayer
         static readonly (string path, Action<GameObject> setup)[] FlightSetup =
             Rows("airplane").Select(r => ("Airplane/" + r[1], (Action<GameObject>)PlaneModel)).Concat(new (string, Action<GameObject>)[]
             {
-                ("FlightSimulator/UI/ImageGuide", go => go.GetComponent<MissionGuide>().spriteIcons = new Sprite[2]),
                 ("FlightSimulator/UI/ScoreListUnit", go => go.GetComponent<RectTransform>().sizeDelta = new Vector2(240, 20)),
                 // a gate: a thin trigger, 80 m square
                 ("FlightSimulator/WaypointUnit", go => { go.tag = "Waypoint"; Box(go, Vector3.zero, new Vector3(80, 80, 1), true); }),
                 // the marker on the next gate: a wide trigger wall a few metres past it, met only by a plane that missed the gate
-                ("FlightSimulator/WaypointIndicator", go => Box(go, new Vector3(0, 0, 8), new Vector3(4000, 4000, 1), true)),
+                ("FlightSimulator/WaypointIndicator", go => Box(go, new Vector3(0, 0, 8), new Vector3(1000, 1000, 1), true)),
             }).ToArray();
 
         static void FlightScenes()
@@ -67,6 +66,8 @@ namespace FlightPlayer
             var landing = Host.Create("RunwayLandingPoint", typeof(RunwayLandingPoint));
             landing.transform.position = new Vector3(0, 0, 2800);
             landing.transform.rotation = Quaternion.Euler(0, 180, 0);
+            // the second landing point (a re-routed landing): the south end, landing north
+            Host.Create("RunwayLandingPoint1", typeof(RunwayLandingPoint)).GetComponent<RunwayLandingPoint>().index = 1;
             Host.Create("TerrainPosition", typeof(TerrainPosition));
         }
 
@@ -200,6 +201,19 @@ namespace FlightPlayer
             info.spriteCameraChange = new Sprite[2];
             info.spriteShowScoreListBtn = new Sprite[2];
             info.textNavCircleDistance = new Text[3];
+            // cautions and the pause panel start hidden, each with its labels
+            GameObject Panel(string name, params string[] texts)
+            {
+                var panel = Part(go.transform, name, Vector3.zero);
+                foreach (var text in texts) Set(info, text, Part(panel.transform, text, Vector3.zero, typeof(Text)).GetComponent<Text>());
+                panel.SetActive(false);
+                return panel;
+            }
+            info.LandingGearCaution = Panel("LandingGearCaution", "textLandingGearCaution");
+            info.FailureCaution = Panel("FailureCaution", "textFailureCaution");
+            info.StallCaution = Panel("StallCaution", "textStallCaution");
+            info.VerticalSpeedCaution = Panel("VerticalSpeedCaution", "textVerticalSpeedCaution");
+            info.panelPause = Panel("PanelPause", "textCalibration", "textRetry", "textQuit");
 
             info.rectTrScoreList = Part(go.transform, "ScoreList", Vector3.zero).GetComponent<RectTransform>();
             var scroll = Host.Create("ScrollRectScore", typeof(ScoreListScroll));

@@ -20,6 +20,8 @@ namespace FlightSimulator.Aeroplane
         const float Weathervane = 4f;           // rad/s² per radian between nose and airflow
         const float PitchRate = 0.6f, RollRate = 1.5f, YawRate = 0.3f;  // rad/s² at full input and effect scale 1
         const float TopSpeedRatio = 3f;         // full thrust meets the drag at this many times the stall speed
+        const float TrimAngle = 10f;            // degrees the nose rides above the airflow at the stall speed
+        const float SteerAngle = 20f;           // degrees the nose wheel turns at full roll input
 
         public Transform TR { get; private set; }
         public Rigidbody Rigid_Body { get; private set; }
@@ -205,27 +207,40 @@ namespace FlightSimulator.Aeroplane
 
                 // Lift is perpendicular to the airflow in the plane's up direction. It turns the path
                 // toward the nose and holds the path against gravity (more of it in a bank), within what
-                // the wing gives at this speed. On its wheels the wing takes the weight only as the nose
-                // rises (fully at about 6 degrees), so a level plane rests on them.
+                // the wing gives at this speed.
                 Vector3 lift_dir = Vector3.ProjectOnPlane(TR.up, air_dir).normalized;
                 Vector3 vertical = Vector3.ProjectOnPlane(Vector3.up, air_dir).normalized;
                 float bank_cos = Vector3.Dot(lift_dir, vertical);
                 bank_cos = bank_cos < 0f ? Mathf.Min(bank_cos, -0.3f) : Mathf.Max(bank_cos, 0.3f);
-                Vector3 path_turn = Vector3.ProjectOnPlane(forward, air_dir) * air_speed * PathAlignRate;
-                float hold = -Physics.gravity.y * vertical.y / bank_cos * (on_ground ? Mathf.Clamp01(Vector3.Dot(forward, lift_dir) / 0.1f) : 1f);
-                float lift = Vector3.Dot(path_turn, lift_dir) + hold;
+                // The wing needs an angle of attack to hold the weight (TrimAngle at the stall speed, less
+                // with speed and flaps): the nose rides that much above the path, and the path turns
+                // toward, and the nose into the airflow from, the wing's direction below the nose. On its
+                // wheels the wing takes the weight only as the nose rises to that angle, so a level plane
+                // rests on them.
                 float max_lift = info.lift * forward_air_speed * forward_air_speed * (1f + FlapLift * FlapInput) / info.mass;
+                float aoa = TrimAngle * Mathf.Clamp01(-Physics.gravity.y / Mathf.Max(max_lift, 0.01f));
+                Vector3 wing = Quaternion.AngleAxis(aoa, TR.right) * forward;
+                Vector3 path_turn = Vector3.ProjectOnPlane(wing, air_dir) * air_speed * PathAlignRate;
+                float hold = -Physics.gravity.y * vertical.y / bank_cos
+                    * (on_ground ? Mathf.Clamp01(Vector3.Dot(forward, lift_dir) / Mathf.Max(Mathf.Sin(aoa * Mathf.Deg2Rad), 0.01f)) : 1f);
+                float lift = (on_ground ? Mathf.Max(Vector3.Dot(path_turn, lift_dir), 0f) : Vector3.Dot(path_turn, lift_dir)) + hold;
                 Rigid_Body.AddForce(lift_dir * Mathf.Clamp(lift, -0.5f * max_lift, max_lift), ForceMode.Acceleration);
 
-                // Sideways airflow is taken out and the nose turns into the airflow.
+                // Sideways airflow is taken out and the nose turns into the airflow (on the wheels only
+                // sideways, as the airspeed grows).
                 Rigid_Body.AddForce(-TR.right * Vector3.Dot(air, TR.right) * SideDamping * control, ForceMode.Acceleration);
-                Rigid_Body.AddTorque(Vector3.Cross(forward, air_dir) * Weathervane * Mathf.Max(control, 0.2f), ForceMode.Acceleration);
+                Vector3 vane = Vector3.Cross(wing, air_dir) * Weathervane;
+                Rigid_Body.AddTorque(on_ground ? Vector3.Project(vane, TR.up) * control : vane * Mathf.Max(control, 0.2f), ForceMode.Acceleration);
             }
 
             Vector3 torque = TR.right * PitchInput * info.pitchEffectScale * PitchRate
                 + TR.up * yaw_input * YawRate;
             if (!on_ground) {
                 torque -= forward * RollInput * info.rollEffectScale * RollRate;
+            }
+            // On its wheels the roll input steers the nose wheel.
+            if (Wheels[0] != null) {
+                Wheels[0].steerAngle = RollInput * SteerAngle;
             }
             Rigid_Body.AddTorque(torque * control, ForceMode.Acceleration);
 

@@ -85,6 +85,7 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         public float brakeTorque;
+        public float steerAngle;    // degrees about the wheel's up: turns the rolling direction
         internal bool grounded;
         internal WheelHit hit;
 

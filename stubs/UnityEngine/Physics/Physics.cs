@@ -165,7 +165,7 @@ namespace UnityEngine
                 if (!w.grounded) continue;
                 collisions[(w, hit.collider)] = new List<ContactPoint> { new ContactPoint { point = hit.point, normal = hit.normal, thisCollider = w, otherCollider = hit.collider } };
                 if (!Dynamic(rb)) continue;
-                var side = Vector3.ProjectOnPlane(w.transform.right, hit.normal).normalized;
+                var side = Vector3.ProjectOnPlane(Quaternion.AngleAxis(w.steerAngle, w.transform.up) * w.transform.right, hit.normal).normalized;
                 contacts.Add(new Contact { rb = rb, wheel = w, p = hit.point, n = hit.normal, pen = w.radius - hit.distance,
                     t1 = side, t2 = Vector3.Cross(side, hit.normal), mu1 = 0.9f, mu2 = 0.015f, brake = w.brakeTorque / Mathf.Max(w.radius, 0.01f) * step });
             }
@@ -197,7 +197,7 @@ namespace UnityEngine
                 }
             }
 
-            Solve(contacts);
+            Solve(contacts, step);
 
             // push each body out along its contact normals
             foreach (var group in GroupBy(contacts)) {
@@ -278,13 +278,13 @@ namespace UnityEngine
 
         /// <summary>Sequential impulses: no restitution; friction bounded by mu times the normal impulse
         /// (a wheel's rolling direction also by its brake).</summary>
-        static void Solve(List<Contact> contacts)
+        static void Solve(List<Contact> contacts, float step)
         {
             for (int it = 0; it < 8; it++) {
                 for (int i = 0; i < contacts.Count; i++) {
                     var k = contacts[it % 2 == 0 ? i : contacts.Count - 1 - i];   // both ways round, so no contact is favoured
                     var rb = k.rb;
-                    float vn = Vector3.Dot(rb.PointVelocity(k.p), k.n);
+                    float vn = Vector3.Dot(rb.PointVelocity(k.p), k.n) + Mathf.Max(-k.pen, 0f) / step;   // a wheel short of the ground may close the gap
                     float jn = Mathf.Max(k.jn - vn * EffectiveMass(rb, k.p, k.n), 0f);
                     rb.ApplyImpulse(k.n * (jn - k.jn), k.p);
                     k.jn = jn;
