@@ -45,7 +45,7 @@ namespace FlightPlayer
 
         static void FlightScenes()
         {
-            foreach (var row in Rows("airport")) Host.Scenes[row[0]] = Airport;
+            foreach (var row in Rows("airport")) Host.Scenes[row[0]] = row[6] == "1" ? SeaAirport : Airport;
             Host.Scenes["Himalaya"] = Host.Scenes["GrandCanyon"] = Ground;
             Host.Scenes["FlightSimulator"] = FlightSimulator;
         }
@@ -69,6 +69,16 @@ namespace FlightPlayer
             // the second landing point (a re-routed landing): the south end, landing north
             Host.Create("RunwayLandingPoint1", typeof(RunwayLandingPoint)).GetComponent<RunwayLandingPoint>().index = 1;
             Host.Create("TerrainPosition", typeof(TerrainPosition));
+        }
+
+        /// <summary>An airport by the sea (skybox 1, the ocean): the sea, tagged "Water" on Default, 5 cm above the ground
+        /// from 200 m short of the runway's south end, under the approach to the take-off point (mission 24 dumps its fuel there).</summary>
+        static void SeaAirport()
+        {
+            Airport();
+            var sea = Host.Create("Sea");
+            sea.tag = "Water";
+            Box(sea, new Vector3(0, -0.95f, -20250), new Vector3(80000, 1, 39500), false);
         }
 
         static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool trigger)
@@ -141,7 +151,7 @@ namespace FlightPlayer
             var trails = Part(plane.transform, "Trails", Vector3.zero);
             manager.trails = new[] { Part(trails.transform, "TrailL", Vector3.zero, typeof(TrailRenderer)).transform, Part(trails.transform, "TrailR", Vector3.zero, typeof(TrailRenderer)).transform };
 
-            var cameraGo = Host.Create("Main Camera", typeof(Camera), typeof(CameraManager));
+            var cameraGo = Host.Create("Main Camera", typeof(Camera), typeof(Skybox), typeof(CameraManager));
             cameraGo.tag = "MainCamera";
             var camera = cameraGo.GetComponent<CameraManager>();
             Set(camera, "target", plane.transform);

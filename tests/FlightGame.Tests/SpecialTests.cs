@@ -175,12 +175,17 @@ namespace FlightGame.Tests
                 Assert.NotNull(run.View<RainParticle>());
                 Assert.Contains(Host.Objects, o => o.name == "ThunderStorm(Clone)");
                 Assert.Equal((15000f, 40000f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
+                Assert.Equal("Skybox44", run.View<CameraManager>().GetComponent<Skybox>().material.name);
                 var needle = run.View<FlightInfo3D>().transform.GetComponentsInChildren<Transform>().First(t => t.name == "Compass");
                 Assert.Equal(0f, Mathf.DeltaAngle(needle.localEulerAngles.z, 180f - P.TR.eulerAngles.y), 1);
-                // gusts shove the braked plane about on the runway
+                // gusts leave the braked plane on its wheels; once it flies they push it about
                 var at = P.TR.position;
                 run.Do("wait 4");
-                Assert.True(Vector3.Distance(at, P.TR.position) > 0.3f);
+                Assert.True(Vector3.Distance(at, P.TR.position) < 0.1f && P.isOnRunway && Mathf.Abs(P.RollAngle) < 0.01f);
+                TakeOff(run);
+                float slip = 0;
+                for (int i = 0; i < 50; i++) { run.Do("wait 0.02"); slip = Mathf.Max(slip, Mathf.Abs(Vector3.Dot(P.Rigid_Body.velocity - weather.WindSpeed / GameConstants.Unit.Ms2Knot, P.TR.right))); }
+                Assert.True(slip > 1f);
                 Assert.Empty(Host.Exceptions);
             }
             using (var run = Mission(12))
@@ -235,22 +240,40 @@ namespace FlightGame.Tests
         }
 
         [Fact]
-        public void EmergencyReturnOffersTheFuelDumpWhichFailsOverLand()
+        public void EmergencyReturnOffersTheFuelDumpWhichFailsOverLandAndLandsAfterADumpOverTheSea()
         {
-            using var run = Mission(24);
-            TakeOff(run);
-            FollowLine(run, () => g.waypoint_mgr.WaypointEnd);
-            Assert.False(g.flight_info.buttonFuelDumping.gameObject.activeSelf);
-            float track = P.TR.eulerAngles.y;
-            for (int i = 0; i < 35; i++) Steer(run, track, 0, 90);
-            // five seconds after the last gate the path turns back to the runway and the fuel dump is offered
-            Assert.Contains("path was changed", Host.Log);
-            Assert.True(g.flight_info.buttonFuelDumping.gameObject.activeSelf);
-            Assert.Equal("The patient is getting worse. We must go back and land at once.", Guide);
-            var text = run.Do("touch OnFuelDumping", "wait 1", "views");
-            Assert.Contains("WRONG_FUEL_DUMPING_POINT", Host.Log);
-            Assert.Contains("textFailCause: Fuel must be dumped over the sea.", text);
-            Assert.Empty(Host.Exceptions);
+            static Run Return()
+            {
+                var run = Mission(24);
+                TakeOff(run);
+                Assert.InRange(P.TR.position.x, -30f, 30f);     // the 4-knot crosswind leaves it over the 60 m runway
+                FollowLine(run, () => g.waypoint_mgr.WaypointEnd);
+                Assert.False(g.flight_info.buttonFuelDumping.gameObject.activeSelf);
+                float track = P.TR.eulerAngles.y;
+                for (int i = 0; i < 35; i++) Steer(run, track, 0, 90);
+                return run;
+            }
+            using (var run = Return())
+            {
+                // five seconds after the last gate the path turns back to the runway and the fuel dump is offered
+                Assert.Contains("path was changed", Host.Log);
+                Assert.True(g.flight_info.buttonFuelDumping.gameObject.activeSelf);
+                Assert.Equal("The patient is getting worse. We must go back and land at once.", Guide);
+                var text = run.Do("touch OnFuelDumping", "wait 1", "views");
+                Assert.Contains("WRONG_FUEL_DUMPING_POINT", Host.Log);
+                Assert.Contains("textFailCause: Fuel must be dumped over the sea.", text);
+                Assert.Empty(Host.Exceptions);
+            }
+            // over the sea south of the runway, on the way round to its approach, the dump is right
+            using (var run = Return())
+            {
+                Land(run, 300, done: () => P.TR.position.z < -2000);
+                run.Do("touch OnFuelDumping", "wait 1");
+                Land(run, 600);
+                Assert.DoesNotContain("WRONG_FUEL_DUMPING_POINT", Host.Log);
+                Assert.Contains("SUCCESS", Host.Log);
+                Assert.Empty(Host.Exceptions);
+            }
         }
 
         [Fact]

@@ -18,6 +18,8 @@ namespace FlightSimulator.Aeroplane
         const float PathAlignRate = 1.5f;       // 1/s: how fast the lift turns the flight path toward the nose
         const float SideDamping = 1f;           // 1/s: sideways airflow is taken out at this rate
         const float Weathervane = 4f;           // rad/s² per radian between nose and airflow
+        const float GroundAir = 0.1f;           // the share of the sideways airflow's push and turn left on the wheels
+        const float GustTurn = 0.02f;           // rad/s² per metre of offset and m/s of gust
         const float PitchRate = 0.6f, RollRate = 1.5f, YawRate = 0.3f;  // rad/s² at full input and effect scale 1
         const float TopSpeedRatio = 3f;         // full thrust meets the drag at this many times the stall speed
         const float TrimAngle = 10f;            // degrees the nose rides above the airflow at the stall speed
@@ -60,7 +62,7 @@ namespace FlightSimulator.Aeroplane
         float previous_vertical_speed;
         bool frozen;
         bool touching;
-        Vector3 external_force, external_offset;
+        Vector3 gust, gust_offset;
 
 
         private void Awake()
@@ -188,8 +190,8 @@ namespace FlightSimulator.Aeroplane
             CalculateForwardSpeed();
 
             Vector3 forward = TR.forward;
-            // The air moves with the wind (knots, as FlightInfo shows it).
-            Vector3 wind = weather != null ? weather.WindSpeed / GameConstants.Unit.Ms2Knot : Vector3.zero;
+            // The air moves with the wind and the gust (knots, as FlightInfo shows it).
+            Vector3 wind = ((weather != null ? weather.WindSpeed : Vector3.zero) + gust) / GameConstants.Unit.Ms2Knot;
             Vector3 air = Rigid_Body.velocity - wind;
             float air_speed = air.magnitude;
             float forward_air_speed = Mathf.Max(0f, Vector3.Dot(air, forward));
@@ -215,22 +217,22 @@ namespace FlightSimulator.Aeroplane
                 // The wing needs an angle of attack to hold the weight (TrimAngle at the stall speed, less
                 // with speed and flaps): the nose rides that much above the path, and the path turns
                 // toward, and the nose into the airflow from, the wing's direction below the nose. On its
-                // wheels the wing takes the weight only as the nose rises to that angle, so a level plane
-                // rests on them.
+                // wheels the wing lifts only as the nose rises to that angle above the runway, so a level
+                // plane rests on them, gusts or not.
                 float max_lift = info.lift * forward_air_speed * forward_air_speed * (1f + FlapLift * FlapInput) / info.mass;
                 float aoa = TrimAngle * Mathf.Clamp01(-Physics.gravity.y / Mathf.Max(max_lift, 0.01f));
                 Vector3 wing = Quaternion.AngleAxis(aoa, TR.right) * forward;
                 Vector3 path_turn = Vector3.ProjectOnPlane(wing, air_dir) * air_speed * PathAlignRate;
-                float hold = -Physics.gravity.y * vertical.y / bank_cos
-                    * (on_ground ? Mathf.Clamp01(Vector3.Dot(forward, lift_dir) / Mathf.Max(Mathf.Sin(aoa * Mathf.Deg2Rad), 0.01f)) : 1f);
-                float lift = (on_ground ? Mathf.Max(Vector3.Dot(path_turn, lift_dir), 0f) : Vector3.Dot(path_turn, lift_dir)) + hold;
+                float hold = -Physics.gravity.y * vertical.y / bank_cos;
+                float lift = on_ground ? (Mathf.Max(Vector3.Dot(path_turn, lift_dir), 0f) + hold) * Mathf.Clamp01(forward.y / Mathf.Max(Mathf.Sin(aoa * Mathf.Deg2Rad), 0.01f))
+                    : Vector3.Dot(path_turn, lift_dir) + hold;
                 Rigid_Body.AddForce(lift_dir * Mathf.Clamp(lift, -0.5f * max_lift, max_lift), ForceMode.Acceleration);
 
-                // Sideways airflow is taken out and the nose turns into the airflow (on the wheels only
-                // sideways, as the airspeed grows).
-                Rigid_Body.AddForce(-TR.right * Vector3.Dot(air, TR.right) * SideDamping * control, ForceMode.Acceleration);
-                Vector3 vane = Vector3.Cross(wing, air_dir) * Weathervane;
-                Rigid_Body.AddTorque(on_ground ? Vector3.Project(vane, TR.up) * control : vane * Mathf.Max(control, 0.2f), ForceMode.Acceleration);
+                // Sideways airflow is taken out and the nose turns into the airflow, and a gust turns the
+                // plane by where it strikes (on the wheels only sideways and weakly, as the airspeed grows).
+                Rigid_Body.AddForce(-TR.right * Vector3.Dot(air, TR.right) * SideDamping * control * (on_ground ? GroundAir : 1f), ForceMode.Acceleration);
+                Vector3 vane = Vector3.Cross(wing, air_dir) * Weathervane + Vector3.Cross(gust_offset, gust / GameConstants.Unit.Ms2Knot) * GustTurn;
+                Rigid_Body.AddTorque(on_ground ? Vector3.Project(vane, TR.up) * control * GroundAir : vane * Mathf.Max(control, 0.2f), ForceMode.Acceleration);
             }
 
             Vector3 torque = TR.right * PitchInput * info.pitchEffectScale * PitchRate
@@ -243,9 +245,6 @@ namespace FlightSimulator.Aeroplane
                 Wheels[0].steerAngle = RollInput * SteerAngle;
             }
             Rigid_Body.AddTorque(torque * control, ForceMode.Acceleration);
-
-            Rigid_Body.AddForce(external_force, ForceMode.Acceleration);
-            Rigid_Body.AddTorque(Vector3.Cross(external_offset, external_force) * 0.01f, ForceMode.Acceleration);
         }
 
 
@@ -312,13 +311,14 @@ namespace FlightSimulator.Aeroplane
         }
 
         /// <summary>
-        /// Turbulence: an acceleration held until the next call, turning the plane by its offset from
-        /// the centre. Zero vectors end it.
+        /// Turbulence: WindNoise's gust, a wind velocity in knots (as WindSpeed) held until the next call
+        /// and added to the wind the plane flies in, striking at its offset (metres) from the centre.
+        /// Zero vectors end it.
         /// </summary>
         public void ApplyExternalForce(Vector3 force, Vector3 offset)
         {
-            external_force = force;
-            external_offset = offset;
+            gust = force;
+            gust_offset = offset;
         }
 
         public void CalculateRollAndPitchAngles()
