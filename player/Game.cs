@@ -24,8 +24,8 @@ namespace FlightPlayer
             Host.Scenes["Logo"] = Logo;
             Host.Scenes["Title"] = () => Scene(typeof(TitleVC));
             Host.Scenes["Center"] = () => Scene(typeof(CenterVC));
-            var extras = PrefabTable.Concat(OnlinePrefabs).Concat(DevicePrefabs).Concat(FlightPrefabs).Concat(PathPrefabs).Concat(InFlightPrefabs).Concat(SpecialPrefabs).ToList();
-            var setups = PrefabSetup.Concat(OnlineSetup).Concat(DeviceSetup).Concat(FlightSetup).Concat(PathSetup).Concat(InFlightSetup).Concat(SpecialSetup).ToList();
+            var extras = PrefabTable.Concat(OnlinePrefabs).Concat(DevicePrefabs).Concat(FlightPrefabs).Concat(PathPrefabs).ToList();
+            var setups = PrefabSetup.Concat(OnlineSetup).Concat(DeviceSetup).Concat(FlightSetup).Concat(PathSetup).Concat(InFlightSetup).ToList();
             foreach (var path in extras.Select(e => e.path).Concat(setups.Select(e => e.path)).Distinct(StringComparer.OrdinalIgnoreCase))
                 Host.Prefabs[path] = template =>
                 {

@@ -6,7 +6,6 @@ namespace FlightPlayer
 {
     public static partial class Game
     {
-        static readonly (string path, Type[] extra)[] InFlightPrefabs = { };
         static readonly (string path, Action<GameObject> setup)[] InFlightSetup =
         {
             // the guide's two speakers: captain, control tower
