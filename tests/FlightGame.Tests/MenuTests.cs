@@ -92,6 +92,18 @@ namespace FlightGame.Tests
         }
 
         [Fact]
+        public void BriefingShowsTheMissionAndGoesToPlaneSelectionWhoseBackReturnsToItThenToTheList()
+        {
+            using var run = new Run();
+            var report = run.Do("touch OnTouchRegisterNickname", "touch OnTouchMission", "wait 1", "touch OnTouchItem page_1/item_3", "wait 1", "views");
+            Assert.Contains("text_mission_name: " + g.gl.MissionInfo[3].name, report);
+            Assert.Contains("text_mission_description: " + new Etc.Classes.Lang.Lang("Language/subview", "report_0").getString("description_3"), report);
+            Assert.Contains("view + AirplaneSelectionVC(Clone)", run.Do("touch OnTouchGo", "wait 1"));
+            Assert.Contains("view + ReportVC(Clone)", run.Do("touch AirplaneSelectionVC.OnTouchBack", "wait 1"));
+            Assert.Contains("view + MissionVC(Clone)", run.Do("touch ReportVC.OnTouchBack", "wait 1"));
+        }
+
+        [Fact]
         public void FreeFlightPicksTwoDifferentAirportsWeatherAndPlaneThenFlies()
         {
             using var run = new Run();

@@ -213,6 +213,10 @@ namespace FlightGame.Tests
                 Steer(run, () => Ahead(600), () => g.waypoint_mgr.WaypointEnd, 200);
                 Assert.Equal(5, WaypointUnit.current_waypoint);
                 Assert.Contains("view + MissionClearVC(Clone)", run.Do("wait 1"));
+                // Tutorial 1 is a licence mission: the first licence is granted and shown.
+                Assert.Equal(1, PlayerPrefs.GetInt("LICENCE_LEVEL"));
+                Assert.Contains("view + LicenceVC(Clone)", run.Do("touch ResultVC.OnNext", "wait 1"));
+                Assert.True(run.View<LicenceVC>().licence_frame.activeSelf);
             }
             // Alpine flight 1: ten gates over 20 km of the Himalaya.
             using (var run = Fly(17))
