@@ -140,12 +140,13 @@ namespace FlightPlayer
         }
 
         /// <summary>The flight objects, in Awake order: the plane (g.plane_controller, read by the gate marker's Awake), camera,
-        /// weather, gates, instruments, the FlightManager, the recorder.</summary>
+        /// weather, gates and the path line, instruments, the FlightManager, the recorder.</summary>
         static void FlightSimulator()
         {
             var plane = Host.Create("Aeroplane", typeof(Rigidbody), typeof(AeroplaneController), typeof(AeroplaneAudio),
                 typeof(AeroplaneUserControl2Axis), typeof(AeroplaneManager));
             plane.layer = AirplaneLayer;
+            plane.tag = "Player";
             var controller = plane.GetComponent<AeroplaneController>();
             var manager = plane.GetComponent<AeroplaneManager>();
             var trails = Part(plane.transform, "Trails", Vector3.zero);
@@ -163,6 +164,8 @@ namespace FlightPlayer
             var waypoints = Host.Create("WaypointManager", typeof(WaypointManager), typeof(DrawSplinePath)).GetComponent<WaypointManager>();
             waypoints.frequency = 1;
             waypoints.items = Resources.Load<Transform>("FlightSimulator/WaypointUnit");
+            // the path line in the scene, beside the map's line that the waypoint manager carries
+            Host.Create("MissionLine3D", typeof(DrawSplinePath)).GetComponent<DrawSplinePath>().type = DrawSplinePath.Type._3D_1L;
 
             var info3d = Host.Create("FlightInfo3D", typeof(FlightInfo3D)).GetComponent<FlightInfo3D>();
             info3d.aeroplane = controller;
@@ -184,7 +187,7 @@ namespace FlightPlayer
         }
 
         /// <summary>The instruments: the controls with their handlers wired, a display for each UI type (GUI, HUD),
-        /// the score list with its scroll; the rest is filled blank.</summary>
+        /// the map with the plane's marker, the score list with its scroll; the rest is filled blank.</summary>
         static FlightInfo FlightInfo(GameObject go, GameObject plane, CameraManager camera, WeatherManager weather, GameObject info3d)
         {
             var info = go.GetComponent<FlightInfo>();
@@ -224,6 +227,9 @@ namespace FlightPlayer
             info.StallCaution = Panel("StallCaution", "textStallCaution");
             info.VerticalSpeedCaution = Panel("VerticalSpeedCaution", "textVerticalSpeedCaution");
             info.panelPause = Panel("PanelPause", "textCalibration", "textRetry", "textQuit");
+            // the map with the plane's marker
+            info.panelMap = Part(go.transform, "PanelMap", Vector3.zero, typeof(MapManager));
+            info.panelMap.GetComponent<MapManager>().rectTrPlane = Part(info.panelMap.transform, "ImagePlane", Vector3.zero).GetComponent<RectTransform>();
 
             info.rectTrScoreList = Part(go.transform, "ScoreList", Vector3.zero).GetComponent<RectTransform>();
             var scroll = Host.Create("ScrollRectScore", typeof(ScoreListScroll));

@@ -54,9 +54,9 @@ namespace FlightGame.Tests
         /// <summary>The five runway arrows the FlightManager's RunwayArrow holds.</summary>
         static Transform[] Arrows() => g.flight_mgr.transform.Cast<Transform>().Where(t => t.name.StartsWith("Arrow3D")).ToArray();
 
-        /// <summary>A line the path's drawer (on the gates' manager) has drawn: path_line or path_line2.</summary>
-        static Vectrosity.VectorLine Line(string field) =>
-            (Vectrosity.VectorLine)typeof(DrawSplinePath).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(g.waypoint_mgr.GetComponent<DrawSplinePath>());
+        /// <summary>A line a path's drawer (by default the map's, on the gates' manager) has drawn: path_line or path_line2.</summary>
+        static Vectrosity.VectorLine Line(string field, GameObject drawer = null) =>
+            (Vectrosity.VectorLine)typeof(DrawSplinePath).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue((drawer ?? g.waypoint_mgr.gameObject).GetComponent<DrawSplinePath>());
 
         /// <summary>Holds a tilt until the plane's state says so.</summary>
         static void Hold(Run run, string tilt, Func<bool> done, float seconds)
@@ -163,6 +163,8 @@ namespace FlightGame.Tests
             Assert.Equal(61, line.points2.Count);
             var track = g.spline.GetPoint(1f) - g.spline.GetPoint(0f);
             Assert.Equal(0f, Vector2.Angle(new Vector2(track.x, track.z), line.points2[60] - line.points2[0]), 1);
+            // the scene's line: the path itself, in 3D
+            Assert.Equal(g.spline.GetPoint(1f), Line("path_line", GameObject.Find("MissionLine3D")).points3[60]);
             // the runway arrows: five, shown, laid from the landing point down the runway
             var arrows = Arrows();
             Assert.Equal(5, arrows.Length);
@@ -173,6 +175,10 @@ namespace FlightGame.Tests
             Steer(run, () => Gate("0").position, () => WaypointUnit.current_waypoint >= 0, 120);
             Steer(run, () => Ahead(800), () => false, 4);
             Assert.Equal(0, FlightManager.Score.Flight);
+            // the map's marker: where the plane flies, scaled to the map
+            var marker = g.flight_info.panelMap.GetComponent<MapManager>().rectTrPlane.anchoredPosition;
+            Assert.Equal(g.plane_controller.TR.position.x * 0.0128f, marker.x, 0.1f);
+            Assert.Equal(g.plane_controller.TR.position.z * 0.0128f, marker.y, 0.1f);
             var hint = g.flight_info.rectTrIndicateDirection[0];
             Assert.False(hint.gameObject.activeSelf);
             // level flight above the descending path: charged every half second, and the hint points down
