@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -112,17 +113,24 @@ namespace FlightPlayer
             output.WriteLine("no live view has " + handler);
         }
 
-        /// <summary>The button named so (or ending in that path, e.g. page_0/item_3), or for a number the one named prefix + number whose prefix the handler names.</summary>
+        /// <summary>The button named so, or for a path (e.g. page_0/item_3) or a number only a button of the page shown:
+        /// the one ending in that path, or named prefix + number whose prefix the handler names.</summary>
         static Transform Pick(Transform root, string handler, string name)
         {
             var all = root.GetComponentsInChildren<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
             string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
-            var exact = all.FirstOrDefault(t => t.name == name || (name.Contains('/') && Path(t).EndsWith("/" + name)));
+            if (!name.Contains('/') && !name.All(char.IsDigit)) return all.FirstOrDefault(t => t.name == name);
+            all = all.Where(t => t.GetComponents<Button>().Length > 0 && Shown(t)).ToList();
+            var exact = all.FirstOrDefault(t => t.name == name || Path(t).EndsWith("/" + name));
             if (exact != null || !name.All(char.IsDigit)) return exact;
             var numbered = all.Where(t => t.name.EndsWith(name) && t.name.Length > name.Length && !char.IsDigit(t.name[t.name.Length - name.Length - 1])).ToList();
             string Key(Transform t) => t.name.Substring(0, t.name.Length - name.Length).Replace("_", "").Replace("button", "", StringComparison.OrdinalIgnoreCase).ToLowerInvariant();
-            return numbered.FirstOrDefault(t => Key(t).Length > 0 && handler.ToLowerInvariant().Contains(Key(t))) ?? numbered.FirstOrDefault();
+            return numbered.FirstOrDefault(t => Key(t).Length > 0 && handler.ToLowerInvariant().Contains(Key(t)));
         }
+
+        /// <summary>On no page (page_N) that the scroll moved off the view: a page shows where its place in the layer cancels the layer's scroll.</summary>
+        static bool Shown(Transform t) => t.parent == null || ((!Regex.IsMatch(t.name, @"^page_\d+$")
+            || Mathf.Abs(t.localPosition.x + t.parent.localPosition.x) < ((RectTransform)t).rect.width / 2) && Shown(t.parent));
 
         static object Convert(string value, Type type) =>
             type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -135,19 +143,20 @@ namespace FlightPlayer
             Host.Touch(x + dx, y + dy, TouchPhase.Moved, 0, dx, dy);
         }
 
-        /// <summary>Drags the control a live script holds in the named field by (dx, dy) screen units from where its view's camera sees it.</summary>
+        /// <summary>Drags the control a live script holds in the named field by (dx, dy) screen units from where its view's camera sees it;
+        /// each event goes to the control or its nearest parent that handles it, as Unity's input module does.</summary>
         void Move(string field, float dx, float dy)
         {
             var target = Field<Component>(field).gameObject;
             var camera = target.transform.root.GetComponentInChildren<Camera>();
             var at = camera != null ? (Vector2)camera.WorldToScreenPoint(target.transform.position) : (Vector2)target.transform.position;
             var data = new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
             (data.delta, data.position) = (new Vector2(dx, dy), at + new Vector2(dx, dy));
-            ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         /// <summary>Moves the slider that a live script holds in the named field: a finger presses it (selecting it), sets the value, and lifts a frame later.</summary>

@@ -103,7 +103,16 @@ namespace FlightPlayer
             ("SubView/Result/MissionClearVC", go => Result(go, true)),
             ("SubView/Result/MissionFailVC", go => Result(go, false)),
             ("SubView/Result/FreeFlightClearVC", go => Result(go, true)),
+            ("SubView/MessageBox/AlarmBoxVC", AlarmBox),
         };
+
+        /// <summary>The alarm box: its OK button closes it.</summary>
+        static void AlarmBox(GameObject go)
+        {
+            var box = go.GetComponent<MessageMgr>();
+            box.buttonOk = go.transform.Find("buttonOk").gameObject.AddComponent<UnityEngine.UI.Button>();
+            box.buttonOk.onClick.AddListener(box.closeMessage);
+        }
 
         /// <summary>A list page prefab: a blank page whose first children are the buttons item_0..item_5 the view names.</summary>
         static GameObject Page(string path)

@@ -16,6 +16,7 @@ namespace FlightPlayer
             ("SubView/Ranking/RankingVC", Ranking),
             ("SubView/Center/CenterVC", MoreGameButtons),
             ("SubView/Result/MissionClearVC", go => go.GetComponent<MissionClearVC>().rectTrStars = new RectTransform[3]),
+            ("MoreGames/MoreGamesVC", go => go.GetComponent<ScrollRect>().content = go.GetComponent<MoreGames>().scrolling_layer = (RectTransform)go.transform.Find("scrolling_layer")),
         };
 
         /// <summary>The more-games button holds the menu's "More Games" label; the banner shows its image.</summary>

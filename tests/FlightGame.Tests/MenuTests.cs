@@ -109,8 +109,9 @@ namespace FlightGame.Tests
             using var run = new Run();
             var airports = run.Do("touch OnTouchRegisterNickname", "touch OnTouchFreeFlight", "wait 1",
                 "touch AirportSelectionScroll_0.OnTouchItem ScrollLayer_0/page_0/item_4", "touch AirportSelectionScroll_1.OnTouchItem ScrollLayer_1/page_0/item_4",
-                "touch AirportSelectionScroll_1.OnTouchRight", "wait 1", "touch AirportSelectionScroll_1.OnTouchItem ScrollLayer_1/page_1/item_3", "views");
+                "touch AirportSelectionScroll_1.OnTouchItem ScrollLayer_1/page_1/item_3", "touch AirportSelectionScroll_1.OnTouchRight", "wait 1", "touch AirportSelectionScroll_1.OnTouchItem ScrollLayer_1/page_1/item_3", "views");
             Assert.Contains("button ScrollLayer_1/page_0/item_4 is disabled", airports);
+            Assert.Contains("no button ScrollLayer_1/page_1/item_3 for OnTouchItem", airports);
             Assert.Contains("text_code_value0: ICN", airports);
             Assert.Contains("text_code_value1: FNC", airports);
             var weather = run.Do("touch OnTouchGo", "wait 1", "slide slide_cloud 3", "slide slider_wind 12", "slide slider_gust 7", "move joystick_wind -92 100", "views");

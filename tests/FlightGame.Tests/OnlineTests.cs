@@ -91,6 +91,9 @@ namespace FlightGame.Tests
             using var run = new Run();
             Assert.DoesNotContain(Clear(run, 3, 0, 9000), r => r.Contains("register_score"));
             Assert.Equal(0, ServerScore(3, 0));
+            Run.Server.Handle("login/register_nickname.php", "taken");
+            Register(run, "taken");
+            Assert.Contains("view - AlarmBoxVC(Clone)", run.Do("press buttonOk"));
             Register(run, Nick());
             var sent = Clear(run, 3, 0, 9000);
             Assert.Contains(sent, r => r.StartsWith("/EasyFlight/mission/register_score.php [3` 0` ") && r.EndsWith("` " + g.gl.UserID + "` " + g.gl.Passwd + "] -> register_score_ok"));
@@ -155,7 +158,8 @@ namespace FlightGame.Tests
             var shown = Enumerable.Range(0, layer.childCount).Select(layer.GetChild).ToList();
             Assert.Equal(new[] { "scroll_content_0", "scroll_content_1", "scroll_content_2" }, shown.Select(u => u.name).Distinct().OrderBy(n => n));
             Assert.All(shown, u => Assert.NotNull(u.Find("ImageGame").GetComponent<Image>().sprite));
-            Assert.Contains("javaLinkPlayStore(market://details?id=com.example.house.paperglider)", run.Do("touch PlayNow", "touch Close"));
+            Assert.Contains("javaLinkPlayStore(market://details?id=com.example.house.paperglider)", run.Do("touch PlayNow"));
+            Assert.Contains("javaLinkPlayStore(market://details?id=com.example.house.harbourtug)", run.Do("move scrolling_layer -400 0", "wait 0.1", "touch PlayNow", "touch Close"));
             UnityEngine.Random.InitState(1);
             for (int i = 0; i < 20 && run.View<ButtonBanner>() == null; i++) run.Do("touch OnTouchRanking", "wait 0.5", "touch OnTouchBack", "wait 0.5");
             Assert.Matches(@"javaLinkPlayStore\(market://details\?id=com\.example\.house\.(paperglider|cloudcourier)\)", run.Do("touch ButtonBanner.PlayNow"));

@@ -78,5 +78,13 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
+
+        // Calls the handler on root or, where it has none, on its nearest parent that has one; the object that handled it, or null.
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            for (var t = root?.transform; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, functor)) return t.gameObject;
+            return null;
+        }
     }
 }
