@@ -14,8 +14,6 @@ namespace UnityStandardAssets.CrossPlatformInput
         }
 
         public static void UnRegisterVirtualAxis(string name) { axes.Remove(name); }
-        public static bool AxisExists(string name) => axes.ContainsKey(name);
-        public static float GetAxis(string name) => axes.TryGetValue(name, out var a) ? a.GetValue : 0f;
 
         public class VirtualAxis
         {
@@ -23,7 +21,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             public string name { get; private set; }
             public VirtualAxis(string name) { this.name = name; }
             public void Update(float value) { m_Value = value; }
-            public float GetValue => m_Value;
             public void Remove() { UnRegisterVirtualAxis(name); }
         }
     }

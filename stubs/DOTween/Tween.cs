@@ -15,15 +15,15 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal object target, id;
-        internal float duration, delay, elapsed;
+        internal object target;
+        internal float duration, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool isRelative, independentUpdate, started, active = true;
-        internal TweenCallback onComplete, onUpdate;
+        internal bool isRelative, started, active = true;
+        internal TweenCallback onComplete;
 
-        internal float Full => loops < 0 ? float.PositiveInfinity : delay + duration * Math.Max(loops, 1);
+        internal float Full => loops < 0 ? float.PositiveInfinity : duration * Math.Max(loops, 1);
         // Ended at time e; the tolerance absorbs float drift from summing frame times.
         internal bool Done(float e) => loops >= 0 && e >= Full - 1e-4f;
         public float Duration(bool includeLoops = true) => !includeLoops ? duration : loops < 0 ? float.PositiveInfinity : duration * Math.Max(loops, 1);
@@ -42,15 +42,14 @@ namespace DG.Tweening
             }
         }
 
-        // Puts the tween at time e (delay included); f is the eased-from position within the current loop.
+        // Puts the tween at time e; f is the eased-from position within the current loop.
         internal void Goto(float e)
         {
-            if (e < delay) { if (!started) return; e = delay; }
             if (!started) { started = true; Startup(); }
             int n = Math.Max(loops, 1), loop; float f;
             if (Done(e)) { loop = n - 1; f = 1f; }
             else if (duration <= 0f) { loop = 0; f = 1f; }
-            else { float p = (e - delay) / duration; loop = (int)p; f = p - loop; }
+            else { float p = e / duration; loop = (int)p; f = p - loop; }
             if (loopType == LoopType.Yoyo && (loop & 1) == 1) f = 1f - f;
             Apply(f);
         }
@@ -128,14 +127,11 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
             Make(null, () => getter(), v => setter(v), endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
 
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            Make(null, () => getter(), v => setter(v), endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b);
-
         public static int Kill(object targetOrId, bool complete = false)
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
-                if (t.active && (ReferenceEquals(t.target, targetOrId) || (t.id != null && t.id.Equals(targetOrId))))
+                if (t.active && ReferenceEquals(t.target, targetOrId))
                 {
                     n++;
                     if (complete) t.Complete(); else t.Kill();
@@ -143,7 +139,7 @@ namespace DG.Tweening
             return n;
         }
 
-        // A tween from the current value (read when it starts, after any delay) to end; exact at both ends.
+        // A tween from the current value (read when it starts) to end; exact at both ends.
         internal static Tweener Make<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
         {
             var t = new Tweener { target = target, duration = duration };
@@ -159,10 +155,9 @@ namespace DG.Tweening
             {
                 if (!t.active) continue;
                 if (t.target is UnityEngine.Object o && o == null) { t.Kill(); continue; }
-                t.elapsed += t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
+                t.elapsed += Time.deltaTime;
                 t.Goto(t.elapsed);
                 if (!t.active) continue;
-                t.onUpdate?.Invoke();
                 if (t.Done(t.elapsed)) { t.Kill(); t.onComplete?.Invoke(); }
             }
         }
