@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Component/Behaviour/MonoBehaviour (Unity is not on this machine): component access, enabled, coroutines, Invoke.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine
@@ -17,27 +15,13 @@ namespace UnityEngine
         public bool CompareTag(string tag) => go.CompareTag(tag);
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public Component GetComponent(string type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public Component[] GetComponents(Type type) => go.GetComponents(type);
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
 
         public void SendMessage(string methodName) => go.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName) => go.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object parameter) => go.BroadcastMessage(methodName, parameter);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => go.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component
@@ -66,16 +50,9 @@ namespace UnityEngine
             var r = m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null) as IEnumerator;
             return r == null ? null : Coroutines.Start(this, r, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => c == routine);
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.method == methodName);
         public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
 
-        public void Invoke(string methodName, float time) => Life.invokes.Add(new Life.Invocation { mb = this, method = methodName, due = Time.time + time, rate = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Life.invokes.Add(new Life.Invocation { mb = this, method = methodName, due = Time.time + time, rate = repeatRate });
-        public void CancelInvoke() => Life.invokes.RemoveAll(i => i.mb == (object)this);
-        public void CancelInvoke(string methodName) => Life.invokes.RemoveAll(i => i.mb == (object)this && i.method == methodName);
-        public bool IsInvoking() => Life.invokes.Exists(i => i.mb == (object)this);
-        public bool IsInvoking(string methodName) => Life.invokes.Exists(i => i.mb == (object)this && i.method == methodName);
+        public void Invoke(string methodName, float time) => Life.invokes.Add(new Life.Invocation { mb = this, method = methodName, due = Time.time + time });
     }
 }

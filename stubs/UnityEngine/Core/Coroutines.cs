@@ -9,7 +9,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -17,14 +16,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-        public override void Reset() => until = Time.realtimeSinceStartup + waitTime;
     }
 
     public class AsyncOperation : YieldInstruction
@@ -40,7 +31,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Coroutines.Wait wait;
@@ -64,7 +54,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, root = routine, method = method };
+            var co = new Coroutine { owner = mb, method = method };
             co.stack.Push(routine);
             all.Add(co);
             Step(co);
@@ -132,7 +122,6 @@ namespace UnityEngine
                 switch (y)
                 {
                     case WaitForSeconds ws: co.until = Time.time + ws.seconds; return;
-                    case WaitForFixedUpdate _: co.wait = Wait.Fixed; co.on = null; return;
                     case WaitForEndOfFrame _: co.wait = Wait.EndOfFrame; co.on = null; return;
                     case Coroutine c: if (c.done) continue; return;
                     case CustomYieldInstruction cy: if (!cy.keepWaiting) continue; return;

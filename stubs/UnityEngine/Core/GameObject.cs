@@ -37,14 +37,12 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Live() { foreach (var go in all.ToArray()) if (!go.destroyed && !go.IsAsset) yield return go; }
         internal bool IsAsset => tr.root.go.asset;
 
-        public GameObject gameObject => this;
         public Transform transform => tr;
         public int layer { get; set; }
         public string tag { get => tagName; set => tagName = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         public bool CompareTag(string tag) => tagName == tag;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && (tr.parent is null ? !asset : tr.parent.go.activeInHierarchy);
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.SceneOf(tr.root.go.sceneHandle);
 
         public void SetActive(bool value)
         {
@@ -60,8 +58,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return tr;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (rt != null && GetComponent(rt) is null) AddComponentInternal(rt, life);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) is null) AddComponentInternal(rc.m_Type0, life);
             var c = (Component)Activator.CreateInstance(type);
             Attach(c);
             if (life) Life.ComponentAdded(c);
@@ -80,11 +77,6 @@ namespace UnityEngine
             foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return placeholder && !destroyed ? Blank(type) : null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in comps) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
         internal Component Blank(Type type)
         {
             var t = Filler.Concrete(type);
@@ -94,8 +86,6 @@ namespace UnityEngine
         public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (var go in Walk(includeInactive))
@@ -106,14 +96,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
             => Walk(includeInactive).SelectMany(go => go.comps).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = tr; t != null; t = t.parent)
-                if (t.go.activeInHierarchy || t.go == this)
-                    foreach (var c in t.go.comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
-        }
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy && !IsAsset) yield break;
@@ -137,7 +119,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindGameObjectWithTag(string tag) => Live().FirstOrDefault(g => g.activeInHierarchy && g.tagName == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Live().Where(g => g.activeInHierarchy && g.tagName == tag).ToArray();
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -146,15 +127,6 @@ namespace UnityEngine
         {
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var go in Walk(false)) any |= Messages.Send(go, methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
     }
 

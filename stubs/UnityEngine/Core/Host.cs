@@ -38,11 +38,6 @@ namespace UnityEngine
         }
 
         public static void Frame() => Life.Frame();
-        public static void Step(float seconds)
-        {
-            int n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4));
-            for (int i = 0; i < n && !QuitRequested; i++) Frame();
-        }
 
         public static GameObject Create(string name, params Type[] components)
         {
@@ -73,7 +68,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         internal static readonly List<(Object obj, float due)> pendingDestroys = new List<(Object, float)>();
-        internal class Invocation { public MonoBehaviour mb; public string method; public float due, rate; }
+        internal class Invocation { public MonoBehaviour mb; public string method; public float due; }
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static bool building;
         internal static int assetSetup;
@@ -210,7 +205,7 @@ namespace UnityEngine
                 if (!invokes.Contains(inv)) continue;
                 if (inv.mb.destroyed) { invokes.Remove(inv); continue; }
                 if (inv.due > Time.time + 1e-4f) continue;
-                if (inv.rate > 0) inv.due += inv.rate; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 var m = Messages.Find(inv.mb.GetType(), inv.method).FirstOrDefault(x => x.GetParameters().Length == 0);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + inv.mb.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
                 try { m.Invoke(inv.mb, BindingFlags.DoNotWrapExceptions, null, null, null); } catch (Exception e) { Host.Report(e); }
@@ -269,10 +264,8 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = Host.FrameTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledDeltaTime => udt;
         public static float smoothDeltaTime => sdt;
         public static float time => inFixed ? (float)ft : (float)t;
-        public static float fixedTime => (float)ft;
         public static float unscaledTime => (float)ut;
         public static float realtimeSinceStartup => (float)ut;
         public static int frameCount { get; private set; }

@@ -11,14 +11,9 @@ namespace UnityEngine
     {
         static void Write(string s) { Host.Log.Add(s); if (Host.Echo) Console.WriteLine(s); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: " + (message?.ToString() ?? "Null"));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write("Error: " + (message?.ToString() ?? "Null"));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Write("Exception: " + exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 
     public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, Unknown = 42 }
@@ -28,9 +23,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { Directory.CreateDirectory(Host.DataPath); return Host.DataPath; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static void Quit() { Host.QuitRequested = true; Debug.Log("Application.Quit"); }
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
     }
 
     public static class Screen
@@ -54,8 +47,6 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
     public enum KeyCode
@@ -68,17 +59,15 @@ namespace UnityEngine
         internal static readonly List<Touch> pendingTouches = new List<Touch>();
         internal static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
         static Touch[] current = new Touch[0];
-        static KeyCode[] keys = new KeyCode[0], keysUp = new KeyCode[0];
-        static Vector3 mouse;
+        static KeyCode[] keys = new KeyCode[0];
 
-        internal static void Clear() { pendingTouches.Clear(); pendingKeys.Clear(); current = new Touch[0]; keys = keysUp = new KeyCode[0]; mouse = Vector3.zero; acceleration = new Vector3(0, 0, -1); }
+        internal static void Clear() { pendingTouches.Clear(); pendingKeys.Clear(); current = new Touch[0]; keys = new KeyCode[0]; acceleration = new Vector3(0, 0, -1); }
         internal static void BeginFrame()
         {
             current = pendingTouches.ToArray(); pendingTouches.Clear();
             keys = pendingKeys.ToArray(); pendingKeys.Clear();
-            if (current.Length > 0) mouse = current[0].position;
         }
-        internal static void EndFrame() { keysUp = keys; keys = new KeyCode[0]; current = new Touch[0]; }
+        internal static void EndFrame() { keys = new KeyCode[0]; current = new Touch[0]; }
 
         public static Vector3 acceleration { get; internal set; } = new Vector3(0, 0, -1);
         public static int touchCount => current.Length;
@@ -87,12 +76,9 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 
         // Touches stand in for the mouse, as Unity does on a phone (simulateMouseWithTouches).
-        public static Vector3 mousePosition => mouse;
         public static bool GetMouseButton(int button) => button == 0 && current.Any(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
-        public static bool GetMouseButtonDown(int button) => button == 0 && current.Any(t => t.phase == TouchPhase.Began);
         public static bool GetMouseButtonUp(int button) => button == 0 && current.Any(t => t.phase == TouchPhase.Ended);
         public static float GetAxis(string axisName)
         {
@@ -146,21 +132,12 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-        public static bool HasKey(string key) { if (!loaded) Load(); return prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (!loaded) Load(); dirty |= prefs.Remove(key); }
-        public static void DeleteAll() { if (!loaded) Load(); prefs.Clear(); dirty = true; }
-        public static void Save() { dirty |= !File.Exists(FilePath); Flush(); }
     }
 
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Airplane", "Trigger" };
-        int mask;
-        public int value { get => mask; set => mask = value; }
-        public static implicit operator int(LayerMask m) => m.mask;
-        public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
         public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 }

@@ -13,10 +13,7 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         internal string sceneName;
         public string name => sceneName;
-        public int buildIndex { get { var n = sceneName; return n == null ? -1 : Host.Scenes.Keys.ToList().FindIndex(k => string.Equals(k, n, StringComparison.OrdinalIgnoreCase)); } }
         public GameObject[] GetRootGameObjects() { var h = handle; return GameObject.Live().Where(g => g.tr.parentTr is null && g.sceneHandle == h).ToArray(); }
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }
@@ -40,7 +37,6 @@ namespace UnityEngine.SceneManagement
             building = default;
         }
         internal static int CreationHandle() => building.handle != 0 ? building.handle : active.handle;
-        internal static Scene SceneOf(int handle) => handle == ddolHandle ? new Scene { handle = ddolHandle, sceneName = "DontDestroyOnLoad" } : loaded.FirstOrDefault(s => s.handle == handle);
 
         public static Scene GetActiveScene() => active;
 

@@ -91,7 +91,7 @@ namespace UnityEngine
 
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -109,8 +109,6 @@ namespace UnityEngine
             foreach (var (a, b) in pairs) Serial.CopyFields(a, b, map, seen);
             root.name = srcGo.name + "(Clone)";
             var building = Life.building;
-            if (parent != null) root.tr.SetParent(parent, worldStays);
-            if (position.HasValue) { root.tr.position = position.Value; root.tr.rotation = rotation.Value; }
             if (!building) Life.Activate(root);
             return map[original];
         }
