@@ -44,13 +44,6 @@ namespace UnityEngine
         internal override bool LocalBox(out Vector3 c, out Vector3 h) { c = center; h = size * 0.5f; return true; }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override bool LocalBox(out Vector3 c, out Vector3 h) { c = center; h = Vector3.one * radius; return true; }
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center;

@@ -64,10 +64,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         List<string> set = new List<string>();
-        public float speed { get; set; } = 1f;
         public void SetTrigger(string name) => SetBool(name, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
         public void SetBool(string name, bool value) { set.Remove(name); if (value) set.Add(name); }
-        public bool GetBool(string name) => set.Contains(name);
     }
 }

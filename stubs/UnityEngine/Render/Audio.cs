@@ -16,7 +16,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float time
         {
             get => !playing ? 0f : paused ? pausedAt : (Now - start) * pitch;
@@ -28,7 +27,6 @@ namespace UnityEngine
         public void Stop() { playing = paused = false; }
         public void Pause() { if (playing && !paused) { pausedAt = time; paused = true; } }
         public void UnPause() { if (paused) { paused = false; time = pausedAt; } }
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

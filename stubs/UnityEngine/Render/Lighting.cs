@@ -19,14 +19,12 @@ namespace UnityEngine
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static float fogDensity { get; set; } = 0.01f;
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
         public static Rendering.AmbientMode ambientMode { get; set; } = Rendering.AmbientMode.Skybox;
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
         public static float ambientIntensity { get; set; } = 1f;
         public static float reflectionIntensity { get; set; } = 1f;
-        public static Material skybox { get; set; }
     }
 
     public static class QualitySettings
@@ -45,8 +43,8 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.XR
 {
+    // Kept, without members, so that the namespace exists for src's `using UnityEngine.XR;`.
     public static class XRSettings
     {
-        public static bool enabled { get; set; }
     }
 }

@@ -24,21 +24,17 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.emitting; set => ps.emitting = value; }
             public MinMaxCurve rateOverTime { get => ps.rate; set => ps.rate = value; }
         }
 
         MinMaxCurve size = 1f, speed = 5f, lifetime = 5f, rate = 10f;
-        bool emitting = true;
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
         public float time { get; set; }
         public void Play(bool withChildren = true) { isPlaying = true; isPaused = false; }
         public void Pause(bool withChildren = true) { if (isPlaying) { isPlaying = false; isPaused = true; } }
-        public void Stop(bool withChildren = true) { isPlaying = isPaused = false; time = 0f; }
         public void Clear(bool withChildren = true) { }
         // As in Unity, simulating leaves the system paused at the simulated time.
         public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture, Texture2D, RenderTexture, Sprite, Material, Shader, Font (Unity is not on this machine): pixels kept in memory, PNG through BigGustave; nothing renders.
+// Stand-in for UnityEngine.Texture, Texture2D, RenderTexture, Sprite, Material, Font (Unity is not on this machine): pixels kept in memory, PNG through BigGustave; nothing renders.
 using System;
 using System.Collections.Generic;
 using BigGustave;
@@ -8,7 +8,6 @@ namespace UnityEngine
     public class UnityException : Exception
     {
         public UnityException() { }
-        public UnityException(string message) : base(message) { }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14 }
@@ -38,16 +37,11 @@ namespace UnityEngine
             Array.Fill(px, new Color32(255, 255, 255, 255));
             return true;
         }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
 
         // Unity's origin is the bottom-left pixel; coordinates outside repeat (the default wrap mode).
         int Index(int x, int y) => (int)Mathf.Repeat(y, h) * w + (int)Mathf.Repeat(x, w);
         public Color GetPixel(int x, int y) => px[Index(x, y)];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && x < w && y >= 0 && y < h) px[y * w + x] = c; }
-        public Color[] GetPixels() { var a = new Color[px.Length]; for (int i = 0; i < a.Length; i++) a[i] = px[i]; return a; }
-        public void SetPixels(Color[] colors) { for (int i = 0; i < px.Length && i < colors.Length; i++) px[i] = colors[i]; }
-        public Color32[] GetPixels32() => (Color32[])px.Clone();
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, px, Math.Min(colors.Length, px.Length)); }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
         // Nothing is rendered, so the screen or render target reads back as opaque black.
@@ -89,7 +83,6 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTexture() : this(256, 256, 24) { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public void Release() { }
     }
 
     public class Sprite : Object
@@ -106,28 +99,14 @@ namespace UnityEngine
             new Sprite { tex = texture, area = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
     public class Material : Object
     {
-        Dictionary<string, object> props = new Dictionary<string, object> { ["_Color"] = Color.white };
+        Dictionary<string, object> props = new Dictionary<string, object>();
         int owner;
         // Instantiate copies fields shallowly; a copy gets its own property table on first use.
         Dictionary<string, object> Props { get { if (owner != id) { props = new Dictionary<string, object>(props); owner = id; } return props; } }
-        public Shader shader { get; set; }
         public Material() { owner = id; }
-        public Material(Shader shader) : this() { this.shader = shader; }
-        public Material(Material source) : this() { shader = source.shader; props = new Dictionary<string, object>(source.props); name = source.name; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public bool HasProperty(string name) => Props.ContainsKey(name);
-        public void SetColor(string name, Color value) => Props[name] = value;
-        public Color GetColor(string name) => Props.TryGetValue(name, out var v) && v is Color c ? c : default;
-        public void SetFloat(string name, float value) => Props[name] = value;
-        public float GetFloat(string name) => Props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetTexture(string name, Texture value) => Props[name] = value;
         public Texture GetTexture(string name) => Props.TryGetValue(name, out var v) ? v as Texture : null;
     }
@@ -135,6 +114,5 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
     }
 }
