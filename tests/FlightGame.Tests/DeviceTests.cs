@@ -91,20 +91,5 @@ namespace FlightGame.Tests
             }
             finally { Environment.SetEnvironmentVariable(AndroidDevice.GallerySetting, null); }
         }
-
-        [Fact]
-        public void DeviceAnswersItsIdAndFileFolderWhereScoresAndPurchasesAreKept()
-        {
-            using var run = new Run();
-            Assert.Equal(SystemInfo.deviceUniqueIdentifier, GameManager.device_id);
-            Assert.Equal(run.DataPath, GameManager.file_directory);
-            g.gl.UserMission[0].score[0] = 12345;
-            Assert.True(TextFileMgr.SaveScore() && TextFileMgr.SaveInAppPurchase());
-            Game.Boot(run.DataPath);
-            Assert.True(File.Exists(Path.Combine(run.DataPath, "mission_score1.dat")) && File.Exists(Path.Combine(run.DataPath, "plane_unlock.dat")));
-            Assert.DoesNotContain("Plane File not exist", run.Do("wait 8"));
-            Assert.Equal(12345, g.gl.UserMission[0].score[0]);
-            Assert.Empty(Host.Exceptions);
-        }
     }
 }

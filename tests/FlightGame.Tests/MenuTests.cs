@@ -84,23 +84,15 @@ namespace FlightGame.Tests
             var report = run.Do("touch OnTouchLeft", "wait 1", "touch OnTouchItem page_2/item_2", "wait 1", "views");
             Assert.Contains("text_mission_number: NO. 15", report);
             Assert.Contains("text_mission_name: Take-off and Landing", report);
+            Assert.Contains("view + AirplaneSelectionVC(Clone)", run.Do("touch OnTouchGo", "wait 1"));
+            Assert.Contains("view + ReportVC(Clone)", run.Do("touch AirplaneSelectionVC.OnTouchBack", "wait 1"));
+            Assert.Contains("view + MissionVC(Clone)", run.Do("touch ReportVC.OnTouchBack", "wait 1"));
+            Assert.Contains("text_mission_number: NO. 15", run.Do("touch OnTouchItem page_2/item_2", "wait 1", "views"));
             Assert.Contains("text_name: E190", run.Do("touch OnTouchGo", "wait 1", "touch OnTouchItem scroll_content_2", "views"));
             var flight = run.Do("touch OnTouchGo", "wait 1");
             Assert.Equal(14, PlayerPrefs.GetInt("Selected_Mission"));
             Assert.Equal(2, PlayerPrefs.GetInt("PLANE_MODEL"));
             Assert.Contains("scene " + g.gl.MissionInfo[14].scene_name0 + "\nscene FlightSimulator (added)", flight);
-        }
-
-        [Fact]
-        public void BriefingShowsTheMissionAndGoesToPlaneSelectionWhoseBackReturnsToItThenToTheList()
-        {
-            using var run = new Run();
-            var report = run.Do("touch OnTouchRegisterNickname", "touch OnTouchMission", "wait 1", "touch OnTouchItem page_1/item_3", "wait 1", "views");
-            Assert.Contains("text_mission_name: " + g.gl.MissionInfo[3].name, report);
-            Assert.Contains("text_mission_description: " + new Etc.Classes.Lang.Lang("Language/subview", "report_0").getString("description_3"), report);
-            Assert.Contains("view + AirplaneSelectionVC(Clone)", run.Do("touch OnTouchGo", "wait 1"));
-            Assert.Contains("view + ReportVC(Clone)", run.Do("touch AirplaneSelectionVC.OnTouchBack", "wait 1"));
-            Assert.Contains("view + MissionVC(Clone)", run.Do("touch ReportVC.OnTouchBack", "wait 1"));
         }
 
         [Fact]
