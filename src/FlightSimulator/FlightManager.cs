@@ -71,7 +71,7 @@ namespace FlightSimulator
 		public int EndTime { get { return end_time; } set { end_time = value; } }
 
 		/// <summary>
-		/// True unless a non-free-flight mission is TutorialFlight or OnlyFlight. Free flight
+		/// True unless a non-free-flight mission is Tutorial or OnlyFlight. Free flight
 		/// always counts as take-off or landing.
 		/// </summary>
 		public static bool IsTakeOffOrLanding() {
