@@ -11,7 +11,7 @@ namespace FlightPlayer
             FlightServer.Server server = null;
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FLIGHTGAME_SERVER")))
             {
-                server = new FlightServer.Server();
+                server = new FlightServer.Server(args.Length > 0 ? args[0] : Host.DataPath);
                 server.Start(FlightServer.Server.FreePort());
                 Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
             }

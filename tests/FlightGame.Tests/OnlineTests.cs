@@ -98,6 +98,36 @@ namespace FlightGame.Tests
             Assert.Empty(Host.Exceptions);
         }
 
+        [Fact]
+        public void AServerOnTheDataFolderKeepsThePlayerAcrossARestart()
+        {
+            using var run = new Run(toCenter: false);
+            int port = FlightServer.Server.FreePort();
+            var server = new FlightServer.Server(run.DataPath);
+            server.Start(port);
+            Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
+            try
+            {
+                run.Do("wait 8");
+                Register(run, Nick());
+                server.Stop();
+                server = new FlightServer.Server(run.DataPath);
+                server.Start(port);
+                FlightPlayer.Game.Boot(run.DataPath);
+                run.Do("wait 8");
+                Clear(run, 3, 0, 9000);
+                Assert.Equal(9000, ServerScore(3, 0));
+                run.Do("touch OnTouchRanking", "wait 1");
+                Assert.Equal(g.gl.Nickname, Rows(0).Single(r => r.mine).nick);
+                Assert.Empty(Host.Exceptions);
+            }
+            finally
+            {
+                server.Stop();
+                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", Run.Server.Url + "EasyFlight/");
+            }
+        }
+
         /// <summary>The shown rows of the ranking tab's list: rank, nickname, and whether it is marked as the player's.</summary>
         static List<(string rank, string nick, bool mine)> Rows(int tab)
         {
