@@ -180,8 +180,8 @@ namespace FlightServer
             {
                 if (tab == 0)
                 {
-                    var perMission = u.best.GroupBy(b => b.Key.m).Select(g => g.Max(b => b.Value)).ToList();
-                    if (perMission.Count > 0) rows.Add((u, -1, perMission.Sum(), perMission.Sum(Star)));
+                    var perMission = u.best.GroupBy(b => b.Key.m).Select(g => (m: g.Key, score: g.Max(b => b.Value))).ToList();
+                    if (perMission.Count > 0) rows.Add((u, -1, perMission.Sum(b => b.score), perMission.Sum(b => Star(b.m, b.score))));
                 }
                 else
                 {
@@ -208,8 +208,15 @@ namespace FlightServer
             return n + sb.ToString() + Sep + "get_rank_ok";
         }
 
-        // Stars of one mission's best score, by the game's thresholds at star level 0 (the server has no mission table).
-        static int Star(int score) => score >= 10000 ? 3 : score >= 9500 ? 2 : score > 0 ? 1 : 0;
+        // Each mission's star level: the last column of the shipped mission table (src/Resources/Data/mission.txt, copied beside the server).
+        static readonly int[] StarLevels = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "mission.txt")).Select(l => int.Parse(l.Split('\t')[22])).ToArray();
+
+        // Stars of one mission's best score: the thresholds of Global.GetMissionStar, mirrored here (the server does not reference the game).
+        static int Star(int mission, int score)
+        {
+            int three = StarLevels[mission] >= 1 && StarLevels[mission] <= 4 ? 10000 - 500 * StarLevels[mission] : 10000;
+            return score >= three ? 3 : score >= three - 500 ? 2 : score > 0 ? 1 : 0;
+        }
 
         // Unpaid: nothing restored. Paid: each receipt's productId (JSON field if present, else the receipt text itself).
         string Restore(IEnumerable<string> receipts)

@@ -153,6 +153,7 @@ namespace FlightGame.Tests
             var vc = run.View<RankingVC>();
             var mine = Rows(0).Single(r => r.mine);
             Assert.Equal((RankingVC.my_rank.ToString(), b), (mine.rank, mine.nick));
+            Assert.Equal(3, RankingVC.my_star); // 9,000 on mission 12, whose star level is 2
 
             var text = run.Do("touch OnTouchTab 1", "touch OnTouchMenu 0", "touch RankingMissionScroll_0.OnTouchItem 12", "wait 1", "views");
             Assert.Contains("text_selected_index: Mission 13 :", text);
