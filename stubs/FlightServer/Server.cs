@@ -128,7 +128,7 @@ namespace FlightServer
                 try
                 {
                     if (path.EndsWith("login/check_version.php")) return Version;
-                    if (path.EndsWith("login/register_nickname.php")) return RegisterNickname(f[0]);
+                    if (path.EndsWith("login/register_nickname.php")) return RegisterNickname(body);
                     if (path.EndsWith("mission/register_score.php")) return RegisterScore(f);
                     if (path.EndsWith("info/get_rank_1.php")) return GetRank(f);
                     if (path.EndsWith("in_app/verify_receipt_android.php")) return ReceiptsPaid ? "0" : "1";

@@ -89,6 +89,8 @@ namespace FlightGame.Tests
         public void AClearedMissionsScoreIsUploadedOnlyWithARegisteredNickname()
         {
             using var run = new Run();
+            Register(run, "p` q");
+            Assert.Contains("textMessage: That nickname cannot be used. Try another.", run.Do("views", "touch closeMessage"));
             Assert.DoesNotContain(Clear(run, 3, 0, 9000), r => r.Contains("register_score"));
             Assert.Equal(0, ServerScore(3, 0));
             Register(run, Nick());
