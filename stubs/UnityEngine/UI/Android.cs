@@ -47,7 +47,7 @@ namespace UnityEngine
             {
                 case "javaGetDeviceID": Send("GameManager", "SetDeviceID", SystemInfo.deviceUniqueIdentifier); break;
                 case "javaGetFileDirectory": Send("GameManager", "SetFileDirectory", Application.persistentDataPath); break;
-                case "javaInAppInfo": Send("StoreVC", "unityInAppInfo", string.Join("` ", Products.Select((p, i) => i == 0 ? "$4.99" : "$0.99"))); break;
+                case "javaInAppInfo": Send("StoreVC", "unityInAppInfo", string.Join("` ", Products.Select((p, i) => i == 0 ? "$4.99" : "$0.9" + i))); break;
                 case "javaInAppPurchase":
                     int item = Convert.ToInt32(args[0]);
                     if (Paid && item >= 0 && item < Products.Length)
