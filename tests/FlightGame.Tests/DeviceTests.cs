@@ -49,7 +49,7 @@ namespace FlightGame.Tests
         }
 
         [Fact]
-        public void PaidPlaneUnlocksAndStaysUnlockedAfterARestart()
+        public void PaidPlaneUnlocksStaysUnlockedAfterARestartAndIsRestoredOnAFreshDataFolder()
         {
             using var run = new Run();
             AndroidDevice.Paid = true;
@@ -63,6 +63,10 @@ namespace FlightGame.Tests
             Assert.True(g.gl.PlaneModelUnlock[3]);
             Assert.DoesNotContain("TextName: B737-7", text);
             Assert.Contains("TextName: B747-8I", text);
+            Game.Boot(Path.Combine(run.DataPath, "fresh"));
+            Assert.Contains("TextName: B737-7", run.Do("wait 8", "touch OnTouchStore", "wait 3", "views"));
+            Assert.DoesNotContain("TextName: B737-7", run.Do("touch OnTouchRestore", "wait 2", "views"));
+            Assert.True(g.gl.PlaneModelUnlock[3]);
             Assert.Empty(Host.Exceptions);
         }
 

@@ -27,6 +27,7 @@ namespace FlightGame.Tests
             }
             server.ReceiptsPaid = false;
             AndroidDevice.Paid = false;
+            AndroidDevice.Bought.Clear();
             Directory.CreateDirectory(DataPath);
             Game.Boot(DataPath);
             commands = new Commands(output);

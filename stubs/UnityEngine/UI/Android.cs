@@ -1,5 +1,6 @@
 // Stand-in for Unity's Android bridge (Unity is not on this machine): UnityPlayer.currentActivity is a plain device answering the game's java* calls.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -33,6 +34,8 @@ namespace UnityEngine
     {
         /// <summary>Billing pays only when a test's own call sets this; otherwise every purchase fails.</summary>
         public static bool Paid;
+        /// <summary>The products bought while Paid was set, in memory for this process only: what restore answers. Tests clear it with Paid.</summary>
+        public static readonly List<string> Bought = new List<string>();
         /// <summary>The setting naming the image file the gallery picks; unset: nothing is picked.</summary>
         public const string GallerySetting = "FLIGHTGAME_GALLERY";
         // Products in purchase-index order: the full version, then the planes in the order of the price list.
@@ -51,16 +54,21 @@ namespace UnityEngine
                 case "javaInAppPurchase":
                     int item = Convert.ToInt32(args[0]);
                     if (Paid && item >= 0 && item < Products.Length)
-                        Send("StoreVC", "unityInAppPurchase", "standin-signature` {\"productId\":\"com.sysatec.easyflight." + Products[item] + "\"}` standin-payload");
+                    {
+                        Bought.Add(Products[item]);
+                        Send("StoreVC", "unityInAppPurchase", Receipt(Products[item]) + "` standin-payload");
+                    }
                     else Send("StoreVC", "unityInAppPurchaseFail", null);
                     break;
-                case "javaRestorePurchases": Send("StoreVC", "unityRestorePurchases", "0"); break;
+                case "javaRestorePurchases": Send("StoreVC", "unityRestorePurchases", string.Join("` ", Bought.Select(Receipt).Prepend(Bought.Count.ToString()))); break;
                 case "javaOpenGallery":
                     string file = Environment.GetEnvironmentVariable(GallerySetting);
                     if (!string.IsNullOrEmpty(file)) Send("PhotoVC", "unitySetPhoto", file);
                     break;
             }
         }
+
+        static string Receipt(string product) => "standin-signature` {\"productId\":\"com.sysatec.easyflight." + product + "\"}";
 
         static void Send(string objectName, string methodName, string value)
         {
