@@ -2,12 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using BigGustave;
 using TGlib;
 
 namespace FlightServer
@@ -236,33 +236,7 @@ namespace FlightServer
                 .Concat(users.SelectMany(u => u.best.Select(b => "S\t" + u.id + "\t" + b.Key.m + "\t" + b.Key.p + "\t" + b.Value))));
         }
 
-        // A blank (white) RGB PNG; ADmanager keeps only images of at least 32x32.
-        static byte[] MakePng(int w, int h)
-        {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                for (int y = 0; y < h; y++) { z.WriteByte(0); z.Write(Enumerable.Repeat((byte)255, w * 3).ToArray()); }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            Chunk(png, "IHDR", new byte[] { 0, 0, (byte)(w >> 8), (byte)w, 0, 0, (byte)(h >> 8), (byte)h, 8, 2, 0, 0, 0 });
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            byte[] td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in td)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-            }
-            crc = ~crc;
-            s.Write(new[] { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length });
-            s.Write(td);
-            s.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
-        }
+        // A blank (white) PNG, through BigGustave as the engine stand-in encodes; ADmanager keeps only images of at least 32x32.
+        static byte[] MakePng(int w, int h) => PngBuilder.FromBgra32Pixels(Enumerable.Repeat((byte)255, w * h * 4).ToArray(), w, h, false).Save();
     }
 }
