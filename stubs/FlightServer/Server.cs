@@ -2,12 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using BigGustave;
 using TGlib;
 
 namespace FlightServer
@@ -128,7 +128,7 @@ namespace FlightServer
                 try
                 {
                     if (path.EndsWith("login/check_version.php")) return Version;
-                    if (path.EndsWith("login/register_nickname.php")) return RegisterNickname(f[0]);
+                    if (path.EndsWith("login/register_nickname.php")) return RegisterNickname(body);
                     if (path.EndsWith("mission/register_score.php")) return RegisterScore(f);
                     if (path.EndsWith("info/get_rank_1.php")) return GetRank(f);
                     if (path.EndsWith("in_app/verify_receipt_android.php")) return ReceiptsPaid ? "0" : "1";
@@ -180,8 +180,8 @@ namespace FlightServer
             {
                 if (tab == 0)
                 {
-                    var perMission = u.best.GroupBy(b => b.Key.m).Select(g => g.Max(b => b.Value)).ToList();
-                    if (perMission.Count > 0) rows.Add((u, -1, perMission.Sum(), perMission.Sum(Star)));
+                    var perMission = u.best.GroupBy(b => b.Key.m).Select(g => (m: g.Key, score: g.Max(b => b.Value))).ToList();
+                    if (perMission.Count > 0) rows.Add((u, -1, perMission.Sum(b => b.score), perMission.Sum(b => Star(b.m, b.score))));
                 }
                 else
                 {
@@ -208,8 +208,15 @@ namespace FlightServer
             return n + sb.ToString() + Sep + "get_rank_ok";
         }
 
-        // Stars of one mission's best score, by the game's thresholds at star level 0 (the server has no mission table).
-        static int Star(int score) => score >= 10000 ? 3 : score >= 9500 ? 2 : score > 0 ? 1 : 0;
+        // Each mission's star level: the last column of the shipped mission table (src/Resources/Data/mission.txt, copied beside the server).
+        static readonly int[] StarLevels = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "mission.txt")).Select(l => int.Parse(l.Split('\t')[22])).ToArray();
+
+        // Stars of one mission's best score: the thresholds of Global.GetMissionStar, mirrored here (the server does not reference the game).
+        static int Star(int mission, int score)
+        {
+            int three = StarLevels[mission] >= 1 && StarLevels[mission] <= 4 ? 10000 - 500 * StarLevels[mission] : 10000;
+            return score >= three ? 3 : score >= three - 500 ? 2 : score > 0 ? 1 : 0;
+        }
 
         // Unpaid: nothing restored. Paid: each receipt's productId (JSON field if present, else the receipt text itself).
         string Restore(IEnumerable<string> receipts)
@@ -229,33 +236,7 @@ namespace FlightServer
                 .Concat(users.SelectMany(u => u.best.Select(b => "S\t" + u.id + "\t" + b.Key.m + "\t" + b.Key.p + "\t" + b.Value))));
         }
 
-        // A blank (white) RGB PNG; ADmanager keeps only images of at least 32x32.
-        static byte[] MakePng(int w, int h)
-        {
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                for (int y = 0; y < h; y++) { z.WriteByte(0); z.Write(Enumerable.Repeat((byte)255, w * 3).ToArray()); }
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            Chunk(png, "IHDR", new byte[] { 0, 0, (byte)(w >> 8), (byte)w, 0, 0, (byte)(h >> 8), (byte)h, 8, 2, 0, 0, 0 });
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            byte[] td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in td)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-            }
-            crc = ~crc;
-            s.Write(new[] { (byte)(data.Length >> 24), (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length });
-            s.Write(td);
-            s.Write(new[] { (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc });
-        }
+        // A blank (white) PNG, through BigGustave as the engine stand-in encodes; ADmanager keeps only images of at least 32x32.
+        static byte[] MakePng(int w, int h) => PngBuilder.FromBgra32Pixels(Enumerable.Repeat((byte)255, w * h * 4).ToArray(), w, h, false).Save();
     }
 }

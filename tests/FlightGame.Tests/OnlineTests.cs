@@ -89,6 +89,8 @@ namespace FlightGame.Tests
         public void AClearedMissionsScoreIsUploadedOnlyWithARegisteredNickname()
         {
             using var run = new Run();
+            Register(run, "p` q");
+            Assert.Contains("textMessage: That nickname cannot be used. Try another.", run.Do("views", "touch closeMessage"));
             Assert.DoesNotContain(Clear(run, 3, 0, 9000), r => r.Contains("register_score"));
             Assert.Equal(0, ServerScore(3, 0));
             Run.Server.Handle("login/register_nickname.php", "taken");
@@ -99,6 +101,36 @@ namespace FlightGame.Tests
             Assert.Contains(sent, r => r.StartsWith("/EasyFlight/mission/register_score.php [3` 0` ") && r.EndsWith("` " + g.gl.UserID + "` " + g.gl.Passwd + "] -> register_score_ok"));
             Assert.Equal(9000, ServerScore(3, 0));
             Assert.Empty(Host.Exceptions);
+        }
+
+        [Fact]
+        public void AServerOnTheDataFolderKeepsThePlayerAcrossARestart()
+        {
+            using var run = new Run(toCenter: false);
+            int port = FlightServer.Server.FreePort();
+            var server = new FlightServer.Server(run.DataPath);
+            server.Start(port);
+            Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
+            try
+            {
+                run.Do("wait 8");
+                Register(run, Nick());
+                server.Stop();
+                server = new FlightServer.Server(run.DataPath);
+                server.Start(port);
+                FlightPlayer.Game.Boot(run.DataPath);
+                run.Do("wait 8");
+                Clear(run, 3, 0, 9000);
+                Assert.Equal(9000, ServerScore(3, 0));
+                run.Do("touch OnTouchRanking", "wait 1");
+                Assert.Equal(g.gl.Nickname, Rows(0).Single(r => r.mine).nick);
+                Assert.Empty(Host.Exceptions);
+            }
+            finally
+            {
+                server.Stop();
+                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", Run.Server.Url + "EasyFlight/");
+            }
         }
 
         /// <summary>The shown rows of the ranking tab's list: rank, nickname, and whether it is marked as the player's.</summary>
@@ -126,6 +158,7 @@ namespace FlightGame.Tests
             var vc = run.View<RankingVC>();
             var mine = Rows(0).Single(r => r.mine);
             Assert.Equal((RankingVC.my_rank.ToString(), b), (mine.rank, mine.nick));
+            Assert.Equal(3, RankingVC.my_star); // 9,000 on mission 12, whose star level is 2
 
             var text = run.Do("touch OnTouchTab 1", "touch OnTouchMenu 0", "touch RankingMissionScroll_0.OnTouchItem 12", "wait 1", "views");
             Assert.Contains("text_selected_index: Mission 13 :", text);
