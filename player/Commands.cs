@@ -120,7 +120,7 @@ namespace FlightPlayer
             var all = root.GetComponentsInChildren<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();
             string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
             if (!name.Contains('/') && !name.All(char.IsDigit)) return all.FirstOrDefault(t => t.name == name);
-            all = all.Where(t => t.GetComponents<Button>().Length > 0 && Shown(t)).ToList();
+            all = all.Where(t => t.gameObject.GetComponents<Button>().Length > 0 && Shown(t)).ToList();
             var exact = all.FirstOrDefault(t => t.name == name || Path(t).EndsWith("/" + name));
             if (exact != null || !name.All(char.IsDigit)) return exact;
             var numbered = all.Where(t => t.name.EndsWith(name) && t.name.Length > name.Length && !char.IsDigit(t.name[t.name.Length - name.Length - 1])).ToList();

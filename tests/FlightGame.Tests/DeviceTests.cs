@@ -18,7 +18,6 @@ namespace FlightGame.Tests
         {
             using var run = new Run();
             var text = run.Do("touch OnTouchStore", "wait 3", "views");
-            Assert.Contains("TextName: B737-7", text);
             Assert.Matches(@"Text: \$0\.95\n  TextIndex: \d+\n  TextName: B737-7\n", text);
             text = run.Do("touch OnTouchItem ButtonBuy", "wait 1", "views", "touch closeMessage", "touch OnTouchMissionPackBuy", "wait 1", "views");
             Assert.Contains("javaInAppPurchase(5)", text);

@@ -81,6 +81,7 @@ namespace FlightGame.Tests
             Assert.True(Shown("page_3/item_2/ImageLock"));
             Assert.Contains("button page_3/item_2 is disabled", run.Do("touch OnTouchRight", "touch OnTouchRight", "touch OnTouchRight", "wait 1", "touch OnTouchItem page_3/item_2"));
             Assert.True(Shown("page_button4/ImageFill"));
+            Assert.Contains("no button 6 for OnTouchItem", run.Do("touch OnTouchItem 6"));
             var report = run.Do("touch OnTouchLeft", "wait 1", "touch OnTouchItem page_2/item_2", "wait 1", "views");
             Assert.Contains("text_mission_number: NO. 15", report);
             Assert.Contains("text_mission_name: Take-off and Landing", report);

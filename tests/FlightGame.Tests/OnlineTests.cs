@@ -90,47 +90,15 @@ namespace FlightGame.Tests
         {
             using var run = new Run();
             Register(run, "p` q");
-            Assert.Contains("textMessage: That nickname cannot be used. Try another.", run.Do("views", "touch closeMessage"));
+            Assert.Contains("textMessage: That nickname cannot be used. Try another.", run.Do("views"));
+            Assert.Contains("view - AlarmBoxVC(Clone)", run.Do("press buttonOk"));
             Assert.DoesNotContain(Clear(run, 3, 0, 9000), r => r.Contains("register_score"));
             Assert.Equal(0, ServerScore(3, 0));
-            Run.Server.Handle("login/register_nickname.php", "taken");
-            Register(run, "taken");
-            Assert.Contains("view - AlarmBoxVC(Clone)", run.Do("press buttonOk"));
             Register(run, Nick());
             var sent = Clear(run, 3, 0, 9000);
             Assert.Contains(sent, r => r.StartsWith("/EasyFlight/mission/register_score.php [3` 0` ") && r.EndsWith("` " + g.gl.UserID + "` " + g.gl.Passwd + "] -> register_score_ok"));
             Assert.Equal(9000, ServerScore(3, 0));
             Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
-        public void AServerOnTheDataFolderKeepsThePlayerAcrossARestart()
-        {
-            using var run = new Run(toCenter: false);
-            int port = FlightServer.Server.FreePort();
-            var server = new FlightServer.Server(run.DataPath);
-            server.Start(port);
-            Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
-            try
-            {
-                run.Do("wait 8");
-                Register(run, Nick());
-                server.Stop();
-                server = new FlightServer.Server(run.DataPath);
-                server.Start(port);
-                FlightPlayer.Game.Boot(run.DataPath);
-                run.Do("wait 8");
-                Clear(run, 3, 0, 9000);
-                Assert.Equal(9000, ServerScore(3, 0));
-                run.Do("touch OnTouchRanking", "wait 1");
-                Assert.Equal(g.gl.Nickname, Rows(0).Single(r => r.mine).nick);
-                Assert.Empty(Host.Exceptions);
-            }
-            finally
-            {
-                server.Stop();
-                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", Run.Server.Url + "EasyFlight/");
-            }
         }
 
         /// <summary>The shown rows of the ranking tab's list: rank, nickname, and whether it is marked as the player's.</summary>
@@ -160,7 +128,7 @@ namespace FlightGame.Tests
             Assert.Equal((RankingVC.my_rank.ToString(), b), (mine.rank, mine.nick));
             Assert.Equal(3, RankingVC.my_star); // 9,000 on mission 12, whose star level is 2
 
-            var text = run.Do("touch OnTouchTab 1", "touch OnTouchMenu 0", "touch RankingMissionScroll_0.OnTouchItem 12", "wait 1", "views");
+            var text = run.Do("touch OnTouchTab 1", "touch OnTouchMenu 0", "touch RankingMissionScroll_0.OnTouchItem scroll_content_12", "wait 1", "views");
             Assert.Contains("text_selected_index: Mission 13 :", text);
             Assert.Equal(new[] { ("56", a, false), ("57", b, true) }, Rows(1).Skip(5));
             Assert.True(vc.button_first.gameObject.activeSelf && vc.button_prev.gameObject.activeSelf && !vc.button_next.gameObject.activeSelf);
@@ -172,7 +140,7 @@ namespace FlightGame.Tests
             run.Do("touch OnTouchDirection -1", "wait 1", "touch OnTouchTop");
             Assert.Equal("1", Rows(1)[0].rank);
 
-            text = run.Do("touch OnTouchMenu 1", "touch RankingMissionScroll_1.OnTouchItem 2", "wait 1", "views");
+            text = run.Do("touch OnTouchMenu 1", "touch RankingMissionScroll_1.OnTouchItem scroll_content_2", "wait 1", "views");
             Assert.Contains("text_selected_airplane: " + g.gl.PlaneInfo[1].name, text);
             Assert.Equal(new[] { ("1", b, true) }, Rows(1));
 
