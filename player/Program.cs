@@ -13,7 +13,7 @@ namespace FlightPlayer
             {
                 server = new FlightServer.Server(args.Length > 0 ? args[0] : Host.DataPath);
                 server.Start(FlightServer.Server.FreePort());
-                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
+                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "game/");
             }
             Host.Echo = true;
             Game.Boot(args.Length > 0 ? args[0] : null);

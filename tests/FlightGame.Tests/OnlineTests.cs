@@ -72,7 +72,7 @@ namespace FlightGame.Tests
             using (var run = new Run(toCenter: false))
             {
                 var seen = Requests(run, "wait 8");
-                Assert.Contains("/EasyFlight/login/check_version.php [] -> 1.0.0", seen);
+                Assert.Contains("/game/login/check_version.php [] -> 1.0.0", seen);
                 Assert.Equal(Setting, Global.IP);
             }
             var down = Down(() =>
@@ -82,7 +82,7 @@ namespace FlightGame.Tests
                 Assert.Equal(Setting, Global.IP);
                 Assert.Empty(Host.Exceptions);
             });
-            Assert.Equal(2, down.Count(l => l == "POST /EasyFlight/login/check_version.php HTTP/1.1"));
+            Assert.Equal(2, down.Count(l => l == "POST /game/login/check_version.php HTTP/1.1"));
         }
 
         [Fact]
@@ -96,7 +96,7 @@ namespace FlightGame.Tests
             Assert.Equal(0, ServerScore(3, 0));
             Register(run, Nick());
             var sent = Clear(run, 3, 0, 9000);
-            Assert.Contains(sent, r => r.StartsWith("/EasyFlight/mission/register_score.php [3` 0` ") && r.EndsWith("` " + g.gl.UserID + "` " + g.gl.Passwd + "] -> register_score_ok"));
+            Assert.Contains(sent, r => r.StartsWith("/game/mission/register_score.php [3` 0` ") && r.EndsWith("` " + g.gl.UserID + "` " + g.gl.Passwd + "] -> register_score_ok"));
             Assert.Equal(9000, ServerScore(3, 0));
             Assert.Empty(Host.Exceptions);
         }

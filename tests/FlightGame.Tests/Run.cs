@@ -23,7 +23,7 @@ namespace FlightGame.Tests
             {
                 server = new FlightServer.Server();
                 server.Start(FlightServer.Server.FreePort());
-                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "EasyFlight/");
+                Environment.SetEnvironmentVariable("FLIGHTGAME_SERVER", server.Url + "game/");
             }
             server.ReceiptsPaid = false;
             AndroidDevice.Paid = false;
