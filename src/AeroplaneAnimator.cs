@@ -123,6 +123,7 @@ public class AeroplaneAnimator : MonoBehaviour
 			LandingGearAni[i].Play();
 		}
 
+		StopAllCoroutines();
 		StartCoroutine(CompleteChangeLandingGear(down));	
 	}
 
@@ -197,6 +198,7 @@ public class AeroplaneAnimator : MonoBehaviour
 				}
 			}
 		}
+		CreateBreakLandingGear();
 
 		// Trails
 		SetTrailsActive(true);
@@ -215,7 +217,8 @@ public class AeroplaneAnimator : MonoBehaviour
 		}
 		else
 		{
-			g.plane_controller.Wheels[landingGearType].enabled = false;
+			if (g.plane_controller.Wheels[landingGearType] != null)
+				g.plane_controller.Wheels[landingGearType].enabled = false;
 
 			if (landingGearType < landing_gear_mesh.Length && landing_gear_mesh[landingGearType] != null)
 			{

@@ -141,7 +141,7 @@ public class CameraManager : MonoBehaviour {
 			multiTouch ();
 			// Leftover drag velocity decays by 0.91 each frame, giving inertia after release until
 			// the integer-truncated components reach zero.
-			if (isCameraRotating () && touch_vec.sqrMagnitude > 0) {
+			if (!is_camera_move && isCameraRotating () && touch_vec.sqrMagnitude > 0) {
 				touch_vec *= 0.91f;
 				cameraRotate (touch_vec);
 			}
@@ -200,10 +200,10 @@ public class CameraManager : MonoBehaviour {
 			}
 		} else {
 			mode m = (mode)(PlayerPrefs.GetInt ("FLIGHT_CAMERA_MODE", 0) == 0 ? 0 : 1);
-			if (m == mode.Follow) {
-				Fixed = true;
-			} else {
+			if (m != Mode) {
 				ChangeCameraMode ();
+			} else if (m == mode.Follow) {
+				Fixed = true;
 			}
 		}
 

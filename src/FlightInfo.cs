@@ -660,6 +660,7 @@ public class FlightInfo : BaseObject {
         buttonPause.gameObject.SetActive(false);
         flight_info_3d.SetActive(true);
         for (int i = 0; i < rectTrIndicateDirection.Length; i++) {
+            rectTrIndicateDirection[i].DOKill();
             rectTrIndicateDirection[i].gameObject.SetActive(false);
         }
         if (!g.gl.FreeFlight)
@@ -719,10 +720,11 @@ public class FlightInfo : BaseObject {
 
     public void UpdateAdditionalMissionInfo(string content, bool instant = false) {
         textAdditionalMissionInfo.text = content;
+        // A new message cancels the earlier 5-second timer, so only the newest instant message is
+        // cleared.
+        StopCoroutine("ResetTextAdditionalMissionInfo");
         if (instant) {
-            // Each call starts its own 5-second timer, so an earlier timer can clear text that a
-            // later call has just set.
-            StartCoroutine(ResetTextAdditionalMissionInfo());
+            StartCoroutine("ResetTextAdditionalMissionInfo");
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using DG.Tweening;
@@ -376,39 +377,39 @@ public class Global : MonoBehaviour
                     PlaneInfo[i].pay = plane_info.PayType.InApp;
                     break;
             }
-            PlaneInfo[i].mass = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].max_engine_power = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].lift = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].pitchEffectScale = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].rollEffectScale = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].controlFailSpeed = float.Parse(item_text[val_idx++]);
+            PlaneInfo[i].mass = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].max_engine_power = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].lift = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].pitchEffectScale = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].rollEffectScale = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].controlFailSpeed = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
 
             PlaneInfo[i].trail_pos = Vector3.zero;
             for (int j = 0; j < 3; j++)
             {
-                PlaneInfo[i].trail_pos[j] = float.Parse(item_text[val_idx++]);
+                PlaneInfo[i].trail_pos[j] = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             }
 
-            PlaneInfo[i].camera_distance = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].camera_height = float.Parse(item_text[val_idx++]);
+            PlaneInfo[i].camera_distance = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].camera_height = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
 
             PlaneInfo[i].fuel_nozzle_pos = Vector3.zero;
             for (int j = 0; j < 3; j++)
             {
-                PlaneInfo[i].fuel_nozzle_pos[j] = float.Parse(item_text[val_idx++]);
+                PlaneInfo[i].fuel_nozzle_pos[j] = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             }
 
             PlaneInfo[i].engine_pos = Vector3.zero;
             for (int j = 0; j < 3; j++)
             {
-                PlaneInfo[i].engine_pos[j] = float.Parse(item_text[val_idx++]);
+                PlaneInfo[i].engine_pos[j] = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             }
 
-            PlaneInfo[i].front_camera_z = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].length = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].height = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].wing_span = float.Parse(item_text[val_idx++]);
-            PlaneInfo[i].speed = float.Parse(item_text[val_idx++]);
+            PlaneInfo[i].front_camera_z = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].length = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].height = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].wing_span = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            PlaneInfo[i].speed = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             PlaneInfo[i].flight_range = int.Parse(item_text[val_idx++]);
             PlaneInfo[i].max_payload = int.Parse(item_text[val_idx++]);
 
@@ -458,10 +459,10 @@ public class Global : MonoBehaviour
             MissionInfo[i].time_limit = int.Parse(item_text[val_idx++]);
             // This column after time_limit is skipped and not read.
             val_idx++;
-            MissionInfo[i].wind_speed = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].wind_direction = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].wind_noise_strength = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].wind_noise_delay = float.Parse(item_text[val_idx++]);
+            MissionInfo[i].wind_speed = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].wind_direction = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].wind_noise_strength = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].wind_noise_delay = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             switch (int.Parse(item_text[val_idx++]))
             {
                 case 0:
@@ -477,11 +478,11 @@ public class Global : MonoBehaviour
                     MissionInfo[i].day = mission_info.DayType.Day;
                     break;
             }
-            MissionInfo[i].light = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].rain_strength = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].fog_strength = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].plane_speed = float.Parse(item_text[val_idx++]);
-            MissionInfo[i].throttle = float.Parse(item_text[val_idx++]);
+            MissionInfo[i].light = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].rain_strength = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].fog_strength = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].plane_speed = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
+            MissionInfo[i].throttle = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             // Flag columns are true for any value above zero.
             int idx = int.Parse(item_text[val_idx++]);
             MissionInfo[i].takeoff = (idx > 0);
@@ -507,7 +508,7 @@ public class Global : MonoBehaviour
             for (int j = 0; j < 2; j++)
             {
                 // Vector2 is a struct, so indexing into the field writes its components in place.
-                AirportInfo[i].airport_pos[j] = float.Parse(item_text[val_idx++]);
+                AirportInfo[i].airport_pos[j] = float.Parse(item_text[val_idx++], CultureInfo.InvariantCulture);
             }
             AirportInfo[i].code = item_text[val_idx++];
             AirportInfo[i].skybox = int.Parse(item_text[val_idx++]);

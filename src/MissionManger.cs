@@ -945,8 +945,9 @@ public class MissionManger : BaseObject
 
         // The tween restarts itself when it completes, so the phone keeps tilting until it is
         // killed.
+        PhoneDirection tweened_direction = phone_direction;
         tr_phone_pivot.DOLocalRotate(v, 1.0f, RotateMode.Fast).OnComplete(delegate() {
-            AnimatePhoneModel(phone_direction);
+            AnimatePhoneModel(tweened_direction);
         });
     }
 

@@ -16,10 +16,10 @@ public class RunwayCollision : MonoBehaviour
             {
                 var smooth = Resources.Load<PhysicMaterial>("FlightSimulator/SmoothSurface");
                 var runway_collider = GetComponent<MeshCollider>();
-                // Only the flag is set here; the loaded material is never assigned to the
-                // collider.
+                // The smooth material is assigned once, on the body's first contact.
                 if (runway_collider != null && smooth != null)
                 {
+                    runway_collider.material = smooth;
                     material_added = true;
                 }
             }

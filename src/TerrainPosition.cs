@@ -82,8 +82,7 @@ public class TerrainPosition : MonoBehaviour
             trTerrain[i].position += terrain_offset;
         }
 
-        // Vector3.one shifts airports on all three axes by airport_y, not just upward.
-        var airport_offset = Vector3.one * airport_y;
+        var airport_offset = Vector3.up * airport_y;
         for (int i = 0; i < trAirport.Length; i++)
         {
             trAirport[i].position += airport_offset;

@@ -26,9 +26,8 @@ public class TestSplineTime : MonoBehaviour {
 				GameObject objTextTime = Instantiate (prefabTextTime);
 				objTextTime.transform.SetParent (trCanvas, false);
 				objTextTime.transform.position = spline.GetPoint (stepSize * i);
-				// The direction vector is used as Euler angles, and the label is then turned 180°
-				// to face back.
-				objTextTime.transform.rotation = Quaternion.Euler (spline.GetDirection (stepSize * i));
+				// The label faces along the spline's direction, and is then turned 180° to face back.
+				objTextTime.transform.rotation = Quaternion.LookRotation (spline.GetDirection (stepSize * i));
 				objTextTime.transform.Rotate (0, 180f, 0, Space.Self);
 				// Scales labels to 0.625.
 				objTextTime.transform.localScale = Vector3.one * 500.0f/800.0f;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,8 +10,13 @@ namespace FlightGame.Tests
         [Fact]
         public void BootGoesFromLogoThroughTitleToTheMainMenuWithItsLabels()
         {
+            // a device whose region writes decimals with a comma still reads the dot-decimal tables
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             using var run = new Run(toCenter: false);
             var text = run.Do("wait 8", "views");
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(1345.356f, g.gl.PlaneInfo[9].lift);
             Assert.Contains("scene Title", text);
             Assert.Contains("scene Center", text);
             Assert.Contains("text_mission: Missions", text);

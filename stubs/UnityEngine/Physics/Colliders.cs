@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
+        public PhysicMaterial material;
 
         protected Collider() { Physics.colliders.Add(this); }
 
