@@ -434,7 +434,7 @@ public class AirplaneSelectionVC : BaseObject
 		// Distance to the target, covered in five equal steps and then snapped exactly.
 		float gap = scrolling_layer.localPosition.x-(begin_drag_position.x - (current_idx*scroll_item_distance));
 		for(int i=0; i<5; i++) {
-			scrolling_layer.localPosition = new Vector3(scrolling_layer.localPosition.x - (gap/5f), 0, 0);
+			scrolling_layer.localPosition = new Vector3(scrolling_layer.localPosition.x - (gap/5f), scrolling_layer.localPosition.y, scrolling_layer.localPosition.z);
 			yield return new WaitForSeconds(0.01f);
 		}
 		scrolling_layer.localPosition = new Vector3(begin_drag_position.x - (current_idx*scroll_item_distance), scrolling_layer.localPosition.y, scrolling_layer.localPosition.z);

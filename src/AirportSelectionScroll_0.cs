@@ -274,6 +274,7 @@ public class AirportSelectionScroll_0 : MonoBehaviour
 
 	public void SetPageIndex(int index) {
 		UpdateView ();
+		StopCoroutine ("ScrollLayerFocus");
 		co_focus = StartCoroutine ("ScrollLayerFocus", index);
 	}
 

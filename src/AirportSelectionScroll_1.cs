@@ -264,6 +264,7 @@ public class AirportSelectionScroll_1 : MonoBehaviour
 
 	public void SetPageIndex(int index) {
 		UpdateView ();
+		StopCoroutine ("ScrollLayerFocus");
 		co_focus = StartCoroutine ("ScrollLayerFocus", index);
 	}
 

@@ -34,7 +34,7 @@ public class ButtonBanner : MonoBehaviour
                 {
                     current_idx = 2;
                 }
-                else if (list_cnt > 3)
+                else if (temp >= 9 && list_cnt > 3)
                 {
                     current_idx = 3;
                 }

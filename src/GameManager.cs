@@ -277,6 +277,8 @@ public class GameManager : MonoBehaviour
 
             ResponseFromServer(respond);
         }
+        if (www != null)
+            www.Dispose();
     }
 
     void ResponseFromServer(string content)

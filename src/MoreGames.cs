@@ -27,8 +27,8 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
     private bool is_init_complete;
 
     /// <summary>
-    /// Per-game arrays are filled in parallel and indexed by game index; at most MaxGameNum entries
-    /// are read, so a longer ad list would overrun them.
+    /// Per-game arrays are filled in parallel and indexed by game index; at most MaxGameNum usable
+    /// entries are kept, and the rest of a longer ad list is skipped.
     /// </summary>
     private int[] app_id = new int[MaxGameNum];
     private string[] ad_image_name = new string[MaxGameNum];
@@ -47,8 +47,8 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
     private bool scrolled;
 
     void Start() {
-        // Nothing is set up without g.gl, and unit_list stays null in that case.
-        if (g.gl == null) return;
+        // Nothing is set up without g.gl, so the carousel's Update is turned off in that case.
+        if (g.gl == null) { enabled = false; return; }
         unit_list = new List<GameObject>();
         begin_drag_position = scrolling_layer.localPosition;
         scrolling_layer.gameObject.SetActive(false);
@@ -58,7 +58,7 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
             // advances on success.
             List<ADmanager.ADdata> crossADList = new List<ADmanager.ADdata>(g.ad_mgr.GetADList(0));
             int cnt = 0;
-            for (int i = 0; i < crossADList.Count; i++) {
+            for (int i = 0; i < crossADList.Count && cnt < MaxGameNum; i++) {
                 app_id[cnt] = crossADList[i].app_id;
                 ad_image_name[cnt] = crossADList[i].file_name;
                 is_new_game[cnt] = crossADList[i].is_new ? 1 : 0;

@@ -14,6 +14,7 @@ public class NetworkObject : BaseObject
 {
     protected float www_timeout = 5.0f;
     private GameObject connecting_vc;
+    private int request_cnt;
 
 
     IEnumerator Request(string php_file, string body)
@@ -62,8 +63,10 @@ public class NetworkObject : BaseObject
             }
         }
 
-        // The overlay is removed before either callback runs, on success or failure.
-        closeConnectingVC();
+        // The overlay is removed once no other request is pending, before either callback runs,
+        // on success or failure.
+        if (--request_cnt == 0)
+            closeConnectingVC();
 
         if(www==null || !string.IsNullOrEmpty(www.error))
         {
@@ -77,6 +80,8 @@ public class NetworkObject : BaseObject
 
             ResponseFromServer(content);
         }
+        if (www != null)
+            www.Dispose();
     }
 
     virtual protected void ResponseFromServer(string content)
@@ -126,6 +131,7 @@ public class NetworkObject : BaseObject
             loadConnectingVC();
         }
 
+        request_cnt++;
         StartCoroutine(Request(php_file, body));
     }
 

@@ -229,8 +229,10 @@ public class PhotoVC : MonoBehaviour {
                 
                 touch_pos = Vector2.Lerp(t1.position, t2.position, 0.5f);
                 // Shifts the centre away from the pinch midpoint by (scale - 1) times their offset
-                // so the point under the fingers stays put while zooming.
-                Vector2 scaled_point = getScaledDifferencePoints(view_center, touch_pos, scale - 1);
+                // so the point under the fingers stays put while zooming. The midpoint is taken
+                // from screen pixels into the reference view, relative to its centre.
+                Vector2 pinch_point = new Vector2((touch_pos.x / Screen.width - 0.5f) * win_size.width, (touch_pos.y / Screen.height - 0.5f) * win_size.height);
+                Vector2 scaled_point = getScaledDifferencePoints(view_center, pinch_point, scale - 1);
                 view_center.x += touch_pos.x + scaled_point.x - past_touch_pos.x;
                 view_center.y += touch_pos.y + scaled_point.y - past_touch_pos.y;
                 past_touch_pos = touch_pos;
@@ -409,9 +411,11 @@ public class PhotoVC : MonoBehaviour {
 		float view_scale = 1f;
 		if(texture.width > texture.height){
 			if(texture.width > win_size.width){
-				// Only the longer side is checked, e.g. 2560x1000 gives 0.5.
+				// e.g. 2560x1000 gives 0.5.
 				view_scale = win_size.width / texture.width;
 			}
+			// A landscape photo can still be too tall for the 4:3 view, e.g. 1200x1000 gives 0.96.
+			view_scale = Mathf.Min(view_scale, win_size.height / texture.height);
 		}
 		else{
 			if(texture.height > win_size.height){

@@ -59,7 +59,7 @@ public class PlaneRotate : MonoBehaviour {
                 return;
             }
 
-            touch_pos = Input.GetTouch(0).position;
+            touch_pos = Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
 			rotatePlane(past_touch_pos - touch_pos);
 			
 		}else{
@@ -114,10 +114,10 @@ public class PlaneRotate : MonoBehaviour {
 		
 		// A pitch near zero or near 360 sets the tilt step that returns to the default angle.
 		if((planeModel.localEulerAngles.x%360) >= 0f && (planeModel.localEulerAngles.x%360) <= (rot_min_ang*-1f+1)) {
-			gap_y = -rot_ang - planeModel.localEulerAngles.x;
+			gap_y = rot_ang + planeModel.localEulerAngles.x;
 			
 		}else if((planeModel.localEulerAngles.x%360) <= 360f && (planeModel.localEulerAngles.x%360) >= (360f-rot_max_ang)) {
-			gap_y = 360f - rot_ang - planeModel.localEulerAngles.x;
+			gap_y = planeModel.localEulerAngles.x - 360f + rot_ang;
 		}
 		
 		float loog_cnt = 50f;
@@ -144,7 +144,7 @@ public class PlaneRotate : MonoBehaviour {
 			return;
 		
 		isHandle = true;
-        past_touch_pos = new Vector2(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y);
+        past_touch_pos = Input.touchCount > 0 ? new Vector2(Input.GetTouch(0).position.x, Input.GetTouch(0).position.y) : (Vector2)Input.mousePosition;
 	}
 
 	public void OnPointerUp()

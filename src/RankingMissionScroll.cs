@@ -274,7 +274,7 @@ public class RankingMissionScroll : MonoBehaviour {
 			return;
 		}
 		
-		float y = begin_drag_position.y + scrolling_layer.localPosition.y;
+		float y = scrolling_layer.localPosition.y - begin_drag_position.y;
 		// The layer counts as "top" until it has scrolled more than one row.
 		if(y > scroll_item_distance) {
 			RankingVC.is_scrolling_layer_top = false;
@@ -285,7 +285,7 @@ public class RankingMissionScroll : MonoBehaviour {
 		
 		Vector3 unit_vector = scrolling_layer.localPosition;
 		// Scroll distance measured in rows. For example, 130 pixels at 60 per row gives 2.16.
-		float offset = (begin_drag_position.y + unit_vector.y) / scroll_item_distance;
+		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
 		// Recycles rows only while more data lies below the last row. It waits until the view is
 		// more than one row past start_main_idx. With start 0 and offset 2.16, two rows move and
 		// start becomes 2.

@@ -166,7 +166,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 	{		
 		Vector3 unit_vector = scrolling_layer.localPosition;
 		// Row offset, computed the same way as in RankingMissionScroll.scrollViewDidScroll.
-		float offset = (begin_drag_position.y + unit_vector.y) / scroll_item_distance;
+		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
 		if(start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num && offset > start_main_idx + 1) {
 			int loop = (int)offset - start_main_idx;
 			for(int i = 0; i < loop; i++) {

@@ -160,7 +160,7 @@ public class RankingMissionScroll_1 : MonoBehaviour {
 		Vector3 unit_vector = scrolling_layer.localPosition;
 		// Row offset, computed as in the other lists. With 12 items and 14 rows, the recycle
 		// conditions are never met.
-		float offset = (begin_drag_position.y + unit_vector.y) / scroll_item_distance;
+		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
 		if(start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num && offset > start_main_idx + 1) {
 			int loop = (int)offset - start_main_idx;
 			for(int i = 0; i < loop; i++) {

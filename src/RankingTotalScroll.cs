@@ -228,7 +228,7 @@ public class RankingTotalScroll : MonoBehaviour
         if (total_item_num == 0)
             return;
 
-        float diff = begin_drag_position.y + scrolling_layer.localPosition.y;
+        float diff = scrolling_layer.localPosition.y - begin_drag_position.y;
         if (diff > scroll_item_distance)
         {
             RankingVC.is_scrolling_layer_top = false;
@@ -241,7 +241,7 @@ public class RankingTotalScroll : MonoBehaviour
 
         Vector3 scroll_local_position = scrolling_layer.localPosition;
         // Number of row pitches scrolled past; for pitch 100 and an offset of 350, idx is 3.5.
-        float idx = (begin_drag_position.y + scroll_local_position.y) / scroll_item_distance;
+        float idx = (scroll_local_position.y - begin_drag_position.y) / scroll_item_distance;
         if (start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num
             && idx > start_main_idx + 1) /* MAX_DISPLAY_SCROLL_NUM보다 스크롤 갯수가 큰 경우에 동작 */
         {

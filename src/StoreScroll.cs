@@ -527,6 +527,7 @@ public class StoreScroll : NetworkObject
 		// version.
 		if (g.gl.FullVersion)
 		{
+			EnableBuyButton(true);
 			string msg = "Sorry. No response from Google in-app server. Please try it later.";
 			showMessageBox(1, msg, 0);
 		}

@@ -148,6 +148,7 @@ public class StoreVC : NetworkObject
         // 응답이 없을 경우 처리
         if (g.gl.FullVersion == false)
         {
+            EnableBuyButton(true);
             string error = "Sorry. No response from Google in-app server. Please try it later.";
             showMessageBox(1, error, 0);
         }

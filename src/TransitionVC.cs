@@ -54,11 +54,12 @@ public class TransitionVC : MonoBehaviour
     IEnumerator LoadLevelCoroutine()
     {
         string nextLevelName = string.Empty;
-        // Without g.gl the object is destroyed but the coroutine still calls LoadScene with an
-        // empty name.
+        // Without g.gl the object is destroyed and nothing is loaded.
         if (g.gl == null)
         {
             Destroy(gameObject);
+            transition = false;
+            yield break;
         }
         else if (g.gl.FreeFlight)
         {

@@ -85,6 +85,12 @@ namespace FlightGame.Tests
                 run.Do("drag 600 400 20 10", "touch OnRotatePhoto");
                 Assert.Equal(new Vector2(40, 20), photo.rectTrImage.anchoredPosition);
                 Assert.Equal(90f, image.rectTransform.eulerAngles.z, 3);
+                // two fingers spread to 1.5 times about a point right of and above the centre: that point stays under them
+                Host.Touch(700, 450, TouchPhase.Began, 0); Host.Touch(820, 450, TouchPhase.Began, 1);
+                run.Do("wait 0.02");
+                Host.Touch(670, 450, TouchPhase.Moved, 0, -30, 0); Host.Touch(850, 450, TouchPhase.Moved, 1, 30, 0);
+                run.Do("wait 0.02");
+                Assert.Equal(new Vector2(0, -30), photo.rectTrImage.anchoredPosition);
                 run.Do("touch OnSetPhoto", "wait 1");
                 var saved = new Texture2D(2, 2);
                 Assert.True(saved.LoadImage(File.ReadAllBytes(Path.Combine(run.DataPath, "user.png"))));

@@ -108,7 +108,7 @@ namespace UnityStandardAssets.CrossPlatformInput
                     text_main_directions[i].color = g.gl.Yellow;
 
                     // 이후 진행 방향이 다음 텍스트로 넘겨저 있어야한다.
-                    if (calc_degree % 90 > i)
+                    if (calc_degree % 90 > 0)
                         text_main_directions[(++i) % 4].color = g.gl.Yellow;
                 }
             }

@@ -414,6 +414,7 @@ namespace WELTAREL.Advertisement
                     ResponseFromServerImage(www.texture, request_idx, tag);
                 }
             }
+            www.Dispose();
         }
     }
 }

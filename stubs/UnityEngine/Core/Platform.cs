@@ -73,6 +73,7 @@ namespace UnityEngine
         public static int touchCount => current.Length;
         public static Touch[] touches => (Touch[])current.Clone();
         public static Touch GetTouch(int index) => current[index];
+        public static Vector3 mousePosition => current.Length > 0 ? (Vector3)current[0].position : Vector3.zero;
 
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
