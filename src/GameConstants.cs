@@ -52,29 +52,6 @@ public static class GlobalConstants {
 	public const float METERPERFEET = GameConstants.Unit.Meter2Feet;
 }
 
-/// <summary>
-/// Mission indices with a scripted guide in MissionManger, as in GameConstants.Mission.
-/// </summary>
-public static class MissionManager {
-	public static class Weather {
-		public const int TUTORIAL_WARMING_UP = GameConstants.Mission.TutorialFlight1;
-		public const int TUTORIAL_FLIGHT = GameConstants.Mission.TutorialFlight2;
-		public const int TUTORIAL_LANDING = GameConstants.Mission.TutorialFlight3;
-		public const int TUTORIAL_CONTROL_PANEL = GameConstants.Mission.Takeoff1;
-		public const int TUTORIAL_TAKEOFF = GameConstants.Mission.Takeoff2;
-		public const int TUTORIAL_LANDING_ASSISTANT = GameConstants.Mission.BasicLanding1;
-		public const int RUNWAY_OBSTACLE = GameConstants.Mission.ObstacleOnRunway;
-		/// <summary>
-		/// The fuel-dumping mission (FlightManager: NOT_FUEL_DUMPING).
-		/// </summary>
-		public const int FUEL_CHANGE = GameConstants.Mission.EmergencyPatient;
-		/// <summary>
-		/// The one mission with its own height limit (FlightManager: 548.64 m, EXPLOSION above), which its guide states.
-		/// </summary>
-		public const int TYPHOON = GameConstants.Mission.BombInPlane;
-	}
-}
-
 public static class GameConstants {
 	// string
 	public const string Himalaya = "Himalaya";

@@ -70,21 +70,21 @@ public class MissionManger : BaseObject
             if (g.gl.MissionInfo[g.gl.SelectedMission].guide) {
                 LoadGuide();
 
-                // The typhoon mission shows its guide at once on load.
-                if (g.gl.SelectedMission == MissionManager.Weather.TYPHOON) {
+                // The bomb-in-plane mission shows its guide at once on load.
+                if (g.gl.SelectedMission == GameConstants.Mission.BombInPlane) {
                     UpdateGuide();
                 }
             }
 
-            if (g.gl.SelectedMission == MissionManager.Weather.RUNWAY_OBSTACLE) {
+            if (g.gl.SelectedMission == GameConstants.Mission.ObstacleOnRunway) {
                 Transform tr_obstacle = Instantiate(Resources.Load<Transform>("FlightSimulator/RunwayObstacle"));
                 runway_obstacle = tr_obstacle.GetComponent<RunwayObstacle>();
             }
                   
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP || 
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_TAKEOFF)
+            if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1 || 
+                g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2 ||
+                g.gl.SelectedMission == GameConstants.Mission.Takeoff1 ||
+                g.gl.SelectedMission == GameConstants.Mission.Takeoff2)
 
             {
                 obj_phone = Instantiate(Resources.Load<GameObject>("FlightSimulator/Phone"));
@@ -102,37 +102,37 @@ public class MissionManger : BaseObject
                 tr_gyro_arrows[1].gameObject.SetActive(false);
             }
 
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING)
+            if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1 ||
+                g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2 ||
+                g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3)
             {
                 enabled = true;
 
-                if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP) {
+                if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1) {
                     guide_idx = -1;
                     g.waypoint_mgr.ShowWaypointObject(false);
                     StartCoroutine("ProcessTutorial");
                 }
             }
 
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL)
+            if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2 ||
+                g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3 ||
+                g.gl.SelectedMission == GameConstants.Mission.Takeoff1)
             {
                 rectTr_highlight = Instantiate(Resources.Load<RectTransform>("FlightSimulator/UI/ImageHighlight"));
                 rectTr_highlight.transform.SetParent(flight_info.transform, false);
                 BlinkImage(rectTr_highlight.GetComponent<UnityEngine.UI.Image>());
 
-                if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT) {
+                if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2) {
                     CopyRectTransform("ImageNavigationDisplay", rectTr_highlight);
                 } 
-                else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING) {
+                else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3) {
                     CopyRectTransform("ImagePrimaryFlightDisplayGUI", rectTr_highlight);
                     rectTr_tutorial_arrow = Instantiate(Resources.Load<RectTransform>("FlightSimulator/UI/RectTrTutorialArrow"));
                     rectTr_tutorial_arrow.transform.SetParent(flight_info.transform, false);
                     rectTr_tutorial_arrow.gameObject.SetActive(false);
                 } 
-                else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL) {
+                else if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
                     CopyRectTransform("SliderThrottle/ImageBackground", rectTr_highlight);
 
                     flight_info.sliderThrottle.interactable = false;
@@ -145,9 +145,9 @@ public class MissionManger : BaseObject
                 UpdateGuideText(true);
             }
 
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_TAKEOFF ||
-                g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT)
+            if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1 ||
+                g.gl.SelectedMission == GameConstants.Mission.Takeoff2 ||
+                g.gl.SelectedMission == GameConstants.Mission.BasicLanding1)
             {
                 rectTr_tutorial_arrow = Instantiate(Resources.Load<RectTransform>("FlightSimulator/UI/RectTrTutorialArrow"));
                 rectTr_tutorial_arrow.transform.SetParent(flight_info.transform, false);
@@ -157,7 +157,7 @@ public class MissionManger : BaseObject
                 rectTr_tutorial_arrow.anchorMax = rectTr_tutorial_arrow.anchorMin = new Vector2(1.0f, 0.0f);
                 rectTr_tutorial_arrow.gameObject.SetActive(false);
 
-                if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT) {
+                if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
                     rectTr_tutorial_arrow.localRotation = Quaternion.Euler(0, 0, 270);
                     arrow_up = false;
                 } else {
@@ -177,16 +177,16 @@ public class MissionManger : BaseObject
                 sprite_highlight[SliderBtn.Brake]       = Resources.Load<Sprite>("FlightSimulator/Tutorial/ui_tuto_05");
                 sprite_highlight[SliderBtn.Flap]        = Resources.Load<Sprite>("FlightSimulator/Tutorial/ui_tuto_03");
 
-                if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL) {
+                if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
                     sprite_cache = imageSliderBtn[SliderBtn.Throttle].sprite;
                     imageSliderBtn[SliderBtn.Throttle].sprite = sprite_highlight[SliderBtn.Throttle];
                     imageSliderBtn[SliderBtn.Throttle].SetNativeSize();
                     BlinkImage(imageSliderBtn[SliderBtn.Throttle]);
                 } 
-                else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_TAKEOFF) {
+                else if (g.gl.SelectedMission == GameConstants.Mission.Takeoff2) {
                     enabled = true;
                 } 
-                else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT) {
+                else if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
                     StartCoroutine("ProcessTutorial");
                 }
             }
@@ -197,7 +197,7 @@ public class MissionManger : BaseObject
 
     private void Update()
     {
-        if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP) {
+        if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1) {
             // Roll and pitch are in radians, so they are converted to degrees. Each step waits for
             // a tilt past its threshold (±20° roll, ±10° pitch) before moving to the next
             // instruction and phone pose.
@@ -230,11 +230,11 @@ public class MissionManger : BaseObject
                 UpdateFlightDirection();
             }
         } 
-        else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2) {
             UpdateFlightDirection();
         }
-        else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL ||
-                 g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_TAKEOFF) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1 ||
+                 g.gl.SelectedMission == GameConstants.Mission.Takeoff2) {
 
             // Checks run in priority order: a brake that is not fully released wins first, then
             // throttle below full, then gear still down in the air, then flaps still out with the
@@ -282,7 +282,7 @@ public class MissionManger : BaseObject
                 DeativatePhoneModel();
             }
         }
-        else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
             // Reaching full flaps at step 2 moves past the last scripted message and hides the
             // guide box, so this runs only once.
             if (guide_idx == 2 && flight_info.sliderFlaps.value >= 0.99f) {
@@ -363,10 +363,10 @@ public class MissionManger : BaseObject
 
     private IEnumerator ProcessGuide()
     {          
-        // This first branch also catches RUNWAY_OBSTACLE, so the later RUNWAY_OBSTACLE branch is
+        // This first branch also catches ObstacleOnRunway, so the later ObstacleOnRunway branch is
         // never reached.
-        if (g.gl.SelectedMission == MissionManager.Weather.FUEL_CHANGE || g.gl.SelectedMission == MissionManager.Weather.RUNWAY_OBSTACLE) {
-            if (g.gl.SelectedMission == MissionManager.Weather.FUEL_CHANGE) {
+        if (g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient || g.gl.SelectedMission == GameConstants.Mission.ObstacleOnRunway) {
+            if (g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
                 flight_info.SetFuelDumpingButtonActive(true);
             }
 
@@ -377,7 +377,7 @@ public class MissionManger : BaseObject
             UpdateGuideText();
             yield return new WaitForSeconds(Guide_Show_Time);
             mission_guide.gameObject.SetActive(false);
-        } else if (g.gl.SelectedMission == MissionManager.Weather.TYPHOON) {
+        } else if (g.gl.SelectedMission == GameConstants.Mission.BombInPlane) {
             guide_idx = 0;
             // The height limit is shown in whole feet, truncated toward zero.
             string flight_height_limit = ((int)(g.flight_mgr.FlightHeightLimit * Constants.METER_TO_FEET)).ToString();
@@ -397,7 +397,7 @@ public class MissionManger : BaseObject
             yield return new WaitForSeconds(Guide_Show_Time);
             mission_guide.gameObject.SetActive(false);
         }
-        else if (g.gl.SelectedMission == MissionManager.Weather.RUNWAY_OBSTACLE) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.ObstacleOnRunway) {
             guide_idx = 0;
             UpdateGuideText();
             yield return new WaitForSeconds(Guide_Show_Time);
@@ -425,7 +425,7 @@ public class MissionManger : BaseObject
     {          
         #region Process
 
-        if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP) {
+        if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1) {
             // Index -1 marks the start of the warming-up tutorial; index 5 marks the hand-over to
             // real flight, whether it is reached by play or by a skip.
             if (guide_idx == -1) {
@@ -468,7 +468,7 @@ public class MissionManger : BaseObject
                 mission_guide.gameObject.SetActive(false);
             }
         }
-        else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
             mission_guide.gameObject.SetActive(true);
 
             // 1st
@@ -583,7 +583,7 @@ public class MissionManger : BaseObject
     public void TouchMissionGuide() {
         bool bNextTutorial = false;
 
-        if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT) {
+        if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2) {
 
             if (guide_idx == 0) {
                 guide_idx = 1;
@@ -592,7 +592,7 @@ public class MissionManger : BaseObject
             } else if (guide_idx == 1) {
                 bNextTutorial = true;
             }
-        } else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING) {
+        } else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3) {
             // Each tap moves one step and points the animated arrow at the next
             // primary-flight-display element; step 6 removes the highlight and arrow, and the tap
             // after that starts the flight.
@@ -625,7 +625,7 @@ public class MissionManger : BaseObject
                 bNextTutorial = true;
             }
         } 
-        else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL) {
+        else if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
             if (guide_idx < 4) {
                 guide_idx++;
                 UpdateGuideText(true);
@@ -694,7 +694,7 @@ public class MissionManger : BaseObject
 
             // Only the control-panel tutorial keeps the arrow, because Update goes on to point at
             // sliders there; the other tutorials remove it.
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL) {
+            if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
                 enabled = true;
                 flight_info.sliderThrottle.interactable = true;
                 flight_info.sliderBrake.interactable = true;
@@ -978,7 +978,7 @@ public class MissionManger : BaseObject
         // Message index 0 is the skip-tutorial box opened by SkipTutorial.
         if (message_index == 0) {
             mission_skipped = true;
-            if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_WARMING_UP) {
+            if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1) {
                 // Each tutorial jumps straight to its last instruction step and reuses the normal
                 // hand-over path.
                 if (guide_idx < 5) {
@@ -988,19 +988,19 @@ public class MissionManger : BaseObject
                     StartCoroutine("ProcessTutorial");
                 }                 
             }
-            else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_FLIGHT) {
+            else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2) {
                 if (guide_idx < 1) {
                     guide_idx = 1;
                     TouchMissionGuide();  
                 }                 
             }
-            else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING) {
+            else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3) {
                 if (guide_idx < 6) {
                     guide_idx = 6;
                     TouchMissionGuide();
                 }                 
             }
-            else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_CONTROL_PANEL) {
+            else if (g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
                 if (guide_idx < 4) {
                     // The slider currently highlighted is restored here because TouchMissionGuide
                     // restores guide_idx-1, which after the jump is not this slider.
@@ -1018,7 +1018,7 @@ public class MissionManger : BaseObject
                     TouchMissionGuide();
                 }
             }
-            else if (g.gl.SelectedMission == MissionManager.Weather.TUTORIAL_LANDING_ASSISTANT) {
+            else if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
                 if (guide_idx < 2) {
                     StopCoroutine("ProcessTutorial");
                     // Index 3 is past the flap step, so Update's check that advances from index 2
