@@ -43,13 +43,11 @@ public static class SceneIndex {
 }
 
 /// <summary>
-/// Resource folders and the unit conversions of GameConstants.Unit under FlightManager's names.
+/// Resource folders under Resources.
 /// </summary>
 public static class GlobalConstants {
 	public const string PREFAB_PARTICLE = "Particle/";
 	public const string PREFAB_SUBVIEW = "SubView/";
-	public const float KNOTPERMETERS = GameConstants.Unit.Ms2Knot;
-	public const float METERPERFEET = GameConstants.Unit.Meter2Feet;
 }
 
 public static class GameConstants {

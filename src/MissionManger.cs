@@ -5,7 +5,6 @@ using DG.Tweening;
 using FlightSimulator;
 using FlightSimulator.Aeroplane;
 using Etc.Classes;
-using FlightSimulator.Aeroplane.DataStructures;
 using static FlightSimulator.Aeroplane.RecordGameplay;
 
 public class MissionManger : BaseObject
@@ -261,7 +260,7 @@ public class MissionManger : BaseObject
             if (plane_controller.AbsoluteAltitude < Guide_Show_Time) {
                 // Past 120 knots the hint becomes a full pull-up (y = 100) to prompt rotation for
                 // takeoff.
-                if (plane_controller.ForwardSpeed * Constants.MPS_TO_KNOTS > 120.0f) {
+                if (plane_controller.ForwardSpeed * GameConstants.Unit.Ms2Knot > 120.0f) {
                     UpdateGuideDirection(0, Max_Guide_Distance);
                 } else if (plane_controller.isOnRunway) {
                     // 활주로 위에서 이륙을 위해 활주로 중앙선을 유지할 수 있도록 방향 제시.
@@ -380,7 +379,7 @@ public class MissionManger : BaseObject
         } else if (g.gl.SelectedMission == GameConstants.Mission.BombInPlane) {
             guide_idx = 0;
             // The height limit is shown in whole feet, truncated toward zero.
-            string flight_height_limit = ((int)(g.flight_mgr.FlightHeightLimit * Constants.METER_TO_FEET)).ToString();
+            string flight_height_limit = ((int)(g.flight_mgr.FlightHeightLimit * GameConstants.Unit.Meter2Feet)).ToString();
             UpdateGuideText(false, flight_height_limit);
             yield return new WaitForSeconds(12.0f);
             guide_idx = 1;
@@ -392,7 +391,7 @@ public class MissionManger : BaseObject
             guide_idx = 0;
             // The altitude is converted to feet and truncated down to a multiple of 100; for
             // example 3050 ft becomes 3000.
-            string next_scene_altitude = (((int)(g.flight_mgr.NextSceneAltitude * Constants.METER_TO_FEET / 100.0f))*100).ToString();
+            string next_scene_altitude = (((int)(g.flight_mgr.NextSceneAltitude * GameConstants.Unit.Meter2Feet / 100.0f))*100).ToString();
             UpdateGuideText(false, next_scene_altitude);
             yield return new WaitForSeconds(Guide_Show_Time);
             mission_guide.gameObject.SetActive(false);
@@ -504,7 +503,7 @@ public class MissionManger : BaseObject
         plane_controller.Freeze(false);
 
         // 255 knots are converted to metres per second along the plane's forward axis.
-        plane_controller.Rigid_Body.velocity = 255.0f * plane_controller.TR.forward / Constants.MPS_TO_KNOTS;
+        plane_controller.Rigid_Body.velocity = 255.0f * plane_controller.TR.forward / GameConstants.Unit.Ms2Knot;
         g.waypoint_mgr.ShowWaypointObject(true);
         g.flight_mgr.StartTimer();
         SP.StartRecording();

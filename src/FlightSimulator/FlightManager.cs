@@ -672,7 +672,7 @@ namespace FlightSimulator
 				// The allowed approach speed tightens along the spline, from landing speed +100 at
 				// the start to exactly the landing speed at the end.
 				float speed = g.gl.GetLandingSpeed(g.gl.SelectedPlaneModel) + Mathf.Lerp(100f, 0f, spline_closest_time);
-				if(plane_controller.ForwardSpeed * GlobalConstants.KNOTPERMETERS > speed) {
+				if(plane_controller.ForwardSpeed * GameConstants.Unit.Ms2Knot > speed) {
 					Caution.ExceedSpeed = true;
 				}
 			}
@@ -927,9 +927,9 @@ namespace FlightSimulator
 
 			float landing_speed = g.gl.GetLandingSpeed(g.gl.SelectedPlaneModel);
 			int landing_speed_score = 0;
-			if(plane_controller.ForwardSpeed * GlobalConstants.KNOTPERMETERS > landing_speed) {
+			if(plane_controller.ForwardSpeed * GameConstants.Unit.Ms2Knot > landing_speed) {
 				// Each knot over the landing speed costs 50. For example, 4 kt over gives 200.
-				landing_speed_score = (int)((plane_controller.ForwardSpeed * GlobalConstants.KNOTPERMETERS - landing_speed) * 50f);
+				landing_speed_score = (int)((plane_controller.ForwardSpeed * GameConstants.Unit.Ms2Knot - landing_speed) * 50f);
 			}
 			UpdateScore(ScoreType.Landing_LandingSpeed, landing_speed_score);
 
@@ -967,7 +967,7 @@ namespace FlightSimulator
 				flight_info.UpdateAdditionalMissionInfo(remainder_time);
 			}
 
-			if(plane_controller.ForwardSpeed * GlobalConstants.KNOTPERMETERS > landing_speed + 10f) {
+			if(plane_controller.ForwardSpeed * GameConstants.Unit.Ms2Knot > landing_speed + 10f) {
 				is_clear = false;
 				FlightFinish(ResultType.LANDING_SPEED_FAST);
 			}
@@ -1446,7 +1446,7 @@ namespace FlightSimulator
 		public void InitAltitudeSoundPlayed() {
 			// Converts AbsoluteAltitude to feet to compare with the callout lines. A line counts
 			// as played if the plane is already below it.
-			float altitude = plane_controller.AbsoluteAltitude * GlobalConstants.METERPERFEET;
+			float altitude = plane_controller.AbsoluteAltitude * GameConstants.Unit.Meter2Feet;
 			for(int i = 0; i < altitude_sound_line.Length; i++) {
 				altitude_sound_played[i] = altitude < altitude_sound_line[i];
 			}
@@ -1457,7 +1457,7 @@ namespace FlightSimulator
 				for(int i = 0; i < altitude_sound_line.Length; i++) {
 					// At most one line is marked per frame, and it is marked even when another
 					// callout is still playing, so that callout is skipped rather than queued.
-					if(!altitude_sound_played[i] && plane_controller.AbsoluteAltitude * GlobalConstants.METERPERFEET < altitude_sound_line[i]) {
+					if(!altitude_sound_played[i] && plane_controller.AbsoluteAltitude * GameConstants.Unit.Meter2Feet < altitude_sound_line[i]) {
 						altitude_sound_played[i] = true;
 						if(!altitude_sound_playing)
 							StartCoroutine(PlayAltitudeSound(i));
