@@ -28,7 +28,6 @@ namespace FlightSimulator.Aeroplane
 
         AeroplaneController plane_controller;
 
-        enum Status { stopped, paused, recording, replaying }
         Status status;
 
         List<RecordedEvent> actions;
