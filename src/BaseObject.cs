@@ -16,7 +16,7 @@ public class BaseObject : MonoBehaviour {
 			if (messageGroup == 1 || messageGroup == 2) {
 				GameObject obj = Instantiate<GameObject>(Resources.Load<GameObject>("SubView/MessageBox/AlarmBoxVC"));
 				message_mgr = obj.GetComponent<MessageMgr>();
-			} else if (messageGroup == 3) {
+			} else if (messageGroup == MessageBox.MessageBoxBtnType.yesno) {
 				GameObject obj = Instantiate<GameObject>(Resources.Load<GameObject>("SubView/MessageBox/ConfirmBoxVC"));
 				message_mgr = obj.GetComponent<MessageMgr>();
 				

@@ -970,9 +970,9 @@ public class FlightInfo : BaseObject {
             message_index = 0;
         }
         if (!g.gl.FreeFlight) {
-            showMessageBox((int)Global.MESSAGE_BOX.CANCEL, lang_mgr.getString("confirm_mission_quit"));
+            showMessageBox(MessageBox.MessageBoxBtnType.yesno, lang_mgr.getString("confirm_mission_quit"));
         } else {
-            showMessageBox((int)Global.MESSAGE_BOX.CANCEL, lang_mgr.getString("confirm_free_flight_quit"));
+            showMessageBox(MessageBox.MessageBoxBtnType.yesno, lang_mgr.getString("confirm_free_flight_quit"));
         }
     }
 

@@ -245,14 +245,6 @@ public class Global : MonoBehaviour
         COUNT
     }
 
-    /// <summary>
-    /// Groups of BaseObject.showMessageBox: CANCEL is the yes/no confirm box.
-    /// </summary>
-    public enum MESSAGE_BOX
-    {
-        CANCEL = 3
-    }
-
     enum SoundType
     {
         BACK_BUTTON = 0,

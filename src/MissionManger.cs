@@ -713,7 +713,7 @@ public class MissionManger : BaseObject
 
         Lang lang = new Lang("Language/subview", "flight_simulator_" + g.gl.Language.ToString());
         message_index = 0;
-        showMessageBox(3, lang.getString("skip_tutorial"));
+        showMessageBox(MessageBox.MessageBoxBtnType.yesno, lang.getString("skip_tutorial"));
     }
 
     private void CopyRectTransform(string target_name, RectTransform rectTrDst) {
