@@ -182,7 +182,7 @@ public class FlightInfo : BaseObject {
         // empty list on the first run.
         ResetNavWaypoint();
 
-        if (g.gl.SelectedMission != 3) {
+        if (g.gl.SelectedMission != GameConstants.Mission.Takeoff1) {
             StartCoroutine("ResetThrottleTouch");
         }
     }
@@ -271,7 +271,7 @@ public class FlightInfo : BaseObject {
                 textScore.text = string.Empty;
             } else {
                 textScoreText.text = lang_mgr.getString("score");
-                if (g.gl.SelectedMission == 24) {
+                if (g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
                     prefab_fuel_dumping = Resources.Load<Transform>("Particle/Smoke/Smoke");
                 }
             }
@@ -762,7 +762,7 @@ public class FlightInfo : BaseObject {
 
     public void OnLandingGear() {
         // In mission 41 the gear button triggers a gear failure instead of moving the gear.
-        if (g.gl.SelectedMission == 41) {
+        if (g.gl.SelectedMission == GameConstants.Mission.LandingGearTrouble) {
             flight_mgr.GenerateLandingGearFailure();
         } else {
             // Further presses are ignored for 4 seconds after a change and while on the runway.

@@ -25,10 +25,10 @@ public class RunwayLandingPoint : MonoBehaviour
 
                 switch (g.gl.SelectedMission)
                 {
-                    case 18:
+                    case GameConstants.Mission.PrecisionLanding1:
                         range = 30f;
                         break;
-                    case 30:
+                    case GameConstants.Mission.PrecisionLanding2:
                         range = 20f;
                         break;
                 }

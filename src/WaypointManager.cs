@@ -140,13 +140,13 @@ public class WaypointManager : MonoBehaviour {
             {
                 GameObject s = Instantiate(Resources.Load<GameObject>(path)) as GameObject;
                 spline = s.GetComponent<BezierSpline>();
-                if (g.gl.MissionInfo[g.gl.SelectedMission].type == 0) // TAKEOFF
+                if (g.gl.MissionInfo[g.gl.SelectedMission].type == Global.mission_info.MissionType.Tutorial)
 			    {
-				    if(g.gl.SelectedMission == 0)
+				    if(g.gl.SelectedMission == GameConstants.Mission.TutorialFlight1)
 					    frequency = 6;
-				    else if(g.gl.SelectedMission == 1)
+				    else if(g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2)
 					    frequency = 5;
-				    else if (g.gl.SelectedMission == 2)
+				    else if (g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3)
 					    frequency = 6;
 
 				    // Example: frequency 6 gives times 0.167, 0.333 … 1.0, with the last pulled
@@ -259,39 +259,39 @@ public class WaypointManager : MonoBehaviour {
 		float dist = 9000f;
         Vector3 dir = g.tr_runway_landing.forward;
 
-		if (g.gl.SelectedMission == 14 || g.gl.SelectedMission == 24) {
+		if (g.gl.SelectedMission == GameConstants.Mission.BasicTOL || g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
 			dist = 6000f;
 		} 
 		else if (FlightSimulator.FlightManager.IsCurvedTakeoff()) 
 		{
             switch(g.gl.SelectedMission)
             {
-                case 4: angle = -8f; break;
-                case 23:
+                case GameConstants.Mission.Takeoff2: angle = -8f; break;
+                case GameConstants.Mission.RegularFlight2:
                     angle = 10f;
                     climb_angle = 14f;
                     dist = 7000f;
                     break;
 
-                case 34:
+                case GameConstants.Mission.RegularFlight3:
                     angle = -10f;
                     climb_angle = 14f;
                     dist = 7000f;
                     break;
 
-                case 38:
+                case GameConstants.Mission.RegularFlight4:
                     angle = -14f;
                     climb_angle = 14f;
                     dist = 7000f;
                     break;
 
-                case 42:
+                case GameConstants.Mission.RegularFlight5:
                     angle = 17f;
                     climb_angle = 14f;
                     dist = 7000f;
                     break;
 
-                case 46:
+                case GameConstants.Mission.RegularFlight6:
                     angle = 20f;
                     climb_angle = 14f;
                     dist = 7000f;
@@ -330,7 +330,7 @@ public class WaypointManager : MonoBehaviour {
 		spline.Points = points;
 
 		float[] times;
-		if (g.gl.SelectedMission == 14 || g.gl.SelectedMission == 24) {
+		if (g.gl.SelectedMission == GameConstants.Mission.BasicTOL || g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
 			// Missions 14 and 24 have two gates on a shorter line. All other missions get three.
 			times = new float[] { 0.5f, 0.95f };
 		} else {
@@ -372,15 +372,15 @@ public class WaypointManager : MonoBehaviour {
         PathChanged = true;
         next_waypoint_idx = 0;
 
-        if (g.gl.SelectedMission == 21)
+        if (g.gl.SelectedMission == GameConstants.Mission.ObstacleOnRunway)
         {
             g.tr_runway_landing = g.tr_runway_landing1;
         }
-        else if (g.gl.SelectedMission == 49)
+        else if (g.gl.SelectedMission == GameConstants.Mission.ReLandingCuzOfGust)
         {
             g.tr_runway_landing = g.tr_runway_takeoff;
         }
-        else if (g.gl.SelectedMission == 14 || g.gl.SelectedMission == 24)
+        else if (g.gl.SelectedMission == GameConstants.Mission.BasicTOL || g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient)
         {
             g.tr_runway_landing = g.tr_runway_takeoff;
         }

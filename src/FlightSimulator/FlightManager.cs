@@ -148,7 +148,7 @@ namespace FlightSimulator
 			}
 			// Mission-index checks below compare against fixed indices into g.gl.MissionInfo.
 			// Reordering that table changes which mission gets which behaviour.
-			if(g.gl.SelectedMission == 14 || g.gl.SelectedMission == 24) {
+			if(g.gl.SelectedMission == GameConstants.Mission.BasicTOL || g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
 				return true;
 			}
 			return false;
@@ -158,7 +158,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(g.gl.SelectedMission == 18 || g.gl.SelectedMission == 30) {
+			if(g.gl.SelectedMission == GameConstants.Mission.PrecisionLanding1 || g.gl.SelectedMission == GameConstants.Mission.PrecisionLanding2) {
 				return true;
 			}
 			return false;
@@ -170,7 +170,7 @@ namespace FlightSimulator
 			}
 			// The threshold for each of these missions is chosen in CheckLanding. Adding an index
 			// here without a matching branch there leaves the 10 m default.
-			if(g.gl.SelectedMission == 28 || g.gl.SelectedMission == 36 || g.gl.SelectedMission == 47) {
+			if(g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter1 || g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter2 || g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter3) {
 				return true;
 			}
 			return false;
@@ -182,7 +182,7 @@ namespace FlightSimulator
 			}
 			// Each of these missions also needs an end_time branch in initFlightVariables. Without
 			// one end_time stays 0 and the schedule check compares against 0.
-			if(g.gl.SelectedMission == 32 || g.gl.SelectedMission == 40 || g.gl.SelectedMission == 44) {
+			if(g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding1 || g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding2 || g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding3) {
 				return true;
 			}
 			return false;
@@ -192,7 +192,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(g.gl.SelectedMission == 4 || g.gl.SelectedMission == 23 || g.gl.SelectedMission == 34 || g.gl.SelectedMission == 38 || g.gl.SelectedMission == 42 || g.gl.SelectedMission == 46) {
+			if(g.gl.SelectedMission == GameConstants.Mission.Takeoff2 || g.gl.SelectedMission == GameConstants.Mission.RegularFlight2 || g.gl.SelectedMission == GameConstants.Mission.RegularFlight3 || g.gl.SelectedMission == GameConstants.Mission.RegularFlight4 || g.gl.SelectedMission == GameConstants.Mission.RegularFlight5 || g.gl.SelectedMission == GameConstants.Mission.RegularFlight6) {
 				return true;
 			}
 			return false;
@@ -202,7 +202,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(g.gl.SelectedMission == 29 || g.gl.SelectedMission == 39) {
+			if(g.gl.SelectedMission == GameConstants.Mission.EngineTrouble1 || g.gl.SelectedMission == GameConstants.Mission.EngineTrouble2) {
 				return true;
 			}
 			return false;
@@ -212,7 +212,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(g.gl.SelectedMission == 41) {
+			if(g.gl.SelectedMission == GameConstants.Mission.LandingGearTrouble) {
 				return true;
 			}
 			return false;
@@ -222,7 +222,7 @@ namespace FlightSimulator
 			if(g.gl == null) {
 				return false;
 			}
-			if(g.gl.SelectedMission == 25 || g.gl.SelectedMission == 35 || g.gl.SelectedMission == 43) {
+			if(g.gl.SelectedMission == GameConstants.Mission.Turbulence1 || g.gl.SelectedMission == GameConstants.Mission.Turbulence2 || g.gl.SelectedMission == GameConstants.Mission.Turbulence3) {
 				return true;
 			}
 			return false;
@@ -245,7 +245,7 @@ namespace FlightSimulator
 				return false;
 			}
 			// Mission 4 is also a curved take-off, so both predicates are true for it.
-			if(g.gl.SelectedMission == 3 || g.gl.SelectedMission == 4) {
+			if(g.gl.SelectedMission == GameConstants.Mission.Takeoff1 || g.gl.SelectedMission == GameConstants.Mission.Takeoff2) {
 				return true;
 			}
 			return false;
@@ -277,7 +277,7 @@ namespace FlightSimulator
 			}
 			// Delay-start missions begin frozen, with user control and audio off, until StartTimer
 			// is called from outside.
-			if(g.gl.SelectedMission == 1 || g.gl.SelectedMission == 2 || g.gl.SelectedMission == 3) {
+			if(g.gl.SelectedMission == GameConstants.Mission.TutorialFlight2 || g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3 || g.gl.SelectedMission == GameConstants.Mission.Takeoff1) {
 				return true;
 			}
 			return false;
@@ -405,13 +405,13 @@ namespace FlightSimulator
 				// A negative end_time lets the countdown run past zero. For example, mission 32
 				// keeps counting to -20 before TIME_OUT.
 				if(IsOnScheduleLanding()) {
-					if(g.gl.SelectedMission == 32) {
+					if(g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding1) {
 						end_time = -20;
 					}
-					else if(g.gl.SelectedMission == 40) {
+					else if(g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding2) {
 						end_time = -15;
 					}
-					else if(g.gl.SelectedMission == 44) {
+					else if(g.gl.SelectedMission == GameConstants.Mission.OnScheduleLanding3) {
 						end_time = -10;
 					}
 				}
@@ -516,7 +516,7 @@ namespace FlightSimulator
 				rain_particle = rain_fx.GetComponent<RainParticle>();
 				// Mission 2 is a delay-start mission. Its rain is created paused at mission
 				// strength, StartTimer plays it, and no thunderstorm is added.
-				if(g.gl.SelectedMission == 2) {
+				if(g.gl.SelectedMission == GameConstants.Mission.TutorialFlight3) {
 					rain_particle.SetStrength(g.gl.MissionInfo[g.gl.SelectedMission].rain_strength);
 					rain_particle.PauseParticle();
 				}
@@ -556,7 +556,7 @@ namespace FlightSimulator
 			NextSceneAltitude = 1981.2f;
 			// Mission 31 has a low ceiling, and going above it ends in EXPLOSION rather than
 			// OUT_OF_RANGE.
-			if(g.gl.SelectedMission == 31) {
+			if(g.gl.SelectedMission == GameConstants.Mission.BombInPlane) {
 				flight_height_limit = 548.64f;
 			}
 			else {
@@ -583,7 +583,7 @@ namespace FlightSimulator
 
 		private void initMissionObjects() {
 			if(g.gl != null && !g.gl.FreeFlight) {
-				if(g.gl.SelectedMission == 41) {
+				if(g.gl.SelectedMission == GameConstants.Mission.LandingGearTrouble) {
 					CreateBellyLandingParticle();
 				}
 				else if(IsEngineTrouble()) {
@@ -621,10 +621,10 @@ namespace FlightSimulator
 
 		private void CheckMissionCaution() {
 			if(g.gl != null && !g.gl.FreeFlight) {
-				if(g.gl.SelectedMission == 19) {
+				if(g.gl.SelectedMission == GameConstants.Mission.AileronProblem) {
 					StartCoroutine(DelayAileronProblem());
 				}
-				else if(g.gl.SelectedMission == 26) {
+				else if(g.gl.SelectedMission == GameConstants.Mission.LowFuel) {
 					Caution.LowFuel = true;
 				}
 			}
@@ -882,10 +882,10 @@ namespace FlightSimulator
 				Vector3 main_gear_center_position = Vector3.Lerp(plane_controller.Wheels[1].transform.position, plane_controller.Wheels[2].transform.position, 0.5f);
 				float distance_from_landing_line = WheelTrigger.GetDistanceFromLandingLine(main_gear_center_position);
 				float distance_threshold = 30f;
-				if(g.gl.SelectedMission == 18) {
+				if(g.gl.SelectedMission == GameConstants.Mission.PrecisionLanding1) {
 					distance_threshold = 30f;
 				}
-				else if(g.gl.SelectedMission == 30) {
+				else if(g.gl.SelectedMission == GameConstants.Mission.PrecisionLanding2) {
 					distance_threshold = 20f;
 				}
 				if(Mathf.Abs(distance_from_landing_line) > distance_threshold) {
@@ -906,13 +906,13 @@ namespace FlightSimulator
 
 			if(IsLandingAtCenter()) {
 				float distance_threshold = 10f;
-				if(g.gl.SelectedMission == 28) {
+				if(g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter1) {
 					distance_threshold = 10f;
 				}
-				else if(g.gl.SelectedMission == 36) {
+				else if(g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter2) {
 					distance_threshold = 8f;
 				}
-				else if(g.gl.SelectedMission == 47) {
+				else if(g.gl.SelectedMission == GameConstants.Mission.LandingAtCenter3) {
 					distance_threshold = 5f;
 				}
 				if(Mathf.Abs(distance) > distance_threshold) {
@@ -971,7 +971,7 @@ namespace FlightSimulator
 				is_clear = false;
 				FlightFinish(ResultType.LANDING_SPEED_FAST);
 			}
-			else if(landing_vs_fpm < max_down_vs_fpm && g.gl.SelectedMission != 5) {
+			else if(landing_vs_fpm < max_down_vs_fpm && g.gl.SelectedMission != GameConstants.Mission.BasicLanding1) {
 				is_clear = false;
 				FlightFinish(ResultType.VERTICAL_SPEED_FAST);
 			}
@@ -1060,7 +1060,7 @@ namespace FlightSimulator
 			if(_result_type == ResultType.NOT_LANDING_GEAR || IsBreakLandingGear()) {
 				Time.timeScale = 1f;
 				plane_controller.isOnRunway = true;
-				if(g.gl.SelectedMission != 41) {
+				if(g.gl.SelectedMission != GameConstants.Mission.LandingGearTrouble) {
 					AeroplaneAnimator Plane_Animator = plane_controller.GetComponentInChildren<AeroplaneAnimator>();
 					if(_result_type == ResultType.NOT_LANDING_GEAR &&  Plane_Animator.LandingGearAniNormalizedTime < 1f) {
 						Plane_Animator.BreakLandingGear(-1);
@@ -1084,14 +1084,14 @@ namespace FlightSimulator
 				count_out_of_range = 0f;
 			}
 			if(count_out_of_range > 10f) {
-				if(g.gl.SelectedMission == 31 && plane_tr.position.y > flight_height_limit) {
+				if(g.gl.SelectedMission == GameConstants.Mission.BombInPlane && plane_tr.position.y > flight_height_limit) {
 					FlightFinish(ResultType.EXPLOSION);
 				}
 				else {
 					FlightFinish(ResultType.OUT_OF_RANGE);
 				}
 			}
-			if(g.gl.SelectedMission == 31) {
+			if(g.gl.SelectedMission == GameConstants.Mission.BombInPlane) {
 				if(count_out_of_range > float.Epsilon) {
 					string remainder_time = string.Format("{0:0.0} s", 10f - Mathf.Clamp(count_out_of_range, 0f, 10f));
 					flight_info.UpdateAdditionalMissionInfo(remainder_time);
@@ -1174,7 +1174,7 @@ namespace FlightSimulator
 		/// </summary>
 		private void CheckMission() {
 			bool path_changed = false;
-			if(g.gl.SelectedMission == 21) {
+			if(g.gl.SelectedMission == GameConstants.Mission.ObstacleOnRunway) {
 				if(WaypointUnit.current_waypoint == 0 && !waypoint_mgr.PathChanged) {
 					float distance = Vector3.Distance(plane_tr.position, g.tr_runway_landing.position);
 					if(distance < 1000f) {
@@ -1184,7 +1184,7 @@ namespace FlightSimulator
 					}
 				}
 			}
-			else if(g.gl.SelectedMission == 49) {
+			else if(g.gl.SelectedMission == GameConstants.Mission.ReLandingCuzOfGust) {
 				if(!waypoint_mgr.PathChanged && WaypointUnit.current_waypoint == 0) {
 					float distance = Vector3.Distance(plane_tr.position, g.tr_runway_landing.position);
 					if(distance < 300f) {
@@ -1250,10 +1250,10 @@ namespace FlightSimulator
 				engine_fire.SetParent(plane_tr);
 				// Mission 29 mirrors the engine position on x, so the fire appears on the opposite
 				// engine from mission 39.
-				if(g.gl.SelectedMission == 29) {
+				if(g.gl.SelectedMission == GameConstants.Mission.EngineTrouble1) {
 					engine_fire.localPosition = new Vector3(-engine_pos.x, engine_pos.y, engine_pos.z);
 				}
-				else if(g.gl.SelectedMission == 39) {
+				else if(g.gl.SelectedMission == GameConstants.Mission.EngineTrouble2) {
 					engine_fire.localPosition = engine_pos;
 				}
 				engine_fire.localRotation = Quaternion.Euler(0f, 180f, 0f);
@@ -1312,7 +1312,7 @@ namespace FlightSimulator
 			}
 
 			// Mission 24 must dump fuel before any waypoint on the changed path is passed.
-			if(g.gl.SelectedMission == 24 && !fuel_dumped && waypoint_mgr.PathChanged) {
+			if(g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient && !fuel_dumped && waypoint_mgr.PathChanged) {
 				FlightFinish(ResultType.NOT_FUEL_DUMPING);
 				return;
 			}
@@ -1320,7 +1320,7 @@ namespace FlightSimulator
 			if(IsFlightCircling()) {
 				if(waypoint_mgr.WaypointEnd && !waypoint_mgr.PathChanged) {
 					float delay = 1f;
-					if(g.gl.SelectedMission == 24) {
+					if(g.gl.SelectedMission == GameConstants.Mission.EmergencyPatient) {
 						delay = 5f;
 					}
 					StartCoroutine(DelayChangePath(delay));

@@ -167,7 +167,7 @@ namespace FlightSimulator.Aeroplane
 
                 // Mission 31 starts 800 m back along the spline's start direction at a fixed
                 // height, replacing the spline's own start height.
-                if (g.gl.SelectedMission == 31)
+                if (g.gl.SelectedMission == GameConstants.Mission.BombInPlane)
                 {
                     var pos = transform.position;
                     pos -= g.spline.GetDirection(0f) * 800;
@@ -197,7 +197,7 @@ namespace FlightSimulator.Aeroplane
 
             switch (g.gl.SelectedMission)
             {
-                case 5:
+                case GameConstants.Mission.BasicLanding1:
                     // 40000 × 0.305 ≈ 12200 m back along the runway heading, at 1500 ft ≈ 457 m
                     // above the runway point.
                     pos = g.tr_runway_landing.position - airplane_dir * 40000 * 0.305f
@@ -236,7 +236,7 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, 60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 10:
+                case GameConstants.Mission.IntermediateLanding3:
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 8700f
                         + Vector3.up * 6000f / 3.28084f;
@@ -263,7 +263,7 @@ namespace FlightSimulator.Aeroplane
                         + Vector3.up * 10000f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 15:
+                case GameConstants.Mission.RegularFlight1:
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
                         + Vector3.up * 6000f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
@@ -275,14 +275,14 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, -45, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 18:
+                case GameConstants.Mission.PrecisionLanding1:
                     airplane_dir = Quaternion.Euler(0, -25, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
                         + Vector3.up * 3500f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 19:
+                case GameConstants.Mission.AileronProblem:
                     airplane_dir = Quaternion.Euler(0, 45, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 2000f
                         + Vector3.up * 4500f / 3.28084f;
@@ -296,7 +296,7 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 21:
+                case GameConstants.Mission.ObstacleOnRunway:
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
                         + Vector3.up * 2800f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
@@ -308,80 +308,80 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 23:
+                case GameConstants.Mission.RegularFlight2:
                     airplane_dir = Quaternion.Euler(0, -160, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
                         + Vector3.up * 10500f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 25:
+                case GameConstants.Mission.Turbulence1:
                     pos = g.tr_runway_landing.position - airplane_dir * 10450f
                         + Vector3.up * 2800f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 26:
+                case GameConstants.Mission.LowFuel:
                     pos = g.tr_runway_landing.position - airplane_dir * 4000f
                         + Vector3.up * 9300f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 27:
+                case GameConstants.Mission.AlpineLanding:
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 17376f
                         + Vector3.up *5200f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 15, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 28:
+                case GameConstants.Mission.LandingAtCenter1:
                     airplane_dir = Quaternion.Euler(0, -40, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
                         + Vector3.up * 5200f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -110, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 29:
+                case GameConstants.Mission.EngineTrouble1:
                     airplane_dir = Quaternion.Euler(0, 25, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
                         + Vector3.up * 4700f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -25, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 30:
+                case GameConstants.Mission.PrecisionLanding2:
                     airplane_dir = Quaternion.Euler(0, 5, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
                         + Vector3.up * 2800f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 5, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 32:
+                case GameConstants.Mission.OnScheduleLanding1:
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
                         + Vector3.up * 3000f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 33:
+                case GameConstants.Mission.ShortestLanding:
                     airplane_dir = Quaternion.Euler(0, 10, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
                     + Vector3.up * 2800f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 34:
+                case GameConstants.Mission.RegularFlight3:
                     airplane_dir = Quaternion.Euler(0, 160, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
                     + Vector3.up * 10500f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 35:
+                case GameConstants.Mission.Turbulence2:
                     airplane_dir = Quaternion.Euler(0, 130, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
                     + Vector3.up * 8000f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 36:
+                case GameConstants.Mission.LandingAtCenter2:
                     airplane_dir = Quaternion.Euler(0, -100, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
                     + Vector3.up * 9200f / 3.28084f;
@@ -395,61 +395,61 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, 90, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 38:
+                case GameConstants.Mission.RegularFlight4:
                     airplane_dir = Quaternion.Euler(0, 185, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
                     + Vector3.up * 9300f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -5, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 39:
+                case GameConstants.Mission.EngineTrouble2:
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12000f
                     + Vector3.up * 4300f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 40:
+                case GameConstants.Mission.OnScheduleLanding2:
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
                     + Vector3.up * 3000 / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 41:
+                case GameConstants.Mission.LandingGearTrouble:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12540f
                     + Vector3.up * 3200 / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -50, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 42:
+                case GameConstants.Mission.RegularFlight5:
                     airplane_dir = Quaternion.Euler(0, 190, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
                     + Vector3.up * 8700 / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 43:
+                case GameConstants.Mission.Turbulence3:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10450f
                     + Vector3.up * 2800f / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 44:
+                case GameConstants.Mission.OnScheduleLanding3:
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
                     + Vector3.up * 2500f / 3.28084f;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 46:
+                case GameConstants.Mission.RegularFlight6:
                     airplane_dir = Quaternion.Euler(0, 70, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 24000f
                     + Vector3.up * 8700 / 3.28084f;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 47:
+                case GameConstants.Mission.LandingAtCenter3:
                     airplane_dir = Quaternion.Euler(0, 14, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12500f
                     + Vector3.up * 3200 / 3.28084f;
@@ -463,7 +463,7 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, -50, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
-                case 49:
+                case GameConstants.Mission.ReLandingCuzOfGust:
                     airplane_dir = Quaternion.Euler(0, -120, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 9100f
                  + Vector3.up * 7000 / 3.28084f;
