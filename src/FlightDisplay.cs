@@ -119,10 +119,10 @@ public class FlightDisplay : MonoBehaviour {
 		plane_speed_prev = plane_speed;
 		// The previous value is kept so that the tapes can move by the per-frame difference rather
 		// than by an absolute position.
-		plane_speed = aeroplane.ForwardSpeed * 1.943844f;   // m/s to knots
+		plane_speed = aeroplane.ForwardSpeed * GameConstants.Unit.Ms2Knot;   // m/s to knots
 
 		plane_altitude_prev = plane_altitude;
-		plane_altitude = aeroplane.Altitude * 3.28084f;     // m to feet
+		plane_altitude = aeroplane.Altitude * GameConstants.Unit.Meter2Feet;     // m to feet
 
 		updateSpeedInfo();
 		updateAltitudeInfo();
@@ -140,7 +140,7 @@ public class FlightDisplay : MonoBehaviour {
 	}
 
 	void initSpeedInfo() {
-		plane_speed = plane_speed_prev = aeroplane.ForwardSpeed * 1.943844f;
+		plane_speed = plane_speed_prev = aeroplane.ForwardSpeed * GameConstants.Unit.Ms2Knot;
 		int temp = (int) plane_speed;
 
 		// Rounds to the nearest multiple of 20 for the centre label, e.g. 137 -> 140, 125 -> 120;
@@ -202,7 +202,7 @@ public class FlightDisplay : MonoBehaviour {
 	}
 
 	void initAltitudeInfo() {
-		plane_altitude = plane_altitude_prev = aeroplane.Altitude * 3.28084f;
+		plane_altitude = plane_altitude_prev = aeroplane.Altitude * GameConstants.Unit.Meter2Feet;
 		int temp = (int) plane_altitude;
 
 		// Same rounding as for speed with 200-foot steps, e.g. 1350 -> 1400.
@@ -251,7 +251,7 @@ public class FlightDisplay : MonoBehaviour {
 			list_rectTr_altitude.RemoveAt(list_rectTr_altitude.Count - 1);
 		}
 
-		textAbsoluteAltitude.text = ((int) (aeroplane.AbsoluteAltitude * 3.28084f)).ToString();
+		textAbsoluteAltitude.text = ((int) (aeroplane.AbsoluteAltitude * GameConstants.Unit.Meter2Feet)).ToString();
 	}
 
 	void updatePitchAndRollInfo() {

@@ -312,7 +312,7 @@ public class FlightInfo : BaseObject {
         // controlFailSpeed is multiplied by 1.943844 (m/s to knots) and then 25 knots are added.
         // For example 60 m/s gives 60 * 1.943844 + 25 = about 141.6, shown as "141" or "142" after
         // rounding.
-        textLandingSpeed.text = string.Format("{0} - {1:0} KNOTS", lang_mgr.getString("normal_landing_speed"), g.gl.PlaneInfo[g.gl.SelectedPlaneModel].controlFailSpeed * 1.943844f + 25f);
+        textLandingSpeed.text = string.Format("{0} - {1:0} KNOTS", lang_mgr.getString("normal_landing_speed"), g.gl.PlaneInfo[g.gl.SelectedPlaneModel].controlFailSpeed * GameConstants.Unit.Ms2Knot + 25f);
 
         if (g.gl.FreeFlight) {
             objMissionDescriptionBg.SetActive(false);

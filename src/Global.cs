@@ -586,7 +586,7 @@ public class Global : MonoBehaviour
     {
         // The 1.943844 factor converts metres per second to knots, and 25 knots is added. Example:
         // 40 m/s gives 40 * 1.943844 + 25 ≈ 102.75.
-        float speed = PlaneInfo[model].controlFailSpeed * 1.943844f + 25;
+        float speed = PlaneInfo[model].controlFailSpeed * GameConstants.Unit.Ms2Knot + 25;
         return speed;
     }
 

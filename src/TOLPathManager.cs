@@ -43,7 +43,7 @@ public class TOLPathManager : MonoBehaviour
             var altitude = 1000f;
 
             end = g.tr_runway_landing.position;
-            start = g.tr_runway_landing.position - g.tr_runway_landing.forward * distance + Vector3.up * altitude / 3.28084f;
+            start = g.tr_runway_landing.position - g.tr_runway_landing.forward * distance + Vector3.up * altitude / GameConstants.Unit.Meter2Feet;
 
             var ins = Instantiate(prefabWaypoint);
             ins.transform.position = start;

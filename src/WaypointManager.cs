@@ -213,12 +213,12 @@ public class WaypointManager : MonoBehaviour {
             pos1 = g.tr_runway_landing.position;
             // Approach start is 2800 along the runway's backward axis and 500 ft (about 152.4 m)
             // up. The other branch uses 5700 and 1000 ft (about 304.8 m).
-            pos2 = g.tr_runway_landing.position - g.tr_runway_landing.forward * 2800f + Vector3.up * 500f / 3.28084f;// 피트 -> 미터
+            pos2 = g.tr_runway_landing.position - g.tr_runway_landing.forward * 2800f + Vector3.up * 500f / GameConstants.Unit.Meter2Feet;// 피트 -> 미터
         }
         else
         {
             pos1 = g.tr_runway_landing.position;
-            pos2 = g.tr_runway_landing.position - g.tr_runway_landing.forward * 5700f + Vector3.up * 1000f / 3.28084f;// 피트 -> 미터
+            pos2 = g.tr_runway_landing.position - g.tr_runway_landing.forward * 5700f + Vector3.up * 1000f / GameConstants.Unit.Meter2Feet;// 피트 -> 미터
         }
 
         Vector3[] points = new Vector3[4];

@@ -79,7 +79,7 @@ public class WeatherManager : MonoBehaviour {
 		float rh = 1, facing_area = 2f;
 		// Uses 0.00256·mph² pounds per square foot, times area, then converts to kg. Example: 10
 		// m/s is 22.37 mph, giving about 1.16. No wind gives a zero vector.
-		WindForce = WindSpeed.normalized * rh * 0.00256f * Mathf.Pow (WindSpeed.magnitude* 2.23694f, 2f) * facing_area * 0.453592f;
+		WindForce = WindSpeed.normalized * rh * 0.00256f * Mathf.Pow (WindSpeed.magnitude* GameConstants.Unit.Ms2MPH, 2f) * facing_area * GameConstants.Unit.lbs2kg;
 
 		// Turbulence runs only when there is a positive gust strength.
 		if (wind_noise_strength > float.Epsilon)

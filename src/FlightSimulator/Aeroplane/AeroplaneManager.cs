@@ -132,14 +132,14 @@ namespace FlightSimulator.Aeroplane
                         position.z = Random.Range(-30000, -10000);
                         // The altitude range is given in feet and converted to metres: 20000 ft /
                         // 3.28084 ≈ 6096 m.
-                        position.y = Random.Range(20000, 21000) / 3.28084f;
+                        position.y = Random.Range(20000, 21000) / GameConstants.Unit.Meter2Feet;
                     }
                     else
                     {
                         // x and z get the same value, so the spawn point always lies on the x = z
                         // diagonal.
                         position.x = position.z = Random.Range(-30000, 30000);
-                        position.y = Random.Range(6000, 10000) / 3.28084f;
+                        position.y = Random.Range(6000, 10000) / GameConstants.Unit.Meter2Feet;
                     }
 
                     // A random whole-degree heading in 0..359 with level pitch and roll.
@@ -201,7 +201,7 @@ namespace FlightSimulator.Aeroplane
                     // 40000 × 0.305 ≈ 12200 m back along the runway heading, at 1500 ft ≈ 457 m
                     // above the runway point.
                     pos = g.tr_runway_landing.position - airplane_dir * 40000 * 0.305f
-                        + Vector3.up * 1500f / 3.28084f;
+                        + Vector3.up * 1500f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 6:
@@ -211,262 +211,262 @@ namespace FlightSimulator.Aeroplane
                     airplane_dir = Quaternion.Euler(0, -4, 0) * airplane_dir;
                     // 4500 ft / 3.28084 ≈ 1372 m above the runway point.
                     pos = g.tr_runway_landing.position - airplane_dir * 17400f
-                        + Vector3.up * 4500f / 3.28084f;
+                        + Vector3.up * 4500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -6, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 7:
                     airplane_dir = Quaternion.Euler(0, 8, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18560f
-                        + Vector3.up * 4500f / 3.28084f;
+                        + Vector3.up * 4500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 12, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 8:
                     airplane_dir = Quaternion.Euler(0, -15, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18560f
-                        + Vector3.up * 4800f / 3.28084f;
+                        + Vector3.up * 4800f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 9:
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18560f
-                        + Vector3.up * 6000f / 3.28084f;
+                        + Vector3.up * 6000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.IntermediateLanding3:
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 8700f
-                        + Vector3.up * 6000f / 3.28084f;
+                        + Vector3.up * 6000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -110, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 11:
                     airplane_dir = Quaternion.Euler(0, 135, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 11600f
-                        + Vector3.up * 8500f / 3.28084f;
+                        + Vector3.up * 8500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -45, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 12:
                     airplane_dir = Quaternion.Euler(0, -80, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 5800f
-                        + Vector3.up * 7000f / 3.28084f;
+                        + Vector3.up * 7000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 13:
                     airplane_dir = Quaternion.Euler(0, 180, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10000f
-                        + Vector3.up * 10000f / 3.28084f;
+                        + Vector3.up * 10000f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight1:
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                        + Vector3.up * 6000f / 3.28084f;
+                        + Vector3.up * 6000f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 16:
                     airplane_dir = Quaternion.Euler(0, -45, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 5800f
-                        + Vector3.up * 8300f / 3.28084f;
+                        + Vector3.up * 8300f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -45, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.PrecisionLanding1:
                     airplane_dir = Quaternion.Euler(0, -25, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
-                        + Vector3.up * 3500f / 3.28084f;
+                        + Vector3.up * 3500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.AileronProblem:
                     airplane_dir = Quaternion.Euler(0, 45, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 2000f
-                        + Vector3.up * 4500f / 3.28084f;
+                        + Vector3.up * 4500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 135, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 20:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 7540f
-                        + Vector3.up * 1600f / 3.28084f;
+                        + Vector3.up * 1600f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.ObstacleOnRunway:
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
-                        + Vector3.up * 2800f / 3.28084f;
+                        + Vector3.up * 2800f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 22:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                        + Vector3.up * 3000f / 3.28084f;
+                        + Vector3.up * 3000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight2:
                     airplane_dir = Quaternion.Euler(0, -160, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
-                        + Vector3.up * 10500f / 3.28084f;
+                        + Vector3.up * 10500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.Turbulence1:
                     pos = g.tr_runway_landing.position - airplane_dir * 10450f
-                        + Vector3.up * 2800f / 3.28084f;
+                        + Vector3.up * 2800f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.LowFuel:
                     pos = g.tr_runway_landing.position - airplane_dir * 4000f
-                        + Vector3.up * 9300f / 3.28084f;
+                        + Vector3.up * 9300f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.AlpineLanding:
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 17376f
-                        + Vector3.up *5200f / 3.28084f;
+                        + Vector3.up *5200f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 15, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.LandingAtCenter1:
                     airplane_dir = Quaternion.Euler(0, -40, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
-                        + Vector3.up * 5200f / 3.28084f;
+                        + Vector3.up * 5200f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -110, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.EngineTrouble1:
                     airplane_dir = Quaternion.Euler(0, 25, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                        + Vector3.up * 4700f / 3.28084f;
+                        + Vector3.up * 4700f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -25, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.PrecisionLanding2:
                     airplane_dir = Quaternion.Euler(0, 5, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
-                        + Vector3.up * 2800f / 3.28084f;
+                        + Vector3.up * 2800f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 5, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.OnScheduleLanding1:
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
-                        + Vector3.up * 3000f / 3.28084f;
+                        + Vector3.up * 3000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.ShortestLanding:
                     airplane_dir = Quaternion.Euler(0, 10, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10500f
-                    + Vector3.up * 2800f / 3.28084f;
+                    + Vector3.up * 2800f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight3:
                     airplane_dir = Quaternion.Euler(0, 160, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
-                    + Vector3.up * 10500f / 3.28084f;
+                    + Vector3.up * 10500f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.Turbulence2:
                     airplane_dir = Quaternion.Euler(0, 130, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
-                    + Vector3.up * 8000f / 3.28084f;
+                    + Vector3.up * 8000f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.LandingAtCenter2:
                     airplane_dir = Quaternion.Euler(0, -100, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                    + Vector3.up * 9200f / 3.28084f;
+                    + Vector3.up * 9200f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 37:
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                    + Vector3.up * 7200f / 3.28084f;
+                    + Vector3.up * 7200f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 90, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight4:
                     airplane_dir = Quaternion.Euler(0, 185, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 30000f
-                    + Vector3.up * 9300f / 3.28084f;
+                    + Vector3.up * 9300f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -5, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.EngineTrouble2:
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12000f
-                    + Vector3.up * 4300f / 3.28084f;
+                    + Vector3.up * 4300f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.OnScheduleLanding2:
                     airplane_dir = Quaternion.Euler(0, -30, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
-                    + Vector3.up * 3000 / 3.28084f;
+                    + Vector3.up * 3000 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -60, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.LandingGearTrouble:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12540f
-                    + Vector3.up * 3200 / 3.28084f;
+                    + Vector3.up * 3200 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -50, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight5:
                     airplane_dir = Quaternion.Euler(0, 190, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 18000f
-                    + Vector3.up * 8700 / 3.28084f;
+                    + Vector3.up * 8700 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -10, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.Turbulence3:
                     airplane_dir = Quaternion.Euler(0, -20, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 10450f
-                    + Vector3.up * 2800f / 3.28084f;
+                    + Vector3.up * 2800f / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -70, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.OnScheduleLanding3:
                     pos = g.tr_runway_landing.position - airplane_dir * 14000f
-                    + Vector3.up * 2500f / 3.28084f;
+                    + Vector3.up * 2500f / GameConstants.Unit.Meter2Feet;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.RegularFlight6:
                     airplane_dir = Quaternion.Euler(0, 70, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 24000f
-                    + Vector3.up * 8700 / 3.28084f;
+                    + Vector3.up * 8700 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.LandingAtCenter3:
                     airplane_dir = Quaternion.Euler(0, 14, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12500f
-                    + Vector3.up * 3200 / 3.28084f;
+                    + Vector3.up * 3200 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 30, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case 48:
                     airplane_dir = Quaternion.Euler(0, -120, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 12500f
-                    + Vector3.up * 6500 / 3.28084f;
+                    + Vector3.up * 6500 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, -50, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
                 case GameConstants.Mission.ReLandingCuzOfGust:
                     airplane_dir = Quaternion.Euler(0, -120, 0) * airplane_dir;
                     pos = g.tr_runway_landing.position - airplane_dir * 9100f
-                 + Vector3.up * 7000 / 3.28084f;
+                 + Vector3.up * 7000 / GameConstants.Unit.Meter2Feet;
                     airplane_dir = Quaternion.Euler(0, 20, 0) * airplane_dir;
                     euler = Quaternion.LookRotation(airplane_dir).eulerAngles;
                     break;
