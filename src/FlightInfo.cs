@@ -170,7 +170,7 @@ public class FlightInfo : BaseObject {
         // The HUD mode (current_ui 1) is not used with the back camera, so that case flips too.
         if (camera_mgr.Mode == CameraManager.mode.Front && !g.gl.FreeFlight && g.gl.SelectedMission <= 5) {
             camera_mgr.ChangeCameraMode();
-        } else if (camera_mgr.Mode == CameraManager.mode.Follow && current_ui == 1) {
+        } else if (camera_mgr.Mode == CameraManager.mode.Follow && current_ui == (int)Global.FLIGHT_UI.HUD) {
             camera_mgr.ChangeCameraMode();
         }
         // initView reads landing_gear_down and runs changeUItype, which colours track_line.
@@ -371,7 +371,7 @@ public class FlightInfo : BaseObject {
     void updateView() {
         if (camera_mgr.Mode == CameraManager.mode.Front) {
             buttonCameraChange.image.sprite = spriteCameraChange[1];
-            if (current_ui == 0) {
+            if (current_ui == (int)Global.FLIGHT_UI.GUI) {
                 objCenterPoint.SetActive(true);
             } else {
                 objCenterPoint.SetActive(false);
@@ -384,7 +384,7 @@ public class FlightInfo : BaseObject {
 
     void changeUItype() {
         Color navigation_display_color;
-        if (current_ui == 0) {
+        if (current_ui == (int)Global.FLIGHT_UI.GUI) {
             objGUI.SetActive(true);
             objHUD.SetActive(false);
             imageSlidersBg.sprite = Resources.Load<Sprite>("FlightSimulator/GUI/ui_gui_gearbg");

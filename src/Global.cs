@@ -259,8 +259,7 @@ public class Global : MonoBehaviour
         PILOT_MESSAGE,
         SELECT,
         /// <summary>
-        /// The altitude callouts start at index 11, which equals MaxPlaneModelNum. PlaySound_feet
-        /// depends on that equality to find them.
+        /// The altitude callouts start here; PlaySound_feet and GetAltitudeSoundPlayTime index from it.
         /// </summary>
         _3000feet,
         _2000feet,
@@ -530,7 +529,7 @@ public class Global : MonoBehaviour
     {
         int language = PlayerPrefs.GetInt("LANGUAGE", GetDefaultLanguage());
         // Language 1 is Korean, matching GetDefaultLanguage. Every other value uses the Muro font.
-        if (language == 1) //Korean
+        if (language == (int)LANGUAGE.KOREAN)
         {
             current_font = Resources.Load<Font>("Fonts/NanumGothicBold");
         }
@@ -694,7 +693,7 @@ public class Global : MonoBehaviour
         }
         else if (language.Equals("Korean"))
         {
-            lang = 1;
+            lang = (int)LANGUAGE.KOREAN;
         }
         
         return lang;
@@ -894,13 +893,12 @@ public class Global : MonoBehaviour
 
     public void PlaySound_feet(int altitude_idx)
     {
-        // The altitude index is offset by MaxPlaneModelNum (11), which matches the position of
-        // _3000feet in SoundClips.
-        PlaySound(MaxPlaneModelNum + altitude_idx);
+        // The altitude index is offset from _3000feet, the first altitude callout in SoundClips.
+        PlaySound((int)SoundType._3000feet + altitude_idx);
     }
 
     public float GetAltitudeSoundPlayTime(int altitude_idx)
     {
-        return SoundClips[MaxPlaneModelNum + altitude_idx].length;
+        return SoundClips[(int)SoundType._3000feet + altitude_idx].length;
     }
 }

@@ -782,24 +782,24 @@ public class MissionManger : BaseObject
         float per_offset_y = 0.0f;
 
         switch (arrow_type) {
-        case 2:    
+        case SliderBtn.Brake:    
             // Brake and flap arrow heights follow the slider value, from 245.8 at 0 down to 126.3
             // at 1; throttle goes from 117 to 404.
             per_offset_y = Mathf.Lerp(245.8f, 126.3f, flight_info.sliderBrake.value);
             pos_min = new Vector2(-223, per_offset_y);
             break;
-        case 0:      
+        case SliderBtn.Throttle:      
             per_offset_y = Mathf.Lerp(117.0f, 404, flight_info.sliderThrottle.value);
             pos_min = new Vector2(-58, per_offset_y);
             break;
-        case 1:
+        case SliderBtn.LandingGear:
             if (arrow_up) {
                 pos_min = new Vector2(-167.8f, 139.6f);
             } else {
                 pos_min = new Vector2(-167.8f, 237.0f);
             }
             break;
-        case 3:
+        case SliderBtn.Flap:
             per_offset_y = Mathf.Lerp(245.8f, 126.3f, flight_info.sliderFlaps.value);
             pos_min = new Vector2(-292.6f, per_offset_y);
             break;
@@ -901,7 +901,7 @@ public class MissionManger : BaseObject
         Vector3 v = Vector3.zero;
         switch (phone_direction) {
         case PhoneDirection.ToUp:   
-            v = new Vector3(-30, 0, 0);
+            v = new Vector3(-phone_x_angle, 0, 0);
             tr_gyro_arrows[0].gameObject.SetActive(false);
             tr_gyro_arrows[1].gameObject.SetActive(true);
             tr_gyro_arrows[1].localRotation = Quaternion.identity;

@@ -815,7 +815,7 @@ namespace FlightSimulator
 			}
 
 			Score.Total = GetTotalScore();
-			if(Score.Total >= 100000) {
+			if(Score.Total >= Global.DefaultScore) {
 				FlightFinish(ResultType.ZERO_SCORE);
 			}
 		}
@@ -1479,8 +1479,8 @@ namespace FlightSimulator
 		/// </summary>
 		private static int GetTotalScore() {
 			int score = Score.Default + Score.Flight + Score.Waypoint + Score.Landing + Score.Taxi + Score.Addition;
-			if(score > 100000) {
-				score = 100000;
+			if(score > Global.DefaultScore) {
+				score = Global.DefaultScore;
 			}
 
 			return score;
