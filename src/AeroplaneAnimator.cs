@@ -61,8 +61,8 @@ public class AeroplaneAnimator : MonoBehaviour
 
 	void Start()
 	{
-		aeroplane = base.transform.parent.GetComponent<AeroplaneController>();
-		trails = base.transform.parent.GetComponentsInChildren<TrailRenderer>();
+		aeroplane = transform.parent.GetComponent<AeroplaneController>();
+		trails = transform.parent.GetComponentsInChildren<TrailRenderer>();
 
 		for (int i = 0; i < LandingGearTr.Length; i++)
 		{

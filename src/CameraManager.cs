@@ -508,8 +508,7 @@ public class CameraManager : MonoBehaviour {
 	}
 	private void AutoRotate () {
 		// A constant leftward step, turned into a per-frame rotation by sensitivity.
-		Vector2 v2 = new Vector2 (-4.0f, 0);
-		cameraRotate (v2);
+		cameraRotate (new Vector2 (-4.0f, 0));
 	}
 
 	public void ChangeCameraMode () {

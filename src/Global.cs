@@ -608,7 +608,7 @@ public class Global : MonoBehaviour
 
     public static int DecodeScore(int encoded_score)
     {
-        int decoded_score = (int)((DefaultScore - encoded_score) / 7);
+        int decoded_score = (DefaultScore - encoded_score) / 7;
         return decoded_score;
     }
 

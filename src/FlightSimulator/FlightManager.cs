@@ -755,8 +755,7 @@ namespace FlightSimulator
 				yield return new WaitForSeconds(0.5f);
 
 				if(spline != null && WaypointUnit.current_waypoint >= 0) {
-					float time_close_spline = spline.ClosestTimeOnBezier(plane_tr.position);
-					spline_closest_time = time_close_spline;
+					spline_closest_time = spline.ClosestTimeOnBezier(plane_tr.position);
 				}
 
 				CalcScore();

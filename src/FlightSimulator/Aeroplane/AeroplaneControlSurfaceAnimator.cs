@@ -54,7 +54,7 @@ namespace FlightSimulator.Aeroplane
                 {
                     // The fan loops at three times clip speed. Update never drives it.
                     controlSurfaces[i].state.wrapMode = WrapMode.Loop;
-                    controlSurfaces[i].state.speed = 3 * 1;
+                    controlSurfaces[i].state.speed = 3;
                 }
                 else
                 {
@@ -69,8 +69,7 @@ namespace FlightSimulator.Aeroplane
                     {
                         // The flaps start at the user control's current flap value, so they do not
                         // visibly travel on the first frames.
-                        float getFlapNum = plane.transform.GetComponent<AeroplaneUserControl2Axis>().Flap;
-                        controlSurfaces[i].state.normalizedTime = getFlapNum;
+                        controlSurfaces[i].state.normalizedTime = plane.transform.GetComponent<AeroplaneUserControl2Axis>().Flap;
                     }
                     else
                     {

@@ -67,7 +67,7 @@ namespace FlightSimulator.Aeroplane
             status = Status.stopped;
 
             // Disabled until recording starts so FixedUpdate does no work.
-            base.enabled = false;
+            enabled = false;
 
             UpdateView();
 
@@ -110,7 +110,7 @@ namespace FlightSimulator.Aeroplane
         {
             actions = new List<RecordedEvent>();
             status = Status.recording;
-            base.enabled = true;
+            enabled = true;
         }
 
         public bool IsRecording()
@@ -377,8 +377,7 @@ namespace FlightSimulator.Aeroplane
 
             StartReplay();
 
-            string content = "StartReplay Time : ";
-            Debug.Log(content + stopwatch.Elapsed);
+            Debug.Log("StartReplay Time : " + stopwatch.Elapsed);
         }
 
         public void OnTouchPlay()
