@@ -612,11 +612,11 @@ public class Global : MonoBehaviour
         return decoded_score;
     }
 
-    public static int EncodeMaxScore(int endcoded_score, int stage)
+    public static int EncodeMaxScore(int encoded_score, int stage)
     {
         // A stage-dependent offset in the range 0..22 is added. Example: stage 2 gives 38 % 23 =
         // 15.
-        int encoded_score2 = endcoded_score + (stage * 19 % 23);
+        int encoded_score2 = encoded_score + (stage * 19 % 23);
         return encoded_score2;
     }
 

@@ -278,7 +278,7 @@ public class MissionManger : BaseObject
                     UpdateGuideDirection(0, 0);
                 }
             } else {
-                DeativatePhoneModel();
+                DeactivatePhoneModel();
             }
         }
         else if (g.gl.SelectedMission == GameConstants.Mission.BasicLanding1) {
@@ -950,7 +950,7 @@ public class MissionManger : BaseObject
         });
     }
 
-    private void DeativatePhoneModel()
+    private void DeactivatePhoneModel()
     {
         if (obj_phone.activeSelf) {
             DOTween.Kill(tr_phone_pivot);

@@ -9,7 +9,7 @@ public class RudderSlider : MonoBehaviour
     /// <summary>
     /// Units of slider value per second; the return to centre is linear, not eased.
     /// </summary>
-    float smooting = 4f;
+    float smoothing = 4f;
     void Awake()
     {
         slider = GetComponent<Slider>();
@@ -25,7 +25,7 @@ public class RudderSlider : MonoBehaviour
         {
             if (slider.value > 0)
             {
-                slider.value -= smooting * Time.deltaTime;
+                slider.value -= smoothing * Time.deltaTime;
 
                 if (slider.value < 0)
                 {
@@ -34,7 +34,7 @@ public class RudderSlider : MonoBehaviour
             }
             else if (slider.value < 0)
             {
-                slider.value += smooting * Time.deltaTime;
+                slider.value += smoothing * Time.deltaTime;
 
                 if (slider.value > 0)
                 {

@@ -1376,22 +1376,22 @@ namespace FlightSimulator
 				float distance = Vector3.Distance(plane_tr.position, spline_position);
 				if(distance > 20f) {
 					Vector3 direction = spline_position - plane_tr.position;
-					Vector3 local_directino = g.tr_runway_landing.InverseTransformDirection(direction);
+					Vector3 local_direction = g.tr_runway_landing.InverseTransformDirection(direction);
 
-					if(local_directino.y < -14f) {
+					if(local_direction.y < -14f) {
 						flight_info.UpdateIndicateDirection(0, FlightInfo.Direction.Down);
 					}
-					else if(local_directino.y > 14f) {
+					else if(local_direction.y > 14f) {
 						flight_info.UpdateIndicateDirection(0, FlightInfo.Direction.Up);
 					}
 					else {
 						flight_info.TurnoffIndicateDirection(0);
 					}
 
-					if(local_directino.x < -14f) {
+					if(local_direction.x < -14f) {
 						flight_info.UpdateIndicateDirection(1, FlightInfo.Direction.Left);
 					}
-					else if(local_directino.x > 14f) {
+					else if(local_direction.x > 14f) {
 						flight_info.UpdateIndicateDirection(1, FlightInfo.Direction.Right);
 					}
 					else {

@@ -129,12 +129,9 @@ namespace FlightSimulator.Aeroplane
             }
         }
 
-        /// <summary>
-        /// This takes an array index, not a Type value.
-        /// </summary>
-        public float GetAniNormalizedTime(int type)
+        public float GetAniNormalizedTime(int index)
         {
-            return controlSurfaces[type].state.normalizedTime;
+            return controlSurfaces[index].state.normalizedTime;
         }
 
         public void SetAniNormalizedTime(float leftAileron, float rightAileron, float elevator, float flap)

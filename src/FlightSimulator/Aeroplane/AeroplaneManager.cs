@@ -63,12 +63,12 @@ namespace FlightSimulator.Aeroplane
                 // Layer mask 1 hits only the Default layer. With no hit, the height above world
                 // zero is used, as if the ground were at y = 0.
                 var above_ground_level = Physics.Raycast(ray, out hit, Mathf.Infinity, 1) ? hit.distance : transform.position.y;
-                var wheel_collier = wheel_pivot.GetComponentInChildren<WheelCollider>();
+                var wheel_collider = wheel_pivot.GetComponentInChildren<WheelCollider>();
                 // Lowers the plane by its height above the ground plus the gear pivot and wheel
                 // offsets, minus the wheel radius. Example: 5 above ground, pivot -1, wheel 0.2,
                 // radius 0.5 gives a drop of 5 - 1 + 0.2 - 0.5 = 3.7.
                 transform.position -= Vector3.up * (above_ground_level + wheel_pivot.localPosition.y
-                                                    + wheel_collier.transform.localPosition.y - wheel_collier.radius);
+                                                    + wheel_collider.transform.localPosition.y - wheel_collider.radius);
                 yield return null;
 
                 foreach (var tr in trails) {

@@ -14,7 +14,7 @@ namespace FlightSimulator.Aeroplane {
 		public float elevator;
 		public float flap;
 		public float gear;
-		public float forwad_speed;
+		public float forward_speed;
 		public float vertical_speed;
 		public bool is_on_runway;
 	}

@@ -152,7 +152,7 @@ namespace FlightSimulator.Aeroplane
 
             action.gear = aeroplane_animator.LandingGearAniNormalizedTime;
 
-            action.forwad_speed = plane_controller.ForwardSpeed;
+            action.forward_speed = plane_controller.ForwardSpeed;
             action.vertical_speed = plane_controller.VerticalSpeed;
             action.is_on_runway = plane_controller.isOnRunway;
 
@@ -236,7 +236,7 @@ namespace FlightSimulator.Aeroplane
                 plane_controller.CalculateRollAndPitchAngles();
                 plane_controller.CalculateAltitude();
 
-                IsTouchSlider();
+                HandleSliderTouch();
 
                 if (IsReplaying())
                 {
@@ -271,7 +271,7 @@ namespace FlightSimulator.Aeroplane
         }
 
         /* 슬라이더를 터치한 경우 */
-        void IsTouchSlider()
+        void HandleSliderTouch()
         {
             // && binds tighter than ||, so each line is one complete mouse or touch condition.
             if (Input.GetMouseButton(0) && Input.GetAxis("Mouse X") == 0 ||/* PC환경*/
@@ -328,7 +328,7 @@ namespace FlightSimulator.Aeroplane
 
             surface_animator.SetAniNormalizedTime(
                 action.leftAileron, action.rightAileron, action.elevator, action.flap);
-            plane_controller.ForwardSpeed = action.forwad_speed;
+            plane_controller.ForwardSpeed = action.forward_speed;
             plane_controller.VerticalSpeed = action.vertical_speed;
             plane_controller.isOnRunway = action.is_on_runway;
             aeroplane_animator.LandingGearAniNormalizedTime = action.gear;
