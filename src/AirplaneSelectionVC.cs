@@ -238,11 +238,11 @@ public class AirplaneSelectionVC : BaseObject
 				Image image_score_star = obj.transform.FindChild("ImageScoreStar").GetComponent<Image>();
 
 				// A plane without its own thumbnail falls back to the G550 image.
-				Sprite sprite = (Sprite)Resources.Load<Sprite>("Image/AirplaneSelection/" + g.gl.PlaneInfo[plane_array[idx]].name);
+				Sprite sprite = Resources.Load<Sprite>("Image/AirplaneSelection/" + g.gl.PlaneInfo[plane_array[idx]].name);
 				if(sprite != null) {
 					thumb.sprite = sprite;
 				}else{
-					thumb.sprite = (Sprite)Resources.Load<Sprite>("Image/AirplaneSelection/G550");
+					thumb.sprite = Resources.Load<Sprite>("Image/AirplaneSelection/G550");
 				}
 				text_name.text = g.gl.PlaneInfo[plane_array[idx]].name;
 				text_score.text = string.Empty;

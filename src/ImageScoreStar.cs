@@ -10,7 +10,7 @@ public class ImageScoreStar : MonoBehaviour {
     {
         for (int i = 0; i < 3; i++)
         {
-            imageStar[i] = (GameObject)transform.FindChild("ImageStar" + (i + 1)).FindChild("ImageFill").gameObject;
+            imageStar[i] = transform.FindChild("ImageStar" + (i + 1)).FindChild("ImageFill").gameObject;
             if (i < star_num)
             {
                 imageStar[i].SetActive(true);

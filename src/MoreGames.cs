@@ -125,8 +125,8 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
     private void animateScrollItem() {
         foreach (GameObject unit in unit_list) {
             float distance_to_center = Mathf.Abs(unit.GetComponent<RectTransform>().localPosition.x + scrolling_layer.localPosition.x);
-            float alpha = Mathf.Clamp01((float)(scroll_item_distance * 1.5f - distance_to_center) / (float)(scroll_item_distance * 1.5f));
-            float scale = Mathf.Clamp01((float)(scroll_item_distance * 3 - distance_to_center) / (float)(scroll_item_distance * 3)) * 1.3f;
+            float alpha = Mathf.Clamp01((scroll_item_distance * 1.5f - distance_to_center) / (scroll_item_distance * 1.5f));
+            float scale = Mathf.Clamp01((scroll_item_distance * 3 - distance_to_center) / (scroll_item_distance * 3)) * 1.3f;
             unit.GetComponent<CanvasGroup>().alpha = alpha;
             unit.GetComponent<RectTransform>().localScale = Vector3.one * scale;
         }

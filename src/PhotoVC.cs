@@ -453,8 +453,7 @@ public class PhotoVC : MonoBehaviour {
 	}
 
 	public static string GetPhotoFilePath(){
-		string path = Global.GetLocalFilePath () + "/user.png";
-		return path;
+		return Global.GetLocalFilePath () + "/user.png";
 	}
 
 	/// <summary>

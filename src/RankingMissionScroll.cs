@@ -79,7 +79,7 @@ public class RankingMissionScroll : MonoBehaviour {
 		}
 		// Content height covers every row plus a 20-pixel margin. For example, 50 rows of 60 give
 		// 3020.
-		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, (float)(total_item_num * scroll_item_distance + 20));
+		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, total_item_num * scroll_item_distance + 20);
 		scrolling_layer.localPosition = new Vector3(begin_drag_position.x, begin_drag_position.y, 0);
 		
 		Vector3 zero_vector = scrolling_layer.position;

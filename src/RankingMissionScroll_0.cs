@@ -80,7 +80,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 	void ResetScrollList ()
 	{
 		// Content height is items times row height plus 20.
-		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, (float)(total_item_num * scroll_item_distance + 20));
+		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, total_item_num * scroll_item_distance + 20);
 		scrolling_layer.localPosition = new Vector3(begin_drag_position.x, begin_drag_position.y, 0);
 		
 		Vector3 zero_vector = scrolling_layer.position;

@@ -298,7 +298,7 @@ public class StoreScroll : NetworkObject
 	{
 		// Distance from the current offset to page `index`. It is covered in 5 equal steps 0.01 s
 		// apart, and then the drag origin is reset.
-		Single gap = -(rt_page.sizeDelta.x * index) - scrolling_layer.localPosition.x;
+		float gap = -(rt_page.sizeDelta.x * index) - scrolling_layer.localPosition.x;
 		for(int i=0;i<5;i++)
 		{
 			scrolling_layer.localPosition = new Vector3(scrolling_layer.localPosition.x+(gap/5),0,0) ;

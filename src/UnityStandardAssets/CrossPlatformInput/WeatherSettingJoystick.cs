@@ -94,7 +94,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 
             // 선택된 주요 풍향 흰색에서 노란색으로 변환
             int idx = calc_degree / 90;
-            int dir_idx = (int)((float)calc_degree / 22.5f);
+            int dir_idx = (int)(calc_degree / 22.5f);
 
             for (int i = 0; i < 4; i++)
             {
