@@ -100,7 +100,7 @@ public class MissionClearVC : NetworkObject
                 g.flight_mgr.GetComponent<MissionManger>().UpdateMissionEndMessage(this.transform);
         }
 
-		// Stars stay hidden here and are revealed one by one in update().
+		// Stars stay hidden here and are revealed one by one in ShowScoreAndStars().
 		star = g.gl.GetMissionStar(g.gl.SelectedMission, Global.EncodeMaxScore(FlightManager.Score.Total, g.gl.SelectedMission), true);
 
         for (int i = 0; i < rectTrStars.Length; i++)
@@ -127,10 +127,10 @@ public class MissionClearVC : NetworkObject
         textTaxiValue.text = "- " + Currency.currency(FlightManager.Score.Taxi / 7);
         textCheckPointValue.text = "- " + Currency.currency(FlightManager.Score.Waypoint / 7);
         textAdditionValue.text = "- " + Currency.currency(FlightManager.Score.Addition / 7);
-        StartCoroutine(update());
+        StartCoroutine(ShowScoreAndStars());
     }
 
-    IEnumerator update()
+    IEnumerator ShowScoreAndStars()
     {
         yield return StartCoroutine(WaitForRealTime(1.5f));
         textScore.gameObject.SetActive(true);
@@ -172,7 +172,7 @@ public class MissionClearVC : NetworkObject
 
     IEnumerator CreateRecordRenewalParticle()
     {
-        Transform prefabChrismasStar = Resources.Load<Transform>("Particle/ChristmasStar/ChristmasStar");
+        Transform prefabChristmasStar = Resources.Load<Transform>("Particle/ChristmasStar/ChristmasStar");
 
         Vector2[] pos = new Vector2[3];
         pos[0] = new Vector2(0, 200);
@@ -183,7 +183,7 @@ public class MissionClearVC : NetworkObject
         {
             // The three particles appear 0.8s apart at fixed local positions.
             yield return StartCoroutine(WaitForRealTime(0.8f));
-            Transform particle = Instantiate(prefabChrismasStar);
+            Transform particle = Instantiate(prefabChristmasStar);
             particle.SetParent(this.transform, false);
             Vector2 temp = pos[i];
             Vector3 localPos = new Vector3(temp.x, temp.y, particle.localPosition.z);

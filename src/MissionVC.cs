@@ -145,9 +145,9 @@ public class MissionVC : BaseObject
                             clear_text.text = lang_mgr.getString("cleared");
                             score_text.text = Currency.currency(g.gl.GetMissionScore(item_index));
                             star_image.gameObject.SetActive(true);
-                            ImageScoreStar step_control = star_image.GetComponent<ImageScoreStar>();
+                            ImageScoreStar score_star = star_image.GetComponent<ImageScoreStar>();
 
-                            step_control.UpdateView(g.gl.GetMissionStar(item_index, g.gl.GetMissionScore(item_index), false));
+                            score_star.UpdateView(g.gl.GetMissionStar(item_index, g.gl.GetMissionScore(item_index), false));
                         }
                         else
                         {
@@ -385,11 +385,11 @@ public class MissionVC : BaseObject
             for (int j = 0; j < page_item_num; j++)
             {
                 GameObject go = unit_list[i].transform.GetChild(j).gameObject;
-                int map_num = page * page_item_num + j;
+                int item_index = page * page_item_num + j;
 
-                if (map_num < total_item_num)
+                if (item_index < total_item_num)
                 {
-                    if (map_num == g.gl.SelectedMission)
+                    if (item_index == g.gl.SelectedMission)
                     {
                         go.transform.FindChild("ImageSelect").gameObject.SetActive(true);
                     }

@@ -120,11 +120,11 @@ public class PlaneRotate : MonoBehaviour {
 			gap_y = planeModel.localEulerAngles.x - 360f + rot_ang;
 		}
 		
-		float loog_cnt = 50f;
+		float loop_cnt = 50f;
 		
 		// Spreads the correction over 50 steps of 0.02 s, about one second.
-		for(int i=0; i<loog_cnt; i++) {
-			reduce_vec = new Vector2(gap_x/loog_cnt, gap_y/loog_cnt);
+		for(int i=0; i<loop_cnt; i++) {
+			reduce_vec = new Vector2(gap_x/loop_cnt, gap_y/loop_cnt);
 			yield return new WaitForSeconds(0.02f);
 		}
 		

@@ -254,8 +254,8 @@ public class RankingMissionScroll : MonoBehaviour {
 		unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(position_vector.x, position_vector.y - direction * scroll_item_distance, 0);
 		
 		string first_name = unit_list[first_idx].transform.name;
-		int first_idx_ = int.Parse(first_name.Replace(prefab_name, string.Empty));
-		int new_idx = first_idx_ + direction * MAX_DISPLAY_SCROLL_NUM;
+		int first_idx_num = int.Parse(first_name.Replace(prefab_name, string.Empty));
+		int new_idx = first_idx_num + direction * MAX_DISPLAY_SCROLL_NUM;
 
 		unit_list[first_idx].transform.name = string.Format("{0}{1}", prefab_name, new_idx);
 
@@ -283,9 +283,9 @@ public class RankingMissionScroll : MonoBehaviour {
 		}
 		SendMessage("UpdateTopButton", SendMessageOptions.DontRequireReceiver);
 		
-		Vector3 unit_vector = scrolling_layer.localPosition;
+		Vector3 scroll_local_position = scrolling_layer.localPosition;
 		// Scroll distance measured in rows. For example, 130 pixels at 60 per row gives 2.16.
-		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
+		float offset = (scroll_local_position.y - begin_drag_position.y) / scroll_item_distance;
 		// Recycles rows only while more data lies below the last row. It waits until the view is
 		// more than one row past start_main_idx. With start 0 and offset 2.16, two rows move and
 		// start becomes 2.

@@ -149,8 +149,8 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 		unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(position_vector.x, position_vector.y - direction * scroll_item_distance, 0);
 		
 		string first_name = unit_list[first_idx].transform.name;
-		int first_idx_ = int.Parse(first_name.Replace(prefab_name, string.Empty));
-		int new_idx = first_idx_ + direction * MAX_DISPLAY_SCROLL_NUM;
+		int first_idx_num = int.Parse(first_name.Replace(prefab_name, string.Empty));
+		int new_idx = first_idx_num + direction * MAX_DISPLAY_SCROLL_NUM;
 
 		unit_list[first_idx].transform.name = string.Format("{0}{1}", prefab_name, new_idx);
 		
@@ -164,9 +164,9 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 
 	public void scrollViewDidScroll ()
 	{		
-		Vector3 unit_vector = scrolling_layer.localPosition;
+		Vector3 scroll_local_position = scrolling_layer.localPosition;
 		// Row offset, computed the same way as in RankingMissionScroll.scrollViewDidScroll.
-		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
+		float offset = (scroll_local_position.y - begin_drag_position.y) / scroll_item_distance;
 		if(start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num && offset > start_main_idx + 1) {
 			int loop = (int)offset - start_main_idx;
 			for(int i = 0; i < loop; i++) {

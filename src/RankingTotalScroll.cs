@@ -141,8 +141,8 @@ public class RankingTotalScroll : MonoBehaviour
         {
             // Rows whose name index is at or beyond total_item_num are hidden, which covers lists
             // shorter than the pool.
-            int selected_idx = int.Parse(unit.transform.name.Replace(prefab_name, string.Empty));
-            if (selected_idx < total_item_num)
+            int instance_index = int.Parse(unit.transform.name.Replace(prefab_name, string.Empty));
+            if (instance_index < total_item_num)
             {
                 unit.SetActive(true);
 
@@ -152,14 +152,14 @@ public class RankingTotalScroll : MonoBehaviour
                 Text text_score = unit.transform.FindChild("TextScore").GetComponent<Text>();
                 Text text_star = unit.transform.FindChild("TextStar").GetComponent<Text>();
 
-                text_rank.text = RankingVC.ranking_info[selected_idx].rank.ToString();
-                text_user_name.text = RankingVC.ranking_info[selected_idx].nickname;
-                text_score.text = Currency.currency(RankingVC.ranking_info[selected_idx].score);
-                text_star.text = Currency.currency(RankingVC.ranking_info[selected_idx].star);
+                text_rank.text = RankingVC.ranking_info[instance_index].rank.ToString();
+                text_user_name.text = RankingVC.ranking_info[instance_index].nickname;
+                text_score.text = Currency.currency(RankingVC.ranking_info[instance_index].score);
+                text_star.text = Currency.currency(RankingVC.ranking_info[instance_index].star);
 
                 // The player's row is recognised by rank only, so my_rank of 0 never matches
                 // because ranks from the server are read as data indices plus a rank field.
-                if (RankingVC.ranking_info[selected_idx].rank == RankingVC.my_rank)
+                if (RankingVC.ranking_info[instance_index].rank == RankingVC.my_rank)
                 {
                     obj_image_my_score.SetActive(true);
                 }

@@ -88,13 +88,13 @@ public class ResultVC : MonoBehaviour
 
             LicenceObj = Instantiate(Resources.Load<GameObject>("SubView/Result/LicenceVC"));
 
-            LicenceVC LicenceVC_ = LicenceObj.GetComponent<LicenceVC>();
+            LicenceVC licence_vc = LicenceObj.GetComponent<LicenceVC>();
 
             if (load_licence)
-                LicenceVC_.ActivateLicence();
+                licence_vc.ActivateLicence();
 
             if (load_register_nickname)
-                LicenceVC_.ActivateRegisterNicknameFrame();
+                licence_vc.ActivateRegisterNicknameFrame();
 
             Destroy(gameObject);
         }

@@ -290,7 +290,7 @@ public class WeatherSettingVC : MonoBehaviour
         VectorLine.Destroy (ref line);
         VectorLine.Destroy (ref path_line);
 
-        SaveWeaterSetting ();
+        SaveWeatherSetting ();
 
         StopAllCoroutines ();
         Destroy (this.gameObject);
@@ -299,7 +299,7 @@ public class WeatherSettingVC : MonoBehaviour
 		Instantiate (Resources.Load ("SubView/AirplaneSelection/AirplaneSelectionVC"));
 	}
 
-	private void SaveWeaterSetting(){
+	private void SaveWeatherSetting(){
 		if (g.gl != null) {
 			g.gl.WeatherSetting.cloud = (int)slide_cloud.value;
 			// eulerAngles.z is in degrees, from 0 up to 360.
