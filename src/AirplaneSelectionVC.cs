@@ -22,7 +22,7 @@ public class AirplaneSelectionVC : BaseObject
 	/// <summary>
 	/// Maps list position to plane model index; only the first total_item_num entries are filled.
 	/// </summary>
-	int[] plane_array = new int[11];
+	int[] plane_array = new int[Global.MaxPlaneModelNum];
 	/// <summary>
 	/// Every entry is set true in Start, so the purchase lock and store prompt never trigger from
 	/// this array as shown.
@@ -69,9 +69,9 @@ public class AirplaneSelectionVC : BaseObject
 			// Planes with max_payload above 140 are excluded from missions 27 and 33 and from free
 			// flights touching airport 8 or 12.
 			if(g.gl.PlaneInfo[i].max_payload > 140) {
-				if(g.gl.SelectedMission == 27
-				|| g.gl.SelectedMission == 33
-				|| (g.gl.FreeFlight && (g.gl.SelectedAirport[0]==8 || g.gl.SelectedAirport[1]==8 || g.gl.SelectedAirport[0]==12 || g.gl.SelectedAirport[1]==12))) {
+				if(g.gl.SelectedMission == GameConstants.Mission.AlpineLanding
+				|| g.gl.SelectedMission == GameConstants.Mission.ShortestLanding
+				|| (g.gl.FreeFlight && (g.gl.SelectedAirport[0]==GameConstants.AirportIndex.Lukla || g.gl.SelectedAirport[1]==GameConstants.AirportIndex.Lukla || g.gl.SelectedAirport[0]==GameConstants.AirportIndex.Saba || g.gl.SelectedAirport[1]==GameConstants.AirportIndex.Saba))) {
 					if(g.gl.SelectedPlaneModel == i)
 						flag_avoid_select = true;
 					continue;
@@ -80,8 +80,8 @@ public class AirplaneSelectionVC : BaseObject
 			
 			// Models 4 and 9 are excluded where airport 2 is used: in free flight, or in a
 			// take-off or landing mission.
-			if(i == 4 || i == 9) {
-				if(g.gl.FreeFlight && (g.gl.SelectedAirport[0]==2 || g.gl.SelectedAirport[1]==2) || (!g.gl.FreeFlight && FlightSimulator.FlightManager.IsTakeOffOrLanding() && (g.gl.MissionInfo[g.gl.SelectedMission].airport0==2 || g.gl.MissionInfo[g.gl.SelectedMission].airport1==2))) {
+			if(i == GameConstants.PlaneModel.B747_8I || i == GameConstants.PlaneModel.A380_800) {
+				if(g.gl.FreeFlight && (g.gl.SelectedAirport[0]==GameConstants.AirportIndex.Bern || g.gl.SelectedAirport[1]==GameConstants.AirportIndex.Bern) || (!g.gl.FreeFlight && FlightSimulator.FlightManager.IsTakeOffOrLanding() && (g.gl.MissionInfo[g.gl.SelectedMission].airport0==GameConstants.AirportIndex.Bern || g.gl.MissionInfo[g.gl.SelectedMission].airport1==GameConstants.AirportIndex.Bern))) {
 					if(g.gl.SelectedPlaneModel == i)
 						flag_avoid_select = true;
 					continue;
@@ -106,7 +106,7 @@ public class AirplaneSelectionVC : BaseObject
 	IEnumerator InitScrollList()
 	{
 		// A short wait defers building the list until after the first frame.
-		yield return new WaitForSeconds(0.01f);
+		yield return new WaitForSeconds(Global.DelayInitSeconds);
 		unit_list = new List<GameObject>();
 		// Never more cells than planes, and never more than ten; cells are recycled while
 		// scrolling.
@@ -302,7 +302,7 @@ public class AirplaneSelectionVC : BaseObject
 		text_info_value[4].text = Currency.currency(g.gl.PlaneInfo[g.gl.SelectedPlaneModel].flight_range) + "km";
 		// Shown landing speed is controlFailSpeed converted from m/s to knots (×1.943844) plus 25;
 		// e.g. 50 m/s gives 122.2 knots.
-		text_info_value[5].text = string.Format("{0:0.0} knots", (g.gl.PlaneInfo[g.gl.SelectedPlaneModel].controlFailSpeed*1.943844f + 25f));
+		text_info_value[5].text = string.Format("{0:0.0} knots", (g.gl.PlaneInfo[g.gl.SelectedPlaneModel].controlFailSpeed*GameConstants.Unit.Ms2Knot + 25f));
 
 		// Only one preview model exists at a time; the old one is destroyed before loading the new
 		// one.

@@ -61,7 +61,7 @@ public class AirportSelectionScroll_0 : MonoBehaviour
 		if (g.gl == null)
 			return;
 
-		total_item_num = 17;
+		total_item_num = Global.MaxAirportNum;
 		// Ceiling division: 17 items at 6 per page gives 2 whole pages plus a remainder, so 3
 		// pages.
 		total_page_num = total_item_num / page_item_num;
@@ -79,7 +79,7 @@ public class AirportSelectionScroll_0 : MonoBehaviour
 	IEnumerator InitScrollList() {
 		// Waits briefly before building, which leaves time for the layout pass to finish before
 		// scrolling_layer.rect.height is read.
-		yield return new WaitForSeconds (0.01f);
+		yield return new WaitForSeconds (Global.DelayInitSeconds);
 
 		unit_list	= new List<GameObject> ();
 

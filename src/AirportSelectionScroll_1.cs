@@ -71,7 +71,7 @@ public class AirportSelectionScroll_1 : MonoBehaviour
 		// Seeds the other picker's previous-lock index.
 		AirportSelectionScroll_0.tmp_airport_idx_1 = g.gl.SelectedAirport [1];
 
-		total_item_num = 17;
+		total_item_num = Global.MaxAirportNum;
 		// Ceiling division: 17 items at 6 per page gives 3 pages.
 		total_page_num = total_item_num / page_item_num;
 		if (total_item_num % page_item_num > 0)
@@ -83,7 +83,7 @@ public class AirportSelectionScroll_1 : MonoBehaviour
 	IEnumerator InitScrollList() {
 		// Waits briefly before building, which leaves time for the layout pass to finish before
 		// the layer height is read.
-		yield return new WaitForSeconds (0.01f);
+		yield return new WaitForSeconds (Global.DelayInitSeconds);
 
 		unit_list	= new List<GameObject> ();
 

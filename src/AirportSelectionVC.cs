@@ -38,8 +38,8 @@ public class AirportSelectionVC : MonoBehaviour {
 	/// Indexed by the same airport index as g.gl.SelectedAirport, so there is one entry per
 	/// airport. A selected index of 17 or more would throw in UpdateView.
 	/// </summary>
-	private string[] coordinates_data = new string[17];
-	private string[] altitude_data = new string[17];
+	private string[] coordinates_data = new string[Global.MaxAirportNum];
+	private string[] altitude_data = new string[Global.MaxAirportNum];
 	
 	private bool is_init_complete = false;
 	
@@ -53,12 +53,12 @@ public class AirportSelectionVC : MonoBehaviour {
 		                                          string.Format("airport_selection_{0}", g.gl.Language));
 
 		// 전체화면 아이템 수 판별
-		this.total_item_num = 17;
+		this.total_item_num = Global.MaxAirportNum;
 		// This turns the item count into a page count: 17 / 6 = 2, and the remainder 5 adds one
 		// page, giving 3.
 		this.total_item_num = this.total_item_num / this.page_item_num;
 		
-		if (17 % this.page_item_num > 0) {
+		if (Global.MaxAirportNum % this.page_item_num > 0) {
 			this.total_item_num++;
 		}
 		
@@ -67,7 +67,7 @@ public class AirportSelectionVC : MonoBehaviour {
 	}
 	
 	IEnumerator Init() {
-		yield return new WaitForSeconds (0.01f); // 초기화 전에 Start에서 폰트나 기타 객체의 바인딩을 시도하면 바인딩이 되지 않는 현상이 있어 딜레이를 부여함.
+		yield return new WaitForSeconds (Global.DelayInitSeconds); // 초기화 전에 Start에서 폰트나 기타 객체의 바인딩을 시도하면 바인딩이 되지 않는 현상이 있어 딜레이를 부여함.
 		
 		this.coordinates_data[0] = "37°00′29″S 174°47′30″E";
 		this.altitude_data[0] = "23 ft / 7 m";

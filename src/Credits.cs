@@ -18,7 +18,7 @@ public class Credits : MonoBehaviour {
 	private float viewSizeHeight;
 
 	void Awake () {
-		textBundleVersion.text = string.Format ("V {0} free", "1.1.2");
+		textBundleVersion.text = string.Format ("V {0} free", Global.BundleVersion);
 
 		viewSizeHeight = rectTrScrollLayer.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
 

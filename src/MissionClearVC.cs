@@ -313,7 +313,7 @@ public class MissionClearVC : NetworkObject
             g.gl.PlaySound_message_box();
             // This is set before the box opens so closeMessageYes can tell it is the retry prompt.
             message_index = 0;
-            showMessageBox(3, lang_mgr.getString("register_score_fail"), 0);
+            showMessageBox(MessageBox.MessageBoxBtnType.yesno, lang_mgr.getString("register_score_fail"), 0);
             SaveRequestFailedScore();
         }
     }

@@ -43,7 +43,7 @@ public class MissionVC : BaseObject
 
         unit_list = new List<GameObject>();
 
-        total_item_num = 50;
+        total_item_num = Global.MaxMissionNum;
         total_page_num = total_item_num / page_item_num;
         if (total_item_num % page_item_num > 0)
             total_page_num++;
@@ -57,7 +57,7 @@ public class MissionVC : BaseObject
     //---------------------------------------------------
     IEnumerator InitScrollList()
     {
-        yield return new WaitForSeconds(0.01f);
+        yield return new WaitForSeconds(Global.DelayInitSeconds);
         rt_page = prefab_scroll_list.GetComponent<RectTransform>();
         scrolling_layer.sizeDelta = new Vector2(rt_page.sizeDelta.x * (total_page_num + 2), scrolling_layer.rect.height);
         scrolling_layer.localPosition = new Vector2(-rt_page.sizeDelta.x, scrolling_layer.localPosition.y);

@@ -56,7 +56,7 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
         if (g.ad_mgr != null) {
             // Entries whose sprite fails to load are overwritten by the next one, because cnt only
             // advances on success.
-            List<ADmanager.ADdata> crossADList = new List<ADmanager.ADdata>(g.ad_mgr.GetADList(0));
+            List<ADmanager.ADdata> crossADList = new List<ADmanager.ADdata>(g.ad_mgr.GetADList(ADmanager.MoreGame));
             int cnt = 0;
             for (int i = 0; i < crossADList.Count && cnt < MaxGameNum; i++) {
                 app_id[cnt] = crossADList[i].app_id;
@@ -134,7 +134,7 @@ public class MoreGames : MonoBehaviour, IBeginDragHandler {
 
     IEnumerator InitScrollList() {
         // Wait briefly so that the layout has settled before scrolling_layer.position is read.
-        yield return new WaitForSeconds(0.01f);
+        yield return new WaitForSeconds(Global.DelayInitSeconds);
         for (int i = 0; i < max_display_scroll_num; i++) {
             GameObject unit = Instantiate(prefab_scroll_list);
             unit_list.Add(unit);

@@ -12,7 +12,7 @@ using System.Security.Cryptography;
 /// </summary>
 public class NetworkObject : BaseObject 
 {
-    protected float www_timeout = 5.0f;
+    protected float www_timeout = Global.WWW_TimeOut;
     private GameObject connecting_vc;
     private int request_cnt;
 
@@ -33,7 +33,7 @@ public class NetworkObject : BaseObject
         // Up to five attempts. Only a timeout retries. A timed-out attempt disposes www and nulls
         // it, so five timeouts leave www null. A request that finishes with an error stops the
         // loop at once.
-        for(int i=0;i<5;i++)
+        for(int i=0;i<Global.WWW_MaxRetryCount;i++)
         {
             float start_time = Time.time;
             bool failed = false;

@@ -32,7 +32,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 	void Start()
 	{
         // The mission list is fixed at 50 entries.
-        total_item_num = 50;
+        total_item_num = Global.MaxMissionNum;
 		scroll_item_distance = (int)prefab_scroll_list.GetComponent<RectTransform>().sizeDelta.y;
 		unit_list = new List<GameObject>();
 		begin_drag_position = scrolling_layer.GetComponent<RectTransform>().localPosition;
@@ -43,7 +43,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 
 	IEnumerator InitScrollList()
 	{
-		yield return new WaitForSeconds(0.01f);
+		yield return new WaitForSeconds(Global.DelayInitSeconds);
 		
 		for (int i=0; i< MAX_DISPLAY_SCROLL_NUM; i++) {
 			// Never creates more rows than there are items.

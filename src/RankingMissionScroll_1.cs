@@ -41,7 +41,7 @@ public class RankingMissionScroll_1 : MonoBehaviour {
 
 	IEnumerator InitScrollList()
 	{
-		yield return new WaitForSeconds(0.01f);
+		yield return new WaitForSeconds(Global.DelayInitSeconds);
 		
 		for (int i=0; i< MAX_DISPLAY_SCROLL_NUM; i++) {
 			if (i >= total_item_num) break;

@@ -121,7 +121,7 @@ public class RankingVC : NetworkObject
         my_model_idx = -1;
         my_star = 0;
 
-        selected_page = -1;
+        selected_page = Selected_Page.Head;
         total_item_num = 0;
         is_scrolling_layer_top = false;
         // The last entry of SubViewList is the screen that opened this one, and it picks the
@@ -255,7 +255,7 @@ public class RankingVC : NetworkObject
         if (selected_tab != sender)
         {
             selected_tab = sender;
-            selected_page = -1;
+            selected_page = Selected_Page.Head;
             // Clearing my_rank and resetting the page to -1 makes the next response locate the
             // player again on the new tab.
             my_rank = 0;
@@ -325,7 +325,7 @@ public class RankingVC : NetworkObject
                             ranking_info[i].star = int.Parse(Regex.Split(content, "` ")[position++]);
                         }
 
-                        if (before_page == -1 && g.gl.Nickname.Equals(ranking_info[i].nickname))
+                        if (before_page == Selected_Page.Head && g.gl.Nickname.Equals(ranking_info[i].nickname))
                         {
                             my_rank = ranking_info[i].rank;
                             my_score = ranking_info[i].score;

@@ -21,7 +21,7 @@ public class SetText : MonoBehaviour
 
             // Texts without the FontFixed tag move up 2 units in language 1. Each further SetFont
             // call moves them up another 2.
-            if (g.gl.Language == 1)
+            if (g.gl.Language == (int)Global.LANGUAGE.KOREAN)
             {
 				RectTransform r = transforms[i].GetComponent<RectTransform>();
 

@@ -243,7 +243,7 @@ public class StoreScroll : NetworkObject
 					airplane_info.transform.FindChild("TextSpeedValue").GetComponent<Text>().text = string.Format("{0:0.00} mach",g.gl.PlaneInfo[plane_array[item_idx]].speed);
 					airplane_info.transform.FindChild("TextRangeValue").GetComponent<Text>().text = Currency.currency(g.gl.PlaneInfo[plane_array[item_idx]].flight_range) + "km";
 					// 1.943844 converts m/s to knots.
-					airplane_info.transform.FindChild("TextNormalLandingSpeedValue").GetComponent<Text>().text = string.Format("{0:0.0} knots",g.gl.PlaneInfo[plane_array[item_idx]].controlFailSpeed * 1.943844f + 25);
+					airplane_info.transform.FindChild("TextNormalLandingSpeedValue").GetComponent<Text>().text = string.Format("{0:0.0} knots",g.gl.PlaneInfo[plane_array[item_idx]].controlFailSpeed * GameConstants.Unit.Ms2Knot + 25);
 
 
 					string name = g.gl.PlaneInfo[plane_array[item_idx]].name;

@@ -18,9 +18,9 @@ public class TextFileMgr
         StringBuilder scoreString = new StringBuilder();
         scoreString.Append("100");
 
-        for (int i = 0; i < 50; i++)
+        for (int i = 0; i < Global.MaxMissionNum; i++)
         {
-            for (int j = 0; j < 11; j++)
+            for (int j = 0; j < Global.MaxPlaneModelNum; j++)
             {
                 AppendData(scoreString, g.gl.UserMission[i].score[j]);
                 AppendData(scoreString, g.gl.UserMission[i].server_score[j]);
@@ -62,9 +62,9 @@ public class TextFileMgr
 
                 if (version >= 100)
                 {
-                    for (int i = 0; i < 50; i++)
+                    for (int i = 0; i < Global.MaxMissionNum; i++)
                     {
-                        for (int j = 0; j < 11; j++)
+                        for (int j = 0; j < Global.MaxPlaneModelNum; j++)
                         {
                             g.gl.UserMission[i].score[j] = int.Parse(arr[index++]);
                             g.gl.UserMission[i].server_score[j] = int.Parse(arr[index++]);
@@ -83,10 +83,10 @@ public class TextFileMgr
         }
         else
         {
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < Global.MaxMissionNum; i++)
             {
                 int score = Global.GetDefaultEncodedMaxScore(i);
-                for (int j = 0; j < 11; j++)
+                for (int j = 0; j < Global.MaxPlaneModelNum; j++)
                 {
                     g.gl.UserMission[i].score[j] = score;
                     g.gl.UserMission[i].server_score[j] = score;

@@ -139,7 +139,7 @@ public class WeatherSettingVC : MonoBehaviour
     }
 
     IEnumerator Init() {
-        yield return new WaitForSeconds(0.01f);
+        yield return new WaitForSeconds(Global.DelayInitSeconds);
 
         RectTransform[] rt_icon_airport = new RectTransform[2];
 

@@ -70,8 +70,8 @@ namespace WELTAREL.Advertisement
             }
 
             version_file_path = new string[2];
-            version_file_path[0] = Application.persistentDataPath + "/moregames.txt";
-            version_file_path[1] = Application.persistentDataPath + "/banners.txt";
+            version_file_path[MoreGame] = Application.persistentDataPath + "/moregames.txt";
+            version_file_path[Banner] = Application.persistentDataPath + "/banners.txt";
 
             readLocalVersion();
 
