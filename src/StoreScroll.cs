@@ -32,7 +32,6 @@ public class StoreScroll : NetworkObject
 
 	int page_item_num = 3;
 	int selected_page = 1;
-	string prefab_name = "page_";
 	string page_button_name = "page_button";
 	string item_name = "item_";
 	string page_name = "page_";
@@ -207,7 +206,7 @@ public class StoreScroll : NetworkObject
 
 		foreach(GameObject go in unit_list)
 		{
-			pageNumber = int.Parse(go.name.Replace(prefab_name,string.Empty));
+			pageNumber = int.Parse(go.name.Replace(page_name,string.Empty));
 			// Skips pages named -1, which appear only when there are no pages.
 			if(pageNumber == -1)
 				continue;
@@ -485,7 +484,7 @@ public class StoreScroll : NetworkObject
 
 		for(i=0;i<unit_list.Count;i++)
 		{
-			int pageNumber = int.Parse(unit_list[i].name.Replace(prefab_name,string.Empty));
+			int pageNumber = int.Parse(unit_list[i].name.Replace(page_name,string.Empty));
 			if(pageNumber < 0)
 				continue;
 			for (j=0;j<page_item_num;j++)
