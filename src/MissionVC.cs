@@ -43,7 +43,7 @@ public class MissionVC : BaseObject
 
         unit_list = new List<GameObject>();
 
-        total_item_num = 50;
+        total_item_num = Global.MaxMissionNum;
         total_page_num = total_item_num / page_item_num;
         if (total_item_num % page_item_num > 0)
             total_page_num++;
@@ -57,7 +57,7 @@ public class MissionVC : BaseObject
     //---------------------------------------------------
     IEnumerator InitScrollList()
     {
-        yield return new WaitForSeconds(0.01f);
+        yield return new WaitForSeconds(Global.DelayInitSeconds);
         rt_page = prefab_scroll_list.GetComponent<RectTransform>();
         scrolling_layer.sizeDelta = new Vector2(rt_page.sizeDelta.x * (total_page_num + 2), scrolling_layer.rect.height);
         scrolling_layer.localPosition = new Vector2(-rt_page.sizeDelta.x, scrolling_layer.localPosition.y);
@@ -145,9 +145,9 @@ public class MissionVC : BaseObject
                             clear_text.text = lang_mgr.getString("cleared");
                             score_text.text = Currency.currency(g.gl.GetMissionScore(item_index));
                             star_image.gameObject.SetActive(true);
-                            ImageScoreStar step_control = star_image.GetComponent<ImageScoreStar>();
+                            ImageScoreStar score_star = star_image.GetComponent<ImageScoreStar>();
 
-                            step_control.UpdateView(g.gl.GetMissionStar(item_index, g.gl.GetMissionScore(item_index), false));
+                            score_star.UpdateView(g.gl.GetMissionStar(item_index, g.gl.GetMissionScore(item_index), false));
                         }
                         else
                         {
@@ -385,11 +385,11 @@ public class MissionVC : BaseObject
             for (int j = 0; j < page_item_num; j++)
             {
                 GameObject go = unit_list[i].transform.GetChild(j).gameObject;
-                int map_num = page * page_item_num + j;
+                int item_index = page * page_item_num + j;
 
-                if (map_num < total_item_num)
+                if (item_index < total_item_num)
                 {
-                    if (map_num == g.gl.SelectedMission)
+                    if (item_index == g.gl.SelectedMission)
                     {
                         go.transform.FindChild("ImageSelect").gameObject.SetActive(true);
                     }

@@ -32,7 +32,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 	void Start()
 	{
         // The mission list is fixed at 50 entries.
-        total_item_num = 50;
+        total_item_num = Global.MaxMissionNum;
 		scroll_item_distance = (int)prefab_scroll_list.GetComponent<RectTransform>().sizeDelta.y;
 		unit_list = new List<GameObject>();
 		begin_drag_position = scrolling_layer.GetComponent<RectTransform>().localPosition;
@@ -43,7 +43,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 
 	IEnumerator InitScrollList()
 	{
-		yield return new WaitForSeconds(0.01f);
+		yield return new WaitForSeconds(Global.DelayInitSeconds);
 		
 		for (int i=0; i< MAX_DISPLAY_SCROLL_NUM; i++) {
 			// Never creates more rows than there are items.
@@ -80,7 +80,7 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 	void ResetScrollList ()
 	{
 		// Content height is items times row height plus 20.
-		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, (float)(total_item_num * scroll_item_distance + 20));
+		scrolling_layer.sizeDelta = new Vector2(scrolling_layer.sizeDelta.x, total_item_num * scroll_item_distance + 20);
 		scrolling_layer.localPosition = new Vector3(begin_drag_position.x, begin_drag_position.y, 0);
 		
 		Vector3 zero_vector = scrolling_layer.position;
@@ -149,8 +149,8 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 		unit_list[first_idx].GetComponent<RectTransform>().localPosition = new Vector3(position_vector.x, position_vector.y - direction * scroll_item_distance, 0);
 		
 		string first_name = unit_list[first_idx].transform.name;
-		int first_idx_ = int.Parse(first_name.Replace(prefab_name, string.Empty));
-		int new_idx = first_idx_ + direction * MAX_DISPLAY_SCROLL_NUM;
+		int first_idx_num = int.Parse(first_name.Replace(prefab_name, string.Empty));
+		int new_idx = first_idx_num + direction * MAX_DISPLAY_SCROLL_NUM;
 
 		unit_list[first_idx].transform.name = string.Format("{0}{1}", prefab_name, new_idx);
 		
@@ -164,9 +164,9 @@ public class RankingMissionScroll_0 : MonoBehaviour {
 
 	public void scrollViewDidScroll ()
 	{		
-		Vector3 unit_vector = scrolling_layer.localPosition;
+		Vector3 scroll_local_position = scrolling_layer.localPosition;
 		// Row offset, computed the same way as in RankingMissionScroll.scrollViewDidScroll.
-		float offset = (unit_vector.y - begin_drag_position.y) / scroll_item_distance;
+		float offset = (scroll_local_position.y - begin_drag_position.y) / scroll_item_distance;
 		if(start_main_idx + MAX_DISPLAY_SCROLL_NUM < total_item_num && offset > start_main_idx + 1) {
 			int loop = (int)offset - start_main_idx;
 			for(int i = 0; i < loop; i++) {

@@ -32,7 +32,6 @@ public class StoreScroll : NetworkObject
 
 	int page_item_num = 3;
 	int selected_page = 1;
-	string prefab_name = "page_";
 	string page_button_name = "page_button";
 	string item_name = "item_";
 	string page_name = "page_";
@@ -207,7 +206,7 @@ public class StoreScroll : NetworkObject
 
 		foreach(GameObject go in unit_list)
 		{
-			pageNumber = int.Parse(go.name.Replace(prefab_name,string.Empty));
+			pageNumber = int.Parse(go.name.Replace(page_name,string.Empty));
 			// Skips pages named -1, which appear only when there are no pages.
 			if(pageNumber == -1)
 				continue;
@@ -243,7 +242,7 @@ public class StoreScroll : NetworkObject
 					airplane_info.transform.FindChild("TextSpeedValue").GetComponent<Text>().text = string.Format("{0:0.00} mach",g.gl.PlaneInfo[plane_array[item_idx]].speed);
 					airplane_info.transform.FindChild("TextRangeValue").GetComponent<Text>().text = Currency.currency(g.gl.PlaneInfo[plane_array[item_idx]].flight_range) + "km";
 					// 1.943844 converts m/s to knots.
-					airplane_info.transform.FindChild("TextNormalLandingSpeedValue").GetComponent<Text>().text = string.Format("{0:0.0} knots",g.gl.PlaneInfo[plane_array[item_idx]].controlFailSpeed * 1.943844f + 25);
+					airplane_info.transform.FindChild("TextNormalLandingSpeedValue").GetComponent<Text>().text = string.Format("{0:0.0} knots",g.gl.PlaneInfo[plane_array[item_idx]].controlFailSpeed * GameConstants.Unit.Ms2Knot + 25);
 
 
 					string name = g.gl.PlaneInfo[plane_array[item_idx]].name;
@@ -298,7 +297,7 @@ public class StoreScroll : NetworkObject
 	{
 		// Distance from the current offset to page `index`. It is covered in 5 equal steps 0.01 s
 		// apart, and then the drag origin is reset.
-		Single gap = -(rt_page.sizeDelta.x * index) - scrolling_layer.localPosition.x;
+		float gap = -(rt_page.sizeDelta.x * index) - scrolling_layer.localPosition.x;
 		for(int i=0;i<5;i++)
 		{
 			scrolling_layer.localPosition = new Vector3(scrolling_layer.localPosition.x+(gap/5),0,0) ;
@@ -485,7 +484,7 @@ public class StoreScroll : NetworkObject
 
 		for(i=0;i<unit_list.Count;i++)
 		{
-			int pageNumber = int.Parse(unit_list[i].name.Replace(prefab_name,string.Empty));
+			int pageNumber = int.Parse(unit_list[i].name.Replace(page_name,string.Empty));
 			if(pageNumber < 0)
 				continue;
 			for (j=0;j<page_item_num;j++)
